@@ -7,7 +7,6 @@ using System.Xml;
 using EnvDTE;
 using EnvDTE80;
 using System.Data.Linq.Mapping;
-using GarbelioDBMLTools;
 
 namespace DradeTec
 {

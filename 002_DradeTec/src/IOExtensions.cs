@@ -13,7 +13,7 @@ namespace DradeTec
         /// </summary>
         /// <param name="fileName">File name.</param>
         /// <returns>The file's original attributes, or null if the file doesn't exist.</returns>
-        public static FileAttributes? MakeFileWriteable(string fileName)
+        public static FileAttributes? MakeFileWriteable(this string fileName)
         {
             FileAttributes? rv = null;
             try
@@ -44,7 +44,7 @@ namespace DradeTec
         /// </summary>
         /// <param name="fileName">File name.</param>
         /// <param name="fa">FileAttributes.</param>
-        public static void SetAttributes(string fileName, FileAttributes? fa)
+        public static void SetAttributes(this string fileName, FileAttributes? fa)
         {
             try
             {

@@ -292,7 +292,7 @@ namespace DradeTec
         /// </summary>
         private void btnOK_Click(object sender, EventArgs e)
         {
-            NamePreferences.NameBase = rdoCurrentName.Checked ? NameBaseEnum.CurrentName : NameBaseEnum.DatabaseName;
+            NamePreferences.NameBase = rdoCurrentName.Checked ? NameBaseEnum.CurrentName : NameBaseEnum.DBObject;
 
             NamePreferences.EntitySetPrefs = GetESNamePreference();
 

@@ -1,4 +1,3 @@
-using Garbelio.Database;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -491,6 +491,25 @@ namespace IxroTro
         }
 
         /// <summary>
+        /// Subscribes _windowActivated to the window events kept in _winEvents. It is called more
+        /// than once, so the handler is removed before it is added and stays subscribed only once.
+        /// </summary>
+        private void BeginTrackWindowEvents()
+        {
+            TraceLog.WriteLog("BeginTrackWindowEvents");
+            if (_winEvents == null)
+            {
+                _winEvents = _applicationObject.Events.get_WindowEvents(null);
+            }
+            if (_windowActivated == null)
+            {
+                _windowActivated = new _dispWindowEvents_WindowActivatedEventHandler(winEvents_WindowActivated);
+            }
+            _winEvents.WindowActivated -= _windowActivated;
+            _winEvents.WindowActivated += _windowActivated;
+        }
+
+        /// <summary>
         /// This only unsubscribes _windowActivated, the same delegate that BeginTrackWindowEvents
         /// must subscribe. A new delegate instance would not be removed.
         /// </summary>
@@ -632,12 +651,12 @@ namespace IxroTro
                 try
                 {
                     // Old controls are removed so that OnConnection can add them again in a known
-                    // order. Each delete shrinks the collection, so index 0 is read again each
-                    // time. An error stops the loop and is only logged, which can leave some stale
-                    // controls.
+                    // order. Each delete shrinks the collection, so the first control (index 1:
+                    // command bar collections are 1-based) is read again each time. An error stops
+                    // the loop and is only logged, which can leave some stale controls.
                     while (dbmlToolbar.Controls.Count > 0)
                     {
-                        CommandBarControl control = dbmlToolbar.Controls[0];
+                        CommandBarControl control = dbmlToolbar.Controls[1];
                         control.Delete(false);
                         TraceLog.WriteLog("control " + ii.ToString() + " deleted");
                         ii++;

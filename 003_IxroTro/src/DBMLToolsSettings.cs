@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using System.Windows.Forms;
 
-using Garbelio.DBMLTools;
 
 #endregion
 

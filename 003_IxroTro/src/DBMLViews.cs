@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
 using EnvDTE;
+using StatusBar = EnvDTE.StatusBar;
 using EnvDTE80;
 using System.Windows.Forms;
 using System.Xml;

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Data.Linq;
 using System.Data.SqlTypes;
 
-using Garbelio.DBMLTools.Helpers;
 
 #endregion
 

@@ -94,7 +94,7 @@ namespace IxroTro
             opt.ModelFirstOptions.LowercaseNames = chkMFAllLowercase.Checked;
             opt.ModelFirstOptions.SplitNames = chkMFSplitNames.Checked;
             // An unchecked EntitySet button means the EntityType name is used.
-            opt.ModelFirstOptions.TableName = rdoMFNamingUseES.Checked ? TableNameOptionEnum.UseEntitySetName : TableNameOptionEnum.UseEntityTypeName;
+            opt.ModelFirstOptions.TableName = rdoMFNamingUseES.Checked ? TableNameOptionEnum.EntitySetName : TableNameOptionEnum.EntityTypeName;
             opt.ModelFirstOptions.DefaultSchemaName = txtDefaultSchema.Text;
 
             opt.DB.InferForeignKeyConstraintsForTables = chkInferForeignKeysTB.Checked;
@@ -191,7 +191,7 @@ namespace IxroTro
             chkMFSplitNames.Checked = opt.ModelFirstOptions.SplitNames;
             // Both buttons are set explicitly so that the pair is consistent whatever the designer
             // default was.
-            if (opt.ModelFirstOptions.TableName == TableNameOptionEnum.UseEntitySetName)
+            if (opt.ModelFirstOptions.TableName == TableNameOptionEnum.EntitySetName)
             {
                 rdoMFNamingUseET.Checked = false;
                 rdoMFNamingUseES.Checked = true;

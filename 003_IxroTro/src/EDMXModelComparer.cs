@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using EnvDTE;
+using StatusBar = EnvDTE.StatusBar;
 using EnvDTE80;
 using System.Collections;
 using System.Windows.Forms;

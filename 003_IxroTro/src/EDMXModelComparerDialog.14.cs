@@ -132,7 +132,7 @@ namespace IxroTro
                     // with a root set Animals, a subtype Dog, split and lowercase enabled, the
                     // name becomes Animals_Dog, then animals_dog. The split runs after the prefix
                     // so that the whole name is split together.
-                    var tableName = _compareOptions.ModelFirstOptions.TableName == TableNameStyleEnum.TABLES_USE_ENTITYSET_NAME ? modelEntSet.Name : modelEntType.Name;
+                    var tableName = _compareOptions.ModelFirstOptions.TableName == TableNameOptionEnum.EntitySetName ? modelEntSet.Name : modelEntType.Name;
 
                     if (modelEntType.HasBaseType)
                         tableName = modelEntType.TopLevelBaseType.EntitySet.Name + "_" + tableName;
@@ -171,7 +171,7 @@ namespace IxroTro
                             if (storeEntSet == null)
                             {
                                 var schemaName = _compareOptions.ModelFirstOptions.DefaultSchemaName;
-                                var tableName = _compareOptions.ModelFirstOptions.TableName == TableNameStyleEnum.TABLES_USE_ENTITYSET_NAME ? modelEntSet.Name : modelEntType.Name;
+                                var tableName = _compareOptions.ModelFirstOptions.TableName == TableNameOptionEnum.EntitySetName ? modelEntSet.Name : modelEntType.Name;
 
                                 if (modelEntType.HasBaseType)
                                     tableName = modelEntType.TopLevelBaseType.EntitySet.Name + "_" + tableName;

@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 
-using GarbelioDBMLTools;
 
 using GarbelioEDMXTools;
 
@@ -65,6 +64,7 @@ namespace IxroTro {
             None = 0,
             New = 1,
             Changed = 2,
+            Missing = 3,
         }
         
         #endregion

@@ -14,20 +14,6 @@ namespace IxroTro
 {
     internal partial class EDMXModelComparerDialog : Form
     {
-        private Button btnDBUpdateDB;
-        private TreeView tvwSSDL;
-        private Button btnSSDLUpdateDB;
-        private Button btnSSDLIgnore;
-        private Button btnSSDLUpdateSSDL;
-        private Button btnSSDLUpdateCSDL;
-        private Button btnCSDLUpdateCSDL;
-        private Button btnOK;
-
-        private SynchronizationContext _uiContext;
-        private Dictionary<string, TreeNode> _ssdlNodes;
-        private EDMXCompareOptions _compareOptions;
-        private ContextMenu _ssdlRootContextMenu;
-
         public EDMXFile EDMXFile { get; set; }
 
         /// <summary>

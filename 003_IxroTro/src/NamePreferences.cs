@@ -137,11 +137,11 @@ namespace IxroTro
                     if (!prefs.PropertyPrefs.DualLetterEndingToUpper.HasValue)
                         prefs.PropertyPrefs.DualLetterEndingToUpper = true;
 
-                    if (prefs.EntitySetPrefs.RegExUsage == RegExUsage.None)
+                    if (prefs.EntitySetPrefs.RegExUsage == RegExUsage.Unknown)
                         prefs.EntitySetPrefs.RegExUsage = RegExUsage.NoRegex;
-                    if (prefs.EntityTypePrefs.RegExUsage == RegExUsage.None)
+                    if (prefs.EntityTypePrefs.RegExUsage == RegExUsage.Unknown)
                         prefs.EntityTypePrefs.RegExUsage = RegExUsage.NoRegex;
-                    if (prefs.PropertyPrefs.RegExUsage == RegExUsage.None)
+                    if (prefs.PropertyPrefs.RegExUsage == RegExUsage.Unknown)
                         prefs.PropertyPrefs.RegExUsage = RegExUsage.NoRegex;
 
                     // Older files may lack procedure settings entirely, so a default block is

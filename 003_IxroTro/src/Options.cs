@@ -463,27 +463,4 @@ namespace IxroTro
 
         public List<IgnoreItem> IgnoreFunctionParams { get; set; }
     }
-
-    public class CSDLCompareOptions
-    {
-        public bool EntitiesNotInSSDL { get; set; }
-
-        public bool MembersNotInSSDL { get; set; }
-
-        public bool AssociationsNotInSSDL { get; set; }
-
-        public bool FunctionsNotInSSDL { get; set; }
-
-        public List<IgnoreItem> IgnoreEntitySets { get; set; }
-
-        public List<IgnoreItem> IgnoreEntityTypes { get; set; }
-
-        public List<IgnoreItem> IgnoreMembers { get; set; }
-
-        public List<IgnoreItem> IgnoreAssociations { get; set; }
-
-        public List<IgnoreItem> IgnoreFunctions { get; set; }
-
-        public List<IgnoreItem> IgnoreFunctionParams { get; set; }
-    }
 }

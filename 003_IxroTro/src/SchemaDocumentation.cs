@@ -5,6 +5,7 @@ using System.Text;
 using System.Xml;
 using EnvDTE80;
 using EnvDTE;
+using StatusBar = EnvDTE.StatusBar;
 using System.Windows.Forms;
 using System.Data.Common;
 using System.Runtime.InteropServices;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using AddinSettings;
+using static IxroTro.AddinSettings;
 
 namespace IxroTro
 {

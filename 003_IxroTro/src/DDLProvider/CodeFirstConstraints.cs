@@ -1,4 +1,3 @@
-using Garbelio.EDMXTools;
 
 namespace IxroTro.DDLProvider
 {
