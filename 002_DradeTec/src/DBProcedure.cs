@@ -130,6 +130,19 @@ namespace DradeTec
 
         public List<DBProcedureParameter> Parameters { get; set; }
 
+        /// <summary>
+        /// The store type of a function's return value, e.g. "int"; null when there is none, as
+        /// for procedures and table-valued functions.
+        /// </summary>
+        public string ReturnType
+        {
+            get
+            {
+                DBProcedureParameter returnValue = Parameters == null ? null : Parameters.FirstOrDefault(p => p.IsReturnValue);
+                return returnValue == null ? null : returnValue.TypeName;
+            }
+        }
+
         #endregion // Properties
 
         #region DMBL methods
@@ -150,6 +163,86 @@ namespace DradeTec
             catch (Exception ex)
             {
                 throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Reads the user's stored procedures and functions, each with its parameters in order;
+        /// a function's return value is the parameter with ID 0. Objects shipped with the server
+        /// are left out.
+        /// </summary>
+        internal static List<DBProcedure> GetProcedures(DBSchemaDataContext dc, DBServerVersion dbServerVersion)
+        {
+            string[] procedureTypes = new string[] { "P", "PC", "FN", "FS", "FT", "IF", "TF" };
+            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008 || dbServerVersion == DBServerVersion.SQLAzure || dbServerVersion == DBServerVersion.SQL2012 || dbServerVersion == DBServerVersion.SQL2014)
+            {
+                var procedures = from o in dc.SysObjects
+                                 join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                                 where procedureTypes.Contains(o.Type) && o.IsMsShipped == false
+                                 select new { o.ObjectID, SchemaName = s.Name, o.Name, o.Type, o.IsMsShipped };
+                var parameters = (from p in dc.SysParameters
+                                  join o in procedures on p.ObjectID equals o.ObjectID
+                                  join t in dc.SysTypes on p.UserTypeID equals t.UserTypeID
+                                  select new { p.ObjectID, p.ParameterID, p.Name, p.IsOutput, TypeName = t.Name, p.MaxLength, p.Precision, p.Scale, o.SchemaName, ProcedureName = o.Name }
+                                 ).ToList().Select(p => new DBProcedureParameter
+                                  {
+                                      ObjectID = p.ObjectID
+                                    , ParameterID = p.ParameterID
+                                    , ParamName = p.Name
+                                    , IsOutParameter = p.IsOutput
+                                    , TypeName = p.TypeName
+                                    , MaxLength = p.MaxLength
+                                    , Precision = p.Precision
+                                    , Scale = p.Scale
+                                    , ProcedureName = p.SchemaName + "." + p.ProcedureName
+                                  }).ToList();
+                return procedures.ToList().Select(o => new DBProcedure
+                {
+                    ObjectID = o.ObjectID
+                  , SchemaName = o.SchemaName
+                  , ProcedureName = o.Name
+                  , ObjectType = o.Type.Trim()
+                  , IsMSShipped = o.IsMsShipped
+                  , Parameters = parameters.Where(p => p.ObjectID == o.ObjectID).OrderBy(p => p.ParameterID).ToList()
+                }).ToList();
+            }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                // SQL Server 2000 keeps parameters in syscolumns (a scalar function's return value
+                // with colid 0); a negative status marks objects shipped with the server.
+                var procedures = from o in dc.oldSysObjects
+                                 join u in dc.oldSysUsers on o.uid equals u.uid
+                                 where procedureTypes.Contains(o.xtype) && o.status >= 0
+                                 select new { o.id, SchemaName = u.name, o.name, o.xtype };
+                var parameters = (from p in dc.oldSysColumns
+                                  join o in procedures on p.id equals o.id
+                                  join t in dc.oldSysTypes on p.xusertype equals t.xusertype
+                                  where p.colid == 0 || p.name.StartsWith("@")
+                                  select new { p.id, p.colid, p.name, p.isoutparam, TypeName = t.name, p.length, p.xprec, p.xscale, o.SchemaName, ProcedureName = o.name }
+                                 ).ToList().Select(p => new DBProcedureParameter
+                                  {
+                                      ObjectID = p.id
+                                    , ParameterID = p.colid
+                                    , ParamName = p.name
+                                    , IsOutParameter = p.isoutparam == 1
+                                    , TypeName = p.TypeName
+                                    , MaxLength = p.length
+                                    , Precision = p.xprec
+                                    , Scale = p.xscale
+                                    , ProcedureName = p.SchemaName + "." + p.ProcedureName
+                                  }).ToList();
+                return procedures.ToList().Select(o => new DBProcedure
+                {
+                    ObjectID = o.id
+                  , SchemaName = o.SchemaName
+                  , ProcedureName = o.name
+                  , ObjectType = o.xtype.Trim()
+                  , Parameters = parameters.Where(p => p.ObjectID == o.id).OrderBy(p => p.ParameterID).ToList()
+                }).ToList();
+            }
+            else
+            {
+                throw new NotImplementedException("Unsupported database version.");
             }
         }
 

@@ -57,6 +57,74 @@ namespace DradeTec
 
         internal byte Scale { get; set; }
 
+        /// <summary>
+        /// The procedure's schema and name, e.g. "dbo.GetOrders"; FullName adds the parameter's
+        /// name, as DBColumn.FullName does for a column.
+        /// </summary>
+        internal string ProcedureName { get; set; }
+
+        public string FullName
+        {
+            get { return ProcedureName + "." + ParamName; }
+        }
+
+        public bool IsUnicode
+        {
+            get
+            {
+                switch (TypeName.ToLower())
+                {
+                    case "nvarchar":
+                    case "nchar":
+                    case "sysname":
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The same type lists as DBColumn's.
+        /// </summary>
+        public bool MaxLengthApplies
+        {
+            get
+            {
+                switch (TypeName.ToLower())
+                {
+                    case "varbinary":
+                    case "varchar":
+                    case "char":
+                    case "nvarchar":
+                    case "nchar":
+                    case "sysname":
+                    case "binary":
+                    case "xml":
+                    case "timestamp":
+                    case "rowversion":
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+
+        public bool PrecisionScaleApplies
+        {
+            get
+            {
+                switch (TypeName.ToLower())
+                {
+                    case "decimal":
+                    case "numeric":
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+
         #endregion // Parameter Properties
 
         #region DMBL methods

@@ -19,6 +19,16 @@ namespace DradeTec
         public int ColumnCount { get; set; }
         public string DBType { get; set; }
 
+        public bool IsView
+        {
+            get { return DBType == "V"; }
+        }
+
+        /// <summary>
+        /// The table's MS_Description extended property, read by GetDBTables.
+        /// </summary>
+        public string DescriptionText { get; set; }
+
         public string QualifiedTableName
         {
             get
@@ -146,6 +156,7 @@ namespace DradeTec
                           , SchemaName = sch.Name
                           , DBType = tbl.Type.Trim()
                           , ColumnCount = (from sc in dc.SysColumns where sc.ObjectID == tbl.ObjectID select sc.ColumnID).Count()
+                          , DescriptionText = (from ep in dc.SysExtendedProperties where ep.Class == 1 && ep.MajorID == tbl.ObjectID && ep.MinorID == 0 && ep.Name == "MS_Description" select (string)ep.Value).FirstOrDefault()
                         }
                     ).ToList();
             }

@@ -44,6 +44,16 @@ namespace DradeTec
             }
         }
 
+        /// <summary>
+        /// The Entity Framework connection string of a model: the metadata of the model's embedded
+        /// .csdl/.ssdl/.msl resources, and the store connection string as provider connection string.
+        /// </summary>
+        internal static string MakeConnectionString(string providerConnectString, string edmxFileName)
+        {
+            string modelName = System.IO.Path.GetFileNameWithoutExtension(edmxFileName);
+            return "metadata=res://*/" + modelName + ".csdl|res://*/" + modelName + ".ssdl|res://*/" + modelName + ".msl;provider=System.Data.SqlClient;provider connection string=\"" + providerConnectString + "\"";
+        }
+
         internal static XmlNamespaceManager GetNamespaceManager(XmlDocument edmxFile, out EDMXVersionEnum edmxVersion)
         {
             // Configure the namespace manager for the documents

@@ -50,6 +50,14 @@ namespace DradeTec
             return assembly.GetName().Version.ToString();
         }
 
+        /// <summary>
+        /// The add-in's own version as major.minor, the form stored in the compare options.
+        /// </summary>
+        public static decimal GetCurrentVersion()
+        {
+            return VersionToDecimal(GetVersionNumber());
+        }
+
         public static void CheckForUpdates(object stateInfo)
         { 
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.Common;
 using System.Data.Linq.Mapping;
 
@@ -293,6 +294,127 @@ namespace IxroTro
             catch (Exception x)
             {
                 throw (x);
+            }
+        }
+
+        /// <summary>
+        /// Reads the columns of one table or view, or of all of them when qualifiedTableName is
+        /// null, in column order, with their default, key membership and MS_Description.
+        /// </summary>
+        public static List<DBColumn> GetTableColumns(DBSchemaDataContext dc, string qualifiedTableName, DBServerVersion dbServerVersion)
+        {
+            string schemaName = null, tableName = null;
+            if (qualifiedTableName != null)
+                NameTools.UnQualifyTableName(qualifiedTableName, out schemaName, out tableName);
+
+            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008 || dbServerVersion == DBServerVersion.SQLAzure || dbServerVersion == DBServerVersion.SQL2012 || dbServerVersion == DBServerVersion.SQL2014)
+            {
+                var columns = from c in dc.SysColumns
+                              join o in dc.SysObjects on c.ObjectID equals o.ObjectID
+                              join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                              join t in dc.SysTypes on c.UserTypeID equals t.UserTypeID
+                              where o.Type == "U" || o.Type == "V"
+                              select new { SchemaName = s.Name, TableName = o.Name, c.ObjectID, c.ColumnID, c.Name, TypeName = t.Name, c.MaxLength, c.Precision, c.Scale, c.IsNullable, c.IsIdentity, c.IsComputed, c.CollationName };
+                var defaults = from d in dc.SysDefaultConstraints
+                               join o in dc.SysObjects on d.ParentObjectID equals o.ObjectID
+                               join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                               select new { SchemaName = s.Name, TableName = o.Name, d.ParentObjectID, d.ParentColumnID, d.Definition };
+                var keys = from ic in dc.SysIndexColumns
+                           join i in dc.SysIndexes on new { ic.ObjectID, ic.IndexID } equals new { i.ObjectID, i.IndexID }
+                           join o in dc.SysObjects on i.ObjectID equals o.ObjectID
+                           join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                           where ic.KeyOrdinal > 0 && (i.IsPrimaryKey == true || i.IsUnique == true)
+                           select new { SchemaName = s.Name, TableName = o.Name, ic.ObjectID, ic.ColumnID, i.IsPrimaryKey };
+                var descriptions = from ep in dc.SysExtendedProperties
+                                   join o in dc.SysObjects on ep.MajorID equals o.ObjectID
+                                   join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                                   where ep.Class == 1 && ep.MinorID > 0 && ep.Name == "MS_Description"
+                                   select new { SchemaName = s.Name, TableName = o.Name, ep.MajorID, ep.MinorID, ep.Value };
+                if (qualifiedTableName != null)
+                {
+                    columns = columns.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                    defaults = defaults.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                    keys = keys.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                    descriptions = descriptions.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                }
+                var defaultList = defaults.ToList();
+                var keyList = keys.ToList();
+                var descriptionList = descriptions.ToList();
+                return columns.ToList().OrderBy(r => r.ObjectID).ThenBy(r => r.ColumnID).Select(r => new DBColumn
+                {
+                    Ordinal = r.ColumnID
+                  , ColName = r.Name
+                  , TypeName = r.TypeName
+                  , MaxLength = r.MaxLength
+                  , Precision = r.Precision
+                  , Scale = r.Scale
+                  , IsNullable = r.IsNullable == true
+                  , IsIdentity = r.IsIdentity
+                  , IsComputed = r.IsComputed
+                  , Collation = r.CollationName
+                  , SchemaName = r.SchemaName
+                  , TableName = r.TableName
+                  , DefaultConstraint = defaultList.Where(d => d.ParentObjectID == r.ObjectID && d.ParentColumnID == r.ColumnID).Select(d => d.Definition).FirstOrDefault()
+                  , IsPrimaryKey = keyList.Any(k => k.ObjectID == r.ObjectID && k.ColumnID == r.ColumnID && k.IsPrimaryKey == true)
+                  , IsAlternateKey = keyList.Any(k => k.ObjectID == r.ObjectID && k.ColumnID == r.ColumnID && k.IsPrimaryKey != true)
+                  , ExtPropDescription = descriptionList.Where(d => d.MajorID == r.ObjectID && d.MinorID == r.ColumnID).Select(d => d.Value).FirstOrDefault()
+                }).ToList();
+            }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                // SQL Server 2000: owners stand in for schemas, identity is status bit 0x80, the
+                // default's text is in syscomments and keys are read from sysindexes' status bits
+                // (0x800 primary key, 0x2 unique).
+                var columns = from c in dc.oldSysColumns
+                              join o in dc.oldSysObjects on c.id equals o.id
+                              join u in dc.oldSysUsers on o.uid equals u.uid
+                              join t in dc.oldSysTypes on c.xusertype equals t.xusertype
+                              where o.xtype == "U" || o.xtype == "V"
+                              select new { SchemaName = u.name, TableName = o.name, c.id, c.colid, c.name, TypeName = t.name, c.length, c.xprec, c.xscale, c.isnullable, c.status, c.iscomputed, c.collation, c.cdefault };
+                var keys = from k in dc.oldSysIndexKeys
+                           join i in dc.oldSysIndexes on new { k.id, k.indid } equals new { i.id, i.indid }
+                           join o in dc.oldSysObjects on i.id equals o.id
+                           join u in dc.oldSysUsers on o.uid equals u.uid
+                           where (i.status & 0x802) != 0
+                           select new { SchemaName = u.name, TableName = o.name, k.id, k.colid, IsPrimaryKey = (i.status & 0x800) != 0 };
+                var descriptions = from ep in dc.oldSysProperties
+                                   join o in dc.oldSysObjects on ep.id equals o.id
+                                   join u in dc.oldSysUsers on o.uid equals u.uid
+                                   where ep.type == 4 && ep.name == "MS_Description"
+                                   select new { SchemaName = u.name, TableName = o.name, ep.id, ep.smallid, ep.value };
+                if (qualifiedTableName != null)
+                {
+                    columns = columns.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                    keys = keys.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                    descriptions = descriptions.Where(r => r.SchemaName == schemaName && r.TableName == tableName);
+                }
+                var defaultList = (from cm in dc.oldSysComments join r in columns on cm.id equals r.cdefault select new { cm.id, cm.colid, cm.text }).Distinct().ToList().OrderBy(d => d.colid).ToList();
+                var columnList = columns.ToList();
+                var keyList = keys.ToList();
+                var descriptionList = descriptions.ToList();
+                return columnList.OrderBy(r => r.id).ThenBy(r => r.colid).Select(r => new DBColumn
+                {
+                    Ordinal = r.colid
+                  , ColName = r.name
+                  , TypeName = r.TypeName
+                  , MaxLength = r.length
+                  , Precision = r.xprec
+                  , Scale = r.xscale
+                  , IsNullable = r.isnullable == 1
+                  , IsIdentity = (r.status & 0x80) != 0
+                  , IsComputed = r.iscomputed == 1
+                  , Collation = r.collation
+                  , SchemaName = r.SchemaName
+                  , TableName = r.TableName
+                  , DefaultConstraint = r.cdefault == 0 ? null : string.Concat(defaultList.Where(d => d.id == r.cdefault).Select(d => d.text).ToArray())
+                  , IsPrimaryKey = keyList.Any(k => k.id == r.id && k.colid == r.colid && k.IsPrimaryKey)
+                  , IsAlternateKey = keyList.Any(k => k.id == r.id && k.colid == r.colid && !k.IsPrimaryKey)
+                  , ExtPropDescription = descriptionList.Where(d => d.id == r.id && d.smallid == r.colid).Select(d => d.value).FirstOrDefault()
+                }).ToList();
+            }
+            else
+            {
+                throw new NotImplementedException("Unsupported database version.");
             }
         }
 

@@ -625,5 +625,62 @@ namespace IxroTro
                 return GetTableIndexes(dc, qualifiedTableName, dbServerVersion);
             }
         }
+
+        /// <summary>
+        /// Reads the indexes of a table, each with its key columns in key order; included columns
+        /// and heaps are left out.
+        /// </summary>
+        public static List<DBIndex> GetTableIndexes(DBSchemaDataContext dc, string qualifiedTableName, DBServerVersion dbServerVersion)
+        {
+            string schemaName = null, tableName = null;
+            NameTools.UnQualifyTableName(qualifiedTableName, out schemaName, out tableName);
+
+            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008 || dbServerVersion == DBServerVersion.SQLAzure || dbServerVersion == DBServerVersion.SQL2012 || dbServerVersion == DBServerVersion.SQL2014)
+            {
+                return (from i in dc.SysIndexes
+                        join o in dc.SysObjects on i.ObjectID equals o.ObjectID
+                        join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                        join ic in dc.SysIndexColumns on new { i.ObjectID, i.IndexID } equals new { ic.ObjectID, ic.IndexID }
+                        join c in dc.SysColumns on new { ic.ObjectID, ic.ColumnID } equals new { c.ObjectID, c.ColumnID }
+                        where o.Name == tableName && s.Name == schemaName && ic.KeyOrdinal > 0
+                        select new { i.IndexID, i.Name, i.IsPrimaryKey, ic.KeyOrdinal, ColName = c.Name }
+                    ).ToList()
+                    .OrderBy(r => r.IndexID).ThenBy(r => r.KeyOrdinal)
+                    .GroupBy(r => r.IndexID)
+                    .Select(g => new DBIndex
+                    {
+                        IndexID = g.Key
+                      , IndexName = g.First().Name
+                      , IsPK = g.First().IsPrimaryKey == true
+                      , Columns = g.Select(r => new DBColumn { ColName = r.ColName, SchemaName = schemaName, TableName = tableName }).ToList()
+                    }).ToList();
+            }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                // indid 1-254 are indexes (0 is the heap, 255 the text pages); status 0x40 marks
+                // auto-created statistics and 0x20 hypothetical indexes, which are not indexes.
+                return (from i in dc.oldSysIndexes
+                        join o in dc.oldSysObjects on i.id equals o.id
+                        join u in dc.oldSysUsers on o.uid equals u.uid
+                        join k in dc.oldSysIndexKeys on new { i.id, i.indid } equals new { k.id, k.indid }
+                        join c in dc.oldSysColumns on new { k.id, k.colid } equals new { c.id, c.colid }
+                        where o.name == tableName && u.name == schemaName && i.indid > 0 && i.indid < 255 && (i.status & 0x60) == 0
+                        select new { i.indid, i.name, i.status, k.keyno, ColName = c.name }
+                    ).ToList()
+                    .OrderBy(r => r.indid).ThenBy(r => r.keyno)
+                    .GroupBy(r => r.indid)
+                    .Select(g => new DBIndex
+                    {
+                        IndexID = g.Key
+                      , IndexName = g.First().name
+                      , IsPK = (g.First().status & 0x800) != 0
+                      , Columns = g.Select(r => new DBColumn { ColName = r.ColName, SchemaName = schemaName, TableName = tableName }).ToList()
+                    }).ToList();
+            }
+            else
+            {
+                throw new NotImplementedException("Unsupported database version.");
+            }
+        }
     }
 }

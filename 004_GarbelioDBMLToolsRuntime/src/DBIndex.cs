@@ -30,5 +30,39 @@ namespace Garbelio.DBMLTools.Runtime
                 return GetTableIndexes(db, qualifiedTableName, dbServerVersion);
             }
         }
+
+        /// <summary>
+        /// Reads the indexes of a table from the catalog, each with its columns in key order.
+        /// </summary>
+        public static List<DBIndex> GetTableIndexes(DBSchemaDataContext dc, string qualifiedTableName, DBServerVersion dbServerVersion)
+        {
+            string schemaName = null, tableName = null;
+            NameTools.UnQualifyTableName(qualifiedTableName, out schemaName, out tableName);
+
+            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008)
+            {
+                return (from i in dc.SysIndexes
+                        join o in dc.SysObjects on i.ObjectID equals o.ObjectID
+                        join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                        join ic in dc.SysIndexColumns on new { i.ObjectID, i.IndexID } equals new { ic.ObjectID, ic.IndexID }
+                        join c in dc.SysColumns on new { ic.ObjectID, ic.ColumnID } equals new { c.ObjectID, c.ColumnID }
+                        where o.Name == tableName && s.Name == schemaName
+                        orderby i.IndexID, ic.KeyOrdinal
+                        select new { i.IndexID, i.Name, i.IsPrimaryKey, ColName = c.Name }
+                    ).ToList()
+                    .GroupBy(r => r.IndexID)
+                    .Select(g => new DBIndex
+                    {
+                        IndexID = g.Key
+                      , IndexName = g.First().Name
+                      , IsPK = g.First().IsPrimaryKey == true
+                      , Columns = g.Select(r => new DBColumn { ColName = r.ColName }).ToList()
+                    }).ToList();
+            }
+            else
+            {
+                throw new System.NotImplementedException("Unsupported database version.");
+            }
+        }
     }
 }

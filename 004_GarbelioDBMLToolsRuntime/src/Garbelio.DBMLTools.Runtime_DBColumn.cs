@@ -233,6 +233,42 @@ namespace Garbelio.DBMLTools.Runtime
                 throw e;
             }
         }
+
+        /// <summary>
+        /// Reads the columns of a table from the catalog, in column order.
+        /// </summary>
+        public static List<DBColumn> GetTableColumns(DBSchemaDataContext dc, string qualifiedTableName, DBServerVersion dbServerVersion)
+        {
+            string schemaName = null, tableName = null;
+            NameTools.UnQualifyTableName(qualifiedTableName, out schemaName, out tableName);
+
+            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008)
+            {
+                return (from c in dc.SysColumns
+                        join o in dc.SysObjects on c.ObjectID equals o.ObjectID
+                        join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
+                        join t in dc.SysTypes on c.UserTypeID equals t.UserTypeID
+                        where o.Name == tableName && s.Name == schemaName
+                        orderby c.ColumnID
+                        select new { c.Name, TypeName = t.Name, c.IsNullable, c.IsIdentity, c.IsComputed, c.MaxLength, c.Precision, c.Scale }
+                    ).ToList()
+                    .Select(r => new DBColumn
+                    {
+                        ColName = r.Name
+                      , TypeName = r.TypeName
+                      , IsNullable = r.IsNullable == true
+                      , IsIdentity = r.IsIdentity
+                      , IsComputed = r.IsComputed
+                      , MaxLength = r.MaxLength
+                      , Precision = r.Precision
+                      , Scale = r.Scale
+                    }).ToList();
+            }
+            else
+            {
+                throw new System.NotImplementedException("Unsupported database version.");
+            }
+        }
     }
 
 }

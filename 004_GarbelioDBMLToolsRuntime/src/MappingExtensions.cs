@@ -351,9 +351,7 @@ namespace Garbelio.DBMLTools.Runtime
             NameTools.UnQualifyTableName(table.TableName, out schema, out name);
 
             var addpkstmt = new AlterTableColsStatement() { SchemaName = schema, TableName = name };
-            // The column is named from the member name, whereas existence checks use the mapped
-            // name.
-            addpkstmt.AddColumns.Add(new TableColumn() { Name = member.Name, DataType = member.DbType });
+            addpkstmt.AddColumns.Add(new TableColumn() { Name = member.MappedName, DataType = member.DbType });
 
             return addpkstmt.GetDDLCode();
         }

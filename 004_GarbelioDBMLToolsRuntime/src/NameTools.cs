@@ -11,7 +11,7 @@ namespace Garbelio.DBMLTools.Runtime
         /// <summary>
         /// Checks whether a name contains special characters or is an SQL keyword (e.g. "order") and escapes it with brackets for SQL Server.
         /// </summary>
-        public static string EscapeName(string nameToEscape)
+        public static string EscapeName(this string nameToEscape)
         {
             // Needed only as the out target of int.TryParse, whose value is not used.
             int i = 0;

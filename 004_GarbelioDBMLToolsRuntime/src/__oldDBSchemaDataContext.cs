@@ -963,7 +963,7 @@ namespace Garbelio.DBMLTools.Runtime
 		/// After removal, the next use of this connection builds a fresh ConnectionInfo with no
 		/// transaction and empty schema caches.
 		/// </summary>
-		public static void ClearCache(IDbConnection connection)
+		public static void ClearCache(this IDbConnection connection)
 		{
 			if (_connectionInfos.ContainsKey(connection))
 				_connectionInfos.Remove(connection);
@@ -996,7 +996,7 @@ namespace Garbelio.DBMLTools.Runtime
 		/// The first call for a connection builds a ConnectionInfo, which queries the server for
 		/// its version. Later calls return the same instance until ClearCache removes it.
 		/// </summary>
-		internal static ConnectionInfo GetConnectionInfo(IDbConnection connection)
+		internal static ConnectionInfo GetConnectionInfo(this IDbConnection connection)
 		{
 			if (_connectionInfos.ContainsKey(connection))
 				return _connectionInfos[connection];

@@ -22,7 +22,7 @@ namespace DradeTec.LicenseRegistration {
         
         /// <remarks/>
         public LicenseRegistration() {
-            this.Url = global::DradeTec.Properties.Settings.Default.DradeTec_LicenseRegistration_LicenseRegistration;
+            this.Url = global::IxroTro.Properties.Settings.Default.DradeTec_LicenseRegistration_LicenseRegistration;
             if ((this.IsLocalFileSystemWebService(this.Url) == true)) {
                 this.UseDefaultCredentials = true;
                 this.useDefaultCredentialsSetExplicitly = false;
