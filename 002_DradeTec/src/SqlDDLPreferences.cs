@@ -85,7 +85,7 @@ namespace DradeTec
                 if (!PersistConnectString)
                 {
                     ConnectString = null;
-                    DBServerVersion = (int)DradeTec.DBServerVersion.Unknown;
+                    DBServerVersion = (int)IxroTro.DBServerVersion.Unknown;
                 }
 
                 // The original file attributes are kept and restored after writing, so a read-only

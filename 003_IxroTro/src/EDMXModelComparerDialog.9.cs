@@ -445,7 +445,7 @@ namespace IxroTro
                         case "geometry":
                             // Spatial columns are kept only for EDMX version 3. For other versions
                             // they are left out and noted as a comment on the entity type.
-                            if (EDMXFile.EDMXVersion != EDMXVersionEnum.V3)
+                            if (EDMXFile.EDMXVersion != GarbelioEDMXTools.EDMXVersionEnum.V3)
                             {
                                 smComment = "  column " + column.ColName + " in table " + dbTable.QualifiedTableName + " is of unsupported type " + column.TypeName + ", and has been excluded from the model.";
                                 et.AddComment(smComment);
