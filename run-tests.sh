@@ -14,12 +14,10 @@ free_port() { python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",
 
 # SQL Server stand-in, seeded with the sample database.
 export BACKEND_SQL_PORT=$(free_port)
-python3 stubs/SqlServer/sqlserver.py --port "$BACKEND_SQL_PORT" --data "$work/sql" --seed stubs/SqlServer/seed.sql > "$work/sql.log" 2>&1 &
+export BACKEND_SQL_SERVER=127.0.0.1,$BACKEND_SQL_PORT
+python3 stubs/SqlServer/sqlserver.py --port "$BACKEND_SQL_PORT" --data "$work/sql" --seed stubs/SqlServer/seed.sql --ready-file "$work/sql.ready" > "$work/sql.log" 2>&1 &
 pids="$pids $!"
-for i in $(seq 1 50); do
-    python3 -c "import socket,sys; [socket.create_connection(('127.0.0.1', int(p)), 1).close() for p in sys.argv[1:]]" "$BACKEND_SQL_PORT" 2>/dev/null && break
-    sleep 0.2
-done
+for i in $(seq 1 100); do [ -f "$work/sql.ready" ] && break; sleep 0.2; done
 
 runner="$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none -xml "$work/results.xml"

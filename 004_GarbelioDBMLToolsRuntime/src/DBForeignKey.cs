@@ -43,6 +43,25 @@ namespace Garbelio.DBMLTools.Runtime
                       , IsForeignKey = r.ParentName == tableName && r.ParentSchema == schemaName
                     }).ToList();
             }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                // SQL Server 2000 keeps one sysforeignkeys row per key column, so the rows are
+                // made distinct per constraint.
+                return (from fk in dc.oldSysForeignKeys
+                        join po in dc.oldSysObjects on fk.fkeyid equals po.id
+                        join pu in dc.oldSysUsers on po.uid equals pu.uid
+                        join ro in dc.oldSysObjects on fk.rkeyid equals ro.id
+                        join ru in dc.oldSysUsers on ro.uid equals ru.uid
+                        where (po.name == tableName && pu.name == schemaName) || (ro.name == tableName && ru.name == schemaName)
+                        select new { fk.constid, ParentName = po.name, ParentSchema = pu.name, ReferencedName = ro.name, ReferencedSchema = ru.name }
+                    ).ToList().Distinct()
+                    .Select(r => new DBForeignKey
+                    {
+                        ParentTableName = NameTools.QualifyTableName(r.ParentSchema, r.ParentName)
+                      , ReferencedTableName = NameTools.QualifyTableName(r.ReferencedSchema, r.ReferencedName)
+                      , IsForeignKey = r.ParentName == tableName && r.ParentSchema == schemaName
+                    }).ToList();
+            }
             else
             {
                 throw new NotImplementedException("Unsupported database version.");

@@ -46,7 +46,7 @@ namespace Garbelio.DBMLTools.Runtime
                         join s in dc.SysSchemas on o.SchemaID equals s.SchemaID
                         join ic in dc.SysIndexColumns on new { i.ObjectID, i.IndexID } equals new { ic.ObjectID, ic.IndexID }
                         join c in dc.SysColumns on new { ic.ObjectID, ic.ColumnID } equals new { c.ObjectID, c.ColumnID }
-                        where o.Name == tableName && s.Name == schemaName
+                        where o.Name == tableName && s.Name == schemaName && ic.KeyOrdinal > 0
                         orderby i.IndexID, ic.KeyOrdinal
                         select new { i.IndexID, i.Name, i.IsPrimaryKey, ColName = c.Name }
                     ).ToList()
@@ -56,6 +56,28 @@ namespace Garbelio.DBMLTools.Runtime
                         IndexID = g.Key
                       , IndexName = g.First().Name
                       , IsPK = g.First().IsPrimaryKey == true
+                      , Columns = g.Select(r => new DBColumn { ColName = r.ColName }).ToList()
+                    }).ToList();
+            }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                // indid 1-254 are indexes (0 is the heap, 255 the text pages); status 0x40 marks
+                // statistics and 0x20 hypothetical indexes, 0x800 the primary key.
+                return (from i in dc.oldSysIndexes
+                        join o in dc.oldSysObjects on i.id equals o.id
+                        join u in dc.oldSysUsers on o.uid equals u.uid
+                        join k in dc.oldSysIndexKeys on new { i.id, i.indid } equals new { k.id, k.indid }
+                        join c in dc.oldSysColumns on new { k.id, k.colid } equals new { c.id, c.colid }
+                        where o.name == tableName && u.name == schemaName && i.indid > 0 && i.indid < 255 && (i.status & 0x60) == 0
+                        orderby i.indid, k.keyno
+                        select new { i.indid, i.name, i.status, ColName = c.name }
+                    ).ToList()
+                    .GroupBy(r => r.indid)
+                    .Select(g => new DBIndex
+                    {
+                        IndexID = g.Key
+                      , IndexName = g.First().name
+                      , IsPK = (g.First().status & 0x800) != 0
                       , Columns = g.Select(r => new DBColumn { ColName = r.ColName }).ToList()
                     }).ToList();
             }

@@ -39,6 +39,19 @@ namespace Garbelio.DBMLTools.Runtime
                         }
                     ).ToList();
             }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                return (from tbl in dc.oldSysObjects
+                        join sch in dc.oldSysUsers
+                        on tbl.uid equals sch.uid
+                        where ((includeTables == true && tbl.xtype == "U") || (includeViews == true && tbl.xtype == "V" && tbl.status >= 0))
+                        select new DBTable
+                        {
+                            TableName = tbl.name
+                          , SchemaName = sch.name
+                        }
+                    ).ToList();
+            }
             else
             {
                 throw new NotImplementedException("Unsupported database version.");

@@ -264,6 +264,29 @@ namespace Garbelio.DBMLTools.Runtime
                       , Scale = r.Scale
                     }).ToList();
             }
+            else if (dbServerVersion == DBServerVersion.SQL2000)
+            {
+                // SQL Server 2000: owners stand in for schemas and identity is status bit 0x80.
+                return (from c in dc.oldSysColumns
+                        join o in dc.oldSysObjects on c.id equals o.id
+                        join u in dc.oldSysUsers on o.uid equals u.uid
+                        join t in dc.oldSysTypes on c.xusertype equals t.xusertype
+                        where o.name == tableName && u.name == schemaName
+                        orderby c.colid
+                        select new { c.name, TypeName = t.name, c.isnullable, c.status, c.iscomputed, c.length, c.xprec, c.xscale }
+                    ).ToList()
+                    .Select(r => new DBColumn
+                    {
+                        ColName = r.name
+                      , TypeName = r.TypeName
+                      , IsNullable = r.isnullable == 1
+                      , IsIdentity = ((r.status ?? 0) & 0x80) != 0
+                      , IsComputed = r.iscomputed == 1
+                      , MaxLength = r.length
+                      , Precision = r.xprec
+                      , Scale = r.xscale
+                    }).ToList();
+            }
             else
             {
                 throw new System.NotImplementedException("Unsupported database version.");
