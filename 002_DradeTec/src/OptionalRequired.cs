@@ -175,12 +175,12 @@ namespace DradeTec
 
         private static void EnumerateMembers(CodeClass2 codeClass, InterfaceGenerator interfaceGen, string containingNamespace, string codeLanguage)
         {
-            // The base is Object when nothing is inherited, otherwise the first base. A null
-            // result skips the class.
+            // The base is Object when nothing is inherited, otherwise the first base (code model
+            // collections are 1-based). A null result skips the class.
             OptionalRequiredInterfaceClass gc = interfaceGen.Namespaces(containingNamespace)
                 .AddClass(codeClass.Name,
-                    codeClass.InheritanceKind == vsCMInheritanceKind.vsCMInheritanceKindNone
-                    ? typeof(Object).FullName : codeClass.Bases.Item(0).FullName);
+                    codeClass.Bases.Count == 0
+                    ? typeof(Object).FullName : codeClass.Bases.Item(1).FullName);
 
             if (gc != null)
             {

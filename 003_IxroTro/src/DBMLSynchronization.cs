@@ -692,9 +692,9 @@ namespace IxroTro {
                         return false;
                     }
                 } else {
-                    // In compare mode every table flagged IsNew is marked for creation without
-                    // asking the user. The filter runs over dbTables, not over newTables.
-                    foreach (DBTable tbl in dbTables.Where(t => t.IsNew).Select(tbl => tbl).ToList()) {
+                    // In compare mode every new table that is not ignored is marked for creation
+                    // without asking the user.
+                    foreach (DBTable tbl in newTables) {
                         tbl.Create = true; //All new Tables are added when comparing
                     }
                 }
