@@ -1,0 +1,181 @@
+using System;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using AddinHost;
+using DradeTec;
+using EnvDTE;
+using EnvDTE80;
+using IxroTro;
+using Xunit;
+
+namespace Tests.Catalog
+{
+    /// <summary>
+    /// The catalog readers and the jobs that rest on them, against the seed catalog [Sample] of the
+    /// SQL Server stand-in (stubs/SqlServer/seed.sql), found through the BACKEND_SQL_PORT setting.
+    /// </summary>
+    public class CatalogTests : IDisposable
+    {
+        private const DBServerVersion Version = DBServerVersion.SQL2008;
+        private static readonly XNamespace Dbml = "http://schemas.microsoft.com/linqtosql/dbml/2007";
+        private string _folder;
+
+        public void Dispose()
+        {
+            if (_folder != null)
+            {
+                Directory.Delete(_folder, true);
+            }
+        }
+
+        /// <summary>Fails at once when the stand-in does not answer, before a job could prompt for a password.</summary>
+        private static string ConnectString()
+        {
+            string connectString = "Data Source=127.0.0.1," + Environment.GetEnvironmentVariable("BACKEND_SQL_PORT") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
+            using (SqlConnection connection = new SqlConnection(connectString))
+            {
+                connection.Open();
+            }
+            return connectString;
+        }
+
+        /// <summary>A copy of a sample model in a folder of its own, which the stand-in Visual Studio takes as the project.</summary>
+        private string CopySample(string name)
+        {
+            _folder = Path.Combine(Path.GetTempPath(), "catalogtests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_folder);
+            string copy = Path.Combine(_folder, name);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Catalog", name), copy);
+            return copy;
+        }
+
+        [Fact]
+        public void Readers_ReadTheSeedTablesWithTheirKeysIndexesAndDescriptions()
+        {
+            string cs = ConnectString();
+
+            var columns = DBColumn.GetTableColumns(cs, "dbo.Customer", Version);
+            Assert.Equal(new[]
+            {
+                "1 CustomerID int NOT NULL IDENTITY, PK, identity",
+                "2 Name nvarchar(100) NOT NULL",
+                "3 Email varchar(255)",
+                "4 Notes nvarchar(max)",
+                "5 Created datetime, default:(getdate())"
+            }, columns.Select(c => c.Ordinal + " " + c.ColName + " " + c.DBTypeDescription));
+            Assert.Equal("Display name", columns[1].DescriptionText);
+            Assert.Null(columns[2].DescriptionText);
+
+            var foreignKeys = DBForeignKey.GetTableForeignKeys(cs, "dbo.Customer", Version);
+            Assert.Equal(new[] { "FK_Order_Customer Sales.Order(CustomerID) -> dbo.Customer(CustomerID) NO_ACTION" },
+                foreignKeys.Select(k => k.ConstraintName + " " + k.ParentSchema + "." + k.ParentTable + "(" + string.Join(",", k.ParentColumns) + ") -> "
+                    + k.ReferencedSchema + "." + k.ReferencedTable + "(" + string.Join(",", k.ReferencedColumns) + ") " + k.DeleteReferentialActionDesc));
+
+            Assert.Equal(new[] { "PK_Order True OrderID", "IX_Order_CustomerID False CustomerID" },
+                DBIndex.GetTableIndexes(cs, "Sales.[Order]", Version).Select(i => i.IndexName + " " + i.IsPK + " " + string.Join(",", i.Columns.Select(c => c.ColName))));
+
+            // The documentation's read takes the column properties too; the extended-properties classes only the table's.
+            Assert.Equal(new[] { " People who order", "Name Display name" },
+                DBExtendedProperty.GetTableExtendedProps(cs, "dbo.Customer", "MS_Description", Version).Select(p => p.ColumnName + " " + p.Value).OrderBy(s => s));
+            Assert.Equal(new object[] { "People who order" },
+                DBExtendedProperty.GetTableExtendedProps(cs, "dbo.Customer", null, true, Version).Select(p => p.Value));
+
+            var tables = DBTable.GetDBTables(cs, Version, true, true);
+            Assert.Equal("People who order", tables.Single(t => t.TableName == "Customer").DescriptionText);
+            Assert.Equal(new[] { "CustomerOrders" }, tables.Where(t => t.IsView).Select(t => t.TableName));
+        }
+
+        [Fact]
+        public void Procedures_AreReadWithTheirParametersAndWrittenToTheModelWithTheirResultShape()
+        {
+            string cs = ConnectString();
+            DBProcedure procedure = DBProcedure.GetProcedures(cs, Version).Single(p => p.ProcedureName == "GetCustomerOrders");
+            Assert.Equal(new[] { "dbo.GetCustomerOrders.@CustomerID int" }, procedure.Parameters.Select(p => p.FullName + " " + p.DBType));
+            Assert.False(procedure.IsComposable);
+            Assert.Null(procedure.ReturnType);
+
+            XmlDocument model = new XmlDocument();
+            model.LoadXml("<Database xmlns=\"" + Dbml + "\" />");
+            XmlNamespaceManager nsm = new XmlNamespaceManager(model.NameTable);
+            nsm.AddNamespace("dbml", Dbml.NamespaceName);
+            string memberName;
+            procedure.AddToDBML(model, nsm, NamePreferences.GetDefaultPreferences("Catalog.dbml.namePrefs"), false, cs, out memberName, null);
+
+            XElement function = XDocument.Parse(model.OuterXml).Root.Element(Dbml + "Function");
+            Assert.Equal("dbo.GetCustomerOrders", (string)function.Attribute("Name"));
+            Assert.Equal(new[] { "CustomerID int" }, function.Elements(Dbml + "Parameter").Select(p => (string)p.Attribute("Name") + " " + (string)p.Attribute("DbType")));
+            Assert.Equal(new[] { "OrderID", "Total", "Name" }, function.Element(Dbml + "ElementType").Elements(Dbml + "Column").Select(c => (string)c.Attribute("Name")));
+        }
+
+        /// <summary>Runs the sync job as its command does once past the protection check, without its dialogs.</summary>
+        private static void RunSync(string dbml, bool compareOnly, bool generateDDL)
+        {
+            SyncPreferences preferences = SyncPreferences.GetDefaultPreferences(dbml + ".syncPrefs");
+            preferences.ConnectString = ConnectString();
+            preferences.SuppressDialog = true;
+            preferences.SavePreferences = false;
+            preferences.NewTables = false;
+            preferences.NewViews = false;
+            preferences.NewStoredProcedures = false;
+            using (FileStream file = File.Create(dbml + ".syncPrefs"))
+            {
+                new XmlSerializer(typeof(SyncPreferences)).Serialize(file, preferences);
+            }
+            StandDte dte = new StandDte(Path.GetDirectoryName(dbml));
+            DBMLSynchronization.SyncDBMLToDatabase((DTE2)dte.Proxy, (Document)dte.OpenWindow(dbml).Document.Proxy, compareOnly, generateDDL);
+        }
+
+        [Fact]
+        public void Sync_AddsTheDatabasesColumnAndForeignKeyToTheModelAndDropsTheColumnItLacks()
+        {
+            string dbml = CopySample("Catalog.dbml");
+            RunSync(dbml, false, false);
+
+            XElement[] types = XDocument.Load(dbml).Root.Elements(Dbml + "Table").Select(t => t.Element(Dbml + "Type")).ToArray();
+            Assert.Equal(new[] { "CustomerID", "Name", "Email", "Notes", "Created" }, types[0].Elements(Dbml + "Column").Select(c => (string)c.Attribute("Name")));
+            Assert.Equal("VarChar(255)", (string)types[0].Elements(Dbml + "Column").Single(c => (string)c.Attribute("Name") == "Email").Attribute("DbType"), StringComparer.OrdinalIgnoreCase);
+            XElement association = types[1].Elements(Dbml + "Association").Single();
+            Assert.Equal("true CustomerID CustomerID Customer", (string)association.Attribute("IsForeignKey") + " " + (string)association.Attribute("ThisKey") + " " + (string)association.Attribute("OtherKey") + " " + (string)association.Attribute("Type"));
+        }
+
+        [Fact]
+        public void GenerateDDL_WritesTheAlterForTheColumnTheDatabaseLacks_AndLeavesTheModelAsItWas()
+        {
+            string dbml = CopySample("Catalog.dbml");
+            string before = File.ReadAllText(dbml);
+            RunSync(dbml, true, true);
+
+            string ddl = File.ReadAllText(Directory.GetFiles(Path.GetDirectoryName(dbml), "Catalog.dbml_*.ddl.sql").Single());
+            Assert.Matches(new Regex(@"Alter Table dbo\.Customer\s+add\s+\[?Fax\]?\s+nvarchar\(20\)", RegexOptions.IgnoreCase), ddl);
+            Assert.Equal(before, File.ReadAllText(dbml));
+        }
+
+        [Fact]
+        public void EDMXDocumentation_WritesTheTableAndColumnDescriptionsAndIndexes()
+        {
+            string edmx = CopySample("Catalog.edmx");
+            XmlDocument model = new XmlDocument();
+            model.Load(edmx);
+            EDMXVersionEnum edmxVersion;
+            XmlNamespaceManager nsm = EDMXUtils.GetNamespaceManager(model, out edmxVersion);
+            nsm.AddNamespace("garbelio", "http://schemas.example/edmxtools");
+            DocumentationPreferences preferences = DocumentationPreferences.GetDefaultPreferences(edmx + ".docPrefs");
+            preferences.ConnectString = ConnectString();
+            preferences.DBServerVersion = (int)Version;
+
+            DTE2 dte = (DTE2)new StandDte(Path.GetDirectoryName(edmx)).Proxy;
+            SchemaDocumentation.UpdateEDMXDocumentation(dte, model, nsm, dte.ToolWindows.OutputWindow.OutputWindowPanes.Add("Documentation"), dte.StatusBar, null, preferences);
+
+            XNamespace edm = "http://schemas.microsoft.com/ado/2008/09/edm";
+            XElement entity = XDocument.Parse(model.OuterXml).Descendants(edm + "EntityType").Single();
+            Assert.Equal("dbo.Customer: People who order\nIndexes:\nPK_Customer (CustomerID)", (string)entity.Element(edm + "Documentation").Element(edm + "Summary"));
+            Assert.Equal(new[] { "dbo.Customer.CustomerID: PK_Customer (CustomerID)", "dbo.Customer.Name: Display name" },
+                entity.Elements(edm + "Property").Select(p => (string)p.Element(edm + "Documentation").Element(edm + "Summary")));
+        }
+    }
+}
