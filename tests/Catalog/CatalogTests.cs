@@ -17,7 +17,7 @@ namespace Tests.Catalog
 {
     /// <summary>
     /// The catalog readers and the jobs that rest on them, against the seed catalog [Sample] of the
-    /// SQL Server stand-in (stubs/SqlServer/seed.sql), found through the BACKEND_SQL_PORT setting.
+    /// SQL Server stand-in (stubs/SqlServer/seed.sql), found through the BACKEND_SQL_SERVER setting.
     /// </summary>
     public class CatalogTests : IDisposable
     {
@@ -36,7 +36,7 @@ namespace Tests.Catalog
         /// <summary>Fails at once when the stand-in does not answer, before a job could prompt for a password.</summary>
         private static string ConnectString()
         {
-            string connectString = "Data Source=127.0.0.1," + Environment.GetEnvironmentVariable("BACKEND_SQL_PORT") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
+            string connectString = "Data Source=" + Environment.GetEnvironmentVariable("BACKEND_SQL_SERVER") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
             using (SqlConnection connection = new SqlConnection(connectString))
             {
                 connection.Open();
