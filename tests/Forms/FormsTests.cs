@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.SqlClient;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using AddinHost;
+using EnvDTE;
+using EnvDTE80;
+using IxroTro;
+using Xunit;
+
+namespace Tests.Forms
+{
+    /// <summary>
+    /// The add-in's forms under Mono: the complex type extractor and the model comparer run from
+    /// their job classes on the stand-in Visual Studio, the other dialogs open with their resources.
+    /// </summary>
+    public class FormsTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "formstests-" + Guid.NewGuid().ToString("N"));
+
+        public FormsTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        private string CopySample(string folder, string name)
+        {
+            string copy = Path.Combine(_folder, name);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder, name), copy);
+            return copy;
+        }
+
+        /// <summary>Runs the answer once, on the first idle moment at which a form of the type shows.</summary>
+        private static void Answer<T>(Action<T> answer) where T : Form
+        {
+            EventHandler idle = null;
+            idle = (sender, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null)
+                {
+                    Application.Idle -= idle;
+                    answer(form);
+                }
+            };
+            Application.Idle += idle;
+        }
+
+        private static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void ComplexTypeExtractor_MovesThePropertiesTwoEntityTypesShareIntoOneComplexType()
+        {
+            string edmx = CopySample("Forms", "Contacts.edmx");
+            string[] offered = null;
+            Answer<ComplexTypeExtractorDialog>(dialog =>
+            {
+                CheckedListBox types = Find<CheckedListBox>(dialog, "clbEntityTypes");
+                types.SetItemChecked(0, true);
+                types.SetItemChecked(1, true);
+                CheckedListBox properties = Find<CheckedListBox>(dialog, "clbProperties");
+                offered = properties.Items.Cast<string>().ToArray();
+                for (int i = 0; i < properties.Items.Count; i++)
+                {
+                    properties.SetItemChecked(i, true);
+                }
+                Find<TextBox>(dialog, "txtComplexTypeName").Text = "Address";
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+
+            StandDte dte = new StandDte(_folder);
+            ComplexTypeExtractor.ShowComplexTypeExtractor((DTE2)dte.Proxy, (Document)dte.OpenWindow(edmx).Document.Proxy);
+
+            // Name has another length in each type and the keys are left out: Street and City are shared.
+            Assert.Equal(new[] { "Street", "City" }, offered);
+            XNamespace edm = "http://schemas.microsoft.com/ado/2008/09/edm", map = "http://schemas.microsoft.com/ado/2008/09/mapping/cs";
+            XDocument model = XDocument.Load(edmx);
+            Assert.Equal(new[] { "Street", "City" }, model.Descendants(edm + "ComplexType").Single(c => (string)c.Attribute("Name") == "Address").Elements(edm + "Property").Select(p => (string)p.Attribute("Name")));
+            Assert.Equal(new[] { "Customer: CustomerId Name Address=ContactsModel.Address", "Supplier: SupplierId Name Address=ContactsModel.Address" },
+                model.Descendants(edm + "EntityType").Select(t => (string)t.Attribute("Name") + ":" + string.Concat(t.Elements(edm + "Property").Select(p => " " + (string)p.Attribute("Name") + ((string)p.Attribute("Type") == "ContactsModel.Address" ? "=ContactsModel.Address" : "")))));
+            Assert.Equal(new[] { "Address Street>Street City>City", "Address Street>Street City>City" },
+                model.Descendants(map + "ComplexProperty").Select(c => (string)c.Attribute("Name") + string.Concat(c.Elements(map + "ScalarProperty").Select(s => " " + (string)s.Attribute("Name") + ">" + (string)s.Attribute("ColumnName")))));
+        }
+
+        [Fact]
+        public void ModelComparer_OpensOnTheModelAndLoadsTheDatabaseAndBothModelTrees()
+        {
+            string edmx = CopySample("Catalog", "Catalog.edmx");
+            string connectString = "Data Source=" + Environment.GetEnvironmentVariable("BACKEND_SQL_SERVER") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
+            using (SqlConnection connection = new SqlConnection(connectString))
+            {
+                connection.Open();
+            }
+            EDMXCompareOptions options = EDMXCompareOptions.LoadOptions(edmx);
+            options.ConnectString = connectString;
+            using (FileStream file = File.Create(edmx + ".compareOptions"))
+            {
+                new XmlSerializer(typeof(EDMXCompareOptions)).Serialize(file, options);
+            }
+
+            string databaseNode = null;
+            bool loaded = false;
+            Answer<EDMXModelComparerDialog>(dialog =>
+            {
+                // OK is enabled once the database, storage and conceptual trees have all loaded.
+                Button ok = Find<Button>(dialog, "btnOK");
+                DateTime until = DateTime.Now.AddSeconds(60);
+                System.Windows.Forms.Timer poll = new System.Windows.Forms.Timer { Interval = 200 };
+                poll.Tick += (sender, e) =>
+                {
+                    if (ok.Enabled || DateTime.Now > until)
+                    {
+                        poll.Stop();
+                        loaded = ok.Enabled;
+                        databaseNode = Find<TreeView>(dialog, "tvwDatabase").Nodes[0].Text;
+                        dialog.CancelButton.PerformClick();
+                    }
+                };
+                poll.Start();
+            });
+
+            StandDte dte = new StandDte(_folder);
+            EDMXModelComparer.ShowModelComparer((DTE2)dte.Proxy, (Document)dte.OpenWindow(edmx).Document.Proxy);
+
+            Assert.True(loaded);
+            Assert.StartsWith("Sample", databaseNode);
+        }
+
+        /// <summary>
+        /// The dialogs that the jobs show open with their resources: none lays two of its visible
+        /// controls on one spot, and each lies inside its parent. The named resource sets are found.
+        /// </summary>
+        [Fact]
+        public void Dialogs_OpenWithTheirResourcesAndLayOutTheirControls()
+        {
+            Type[] dialogs = typeof(Connect).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Form)) && !t.IsAbstract).ToArray();
+            List<string> faults = new List<string>();
+            foreach (Type type in dialogs)
+            {
+                using (Form form = (Form)Activator.CreateInstance(type, true))
+                {
+                    form.CreateControl();
+                    foreach (Control parent in All(form).Where(c => c.Controls.Count > 1))
+                    {
+                        var visible = parent.Controls.Cast<Control>().Where(c => c.Dock == DockStyle.None && !(parent is TabControl)).ToList();
+                        faults.AddRange(visible.GroupBy(c => c.Location).Where(g => g.Count() > 1).Select(g => type.Name + ": " + string.Join(", ", g.Select(c => c.Name)) + " at " + g.Key));
+                        // A tab page takes its size from its tab control when it is shown.
+                        Size room = parent is TabPage ? parent.Parent.DisplayRectangle.Size : parent.ClientSize;
+                        faults.AddRange(visible.Where(c => c.Right > room.Width + 1 || c.Bottom > room.Height + 1).Select(c => type.Name + ": " + c.Name + " outside " + parent.Name));
+                    }
+                }
+            }
+            Assert.True(dialogs.Length >= 18, dialogs.Length + " dialogs");
+            Assert.Equal(new string[0], faults);
+
+            Assert.Equal(new Size(16, 16), buttonImages.complexType.Size);
+            Assert.Equal("Extras", new ResourceManager("IxroTro.CommandBar", typeof(Connect).Assembly).GetString("deTools"));
+            Assert.NotNull(DradeTec.Properties.Resources.ResourceManager.GetResourceSet(System.Globalization.CultureInfo.InvariantCulture, true, false));
+        }
+
+        private static IEnumerable<Control> All(Control control)
+        {
+            return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(All));
+        }
+    }
+}
