@@ -3,6 +3,7 @@ namespace IxroTro.LicenseRegistration {
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
     using System.ComponentModel;
+    using DradeTec.LicenseRegistration;
     
     
     /// <remarks/>
