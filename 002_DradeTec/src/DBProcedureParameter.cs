@@ -68,61 +68,22 @@ namespace DradeTec
             get { return ProcedureName + "." + ParamName; }
         }
 
+        /// <summary>
+        /// The type rules are DBColumn's, for a column of the parameter's type.
+        /// </summary>
         public bool IsUnicode
         {
-            get
-            {
-                switch (TypeName.ToLower())
-                {
-                    case "nvarchar":
-                    case "nchar":
-                    case "sysname":
-                        return true;
-                    default:
-                        return false;
-                }
-            }
+            get { return new DBColumn { TypeName = TypeName }.IsUnicode; }
         }
 
-        /// <summary>
-        /// The same type lists as DBColumn's.
-        /// </summary>
         public bool MaxLengthApplies
         {
-            get
-            {
-                switch (TypeName.ToLower())
-                {
-                    case "varbinary":
-                    case "varchar":
-                    case "char":
-                    case "nvarchar":
-                    case "nchar":
-                    case "sysname":
-                    case "binary":
-                    case "xml":
-                    case "timestamp":
-                    case "rowversion":
-                        return true;
-                    default:
-                        return false;
-                }
-            }
+            get { return new DBColumn { TypeName = TypeName }.MaxLengthApplies; }
         }
 
         public bool PrecisionScaleApplies
         {
-            get
-            {
-                switch (TypeName.ToLower())
-                {
-                    case "decimal":
-                    case "numeric":
-                        return true;
-                    default:
-                        return false;
-                }
-            }
+            get { return new DBColumn { TypeName = TypeName }.PrecisionScaleApplies; }
         }
 
         #endregion // Parameter Properties
