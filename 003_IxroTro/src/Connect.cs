@@ -492,20 +492,17 @@ namespace IxroTro
 
         /// <summary>
         /// Subscribes _windowActivated to the window events kept in _winEvents. It is called more
-        /// than once, so the handler is removed before it is added and stays subscribed only once.
+        /// than once, so the handler subscribed before is removed first and stays subscribed once.
         /// </summary>
         private void BeginTrackWindowEvents()
         {
             TraceLog.WriteLog("BeginTrackWindowEvents");
-            if (_winEvents == null)
+            if (_winEvents != null)
             {
-                _winEvents = _applicationObject.Events.get_WindowEvents(null);
+                _winEvents.WindowActivated -= _windowActivated;
             }
-            if (_windowActivated == null)
-            {
-                _windowActivated = new _dispWindowEvents_WindowActivatedEventHandler(winEvents_WindowActivated);
-            }
-            _winEvents.WindowActivated -= _windowActivated;
+            _winEvents = _applicationObject.Events.get_WindowEvents(null);
+            _windowActivated = new _dispWindowEvents_WindowActivatedEventHandler(winEvents_WindowActivated);
             _winEvents.WindowActivated += _windowActivated;
         }
 

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using AddinHost;
+using EnvDTE;
+using Extensibility;
+using Xunit;
+
+namespace Tests.Host
+{
+    /// <summary>
+    /// The add-in loaded as the example host loads it (ext_cm_CommandLine), over a copy of the
+    /// stand-in's samples. One session for all: Connect keeps the host's objects in statics.
+    /// </summary>
+    public class HostFixture : IDisposable
+    {
+        public HostFixture()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "hosttests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "stubs", "VisualStudio", "samples")))
+            {
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            foreach (string file in Directory.GetFiles(Path.Combine(dir, "stubs", "VisualStudio", "samples")))
+            {
+                File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+            }
+            Dbml = Path.Combine(Folder, "Shop.dbml");
+            Edmx = Path.Combine(Folder, "Shop.edmx");
+            Session = AddinSession.Start(Dbml, ext_ConnectMode.ext_cm_CommandLine);
+        }
+
+        public string Folder { get; private set; }
+        public string Dbml { get; private set; }
+        public string Edmx { get; private set; }
+        public AddinSession Session { get; private set; }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    public class AddinHostTests : IClassFixture<HostFixture>
+    {
+        private readonly HostFixture _host;
+
+        public AddinHostTests(HostFixture host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void ChangeUpdateCheck_SetsUpdateCheckOnTheChosenColumnTypes()
+        {
+            _host.Session.Activate(_host.Dbml);
+            // The options dialog is answered with its defaults: Always, on non-key columns of the checked types.
+            EventHandler accept = null;
+            accept = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "UpdateCheckOptions");
+                if (dialog != null && dialog.Visible)
+                {
+                    Application.Idle -= accept;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }
+            };
+            Application.Idle += accept;
+
+            bool handled;
+            _host.Session.Exec("GarbelioExtChangeUpdateCheck", null, out handled);
+
+            XNamespace ns = "http://schemas.microsoft.com/linqtosql/dbml/2007";
+            var columns = XDocument.Load(_host.Dbml).Descendants(ns + "Column").ToDictionary(c => (string)c.Parent.Attribute("Name") + "." + (string)c.Attribute("Name"), c => (string)c.Attribute("UpdateCheck"));
+            Assert.True(handled);
+            Assert.Equal("Always", columns["customer.customer_name"]);
+            Assert.Equal("Never", columns["customer.notes"]);
+            Assert.Null(columns["customer.customer_id"]);
+        }
+
+        [Fact]
+        public void QueryStatus_ShowsModelCommandsOnlyWhileTheirModelWindowIsActive()
+        {
+            _host.Session.Activate(_host.Dbml);
+            Assert.Equal(vsCommandStatus.vsCommandStatusEnabled | vsCommandStatus.vsCommandStatusSupported, _host.Session.QueryStatus("GarbelioExtChangeUpdateCheck"));
+            Assert.Equal(vsCommandStatus.vsCommandStatusInvisible, _host.Session.QueryStatus("GarbelioExtRenameEDMXEntities"));
+
+            _host.Session.Activate(_host.Edmx);
+            Assert.Equal(vsCommandStatus.vsCommandStatusInvisible, _host.Session.QueryStatus("GarbelioExtChangeUpdateCheck"));
+            Assert.Equal(vsCommandStatus.vsCommandStatusEnabled | vsCommandStatus.vsCommandStatusSupported, _host.Session.QueryStatus("GarbelioExtRenameEDMXEntities"));
+        }
+
+        [Fact]
+        public void ViewDropdown_ListsTheDefaultViewOfTheDiagramLayout()
+        {
+            _host.Session.Activate(_host.Edmx);
+            _host.Session.Activate(_host.Dbml);
+
+            bool handled;
+            object names = _host.Session.Exec("DBMLView_1", null, out handled);
+            object selected = _host.Session.Exec("DBMLView", null, out handled);
+
+            Assert.Equal(new[] { "(Default)" }, names);
+            Assert.Equal("(Default)", selected);
+            // The default view keeps its own copy of the designer's layout.
+            Assert.Equal(File.ReadAllText(_host.Dbml + ".layout"), File.ReadAllText(_host.Dbml + ".views_def.layout"));
+        }
+    }
+}
