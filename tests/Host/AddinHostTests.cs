@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using AddinHost;
 using EnvDTE;
+using EnvDTE80;
+using IxroTro;
 using Extensibility;
 using Xunit;
 
@@ -59,17 +61,7 @@ namespace Tests.Host
         {
             _host.Session.Activate(_host.Dbml);
             // The options dialog is answered with its defaults: Always, on non-key columns of the checked types.
-            EventHandler accept = null;
-            accept = (sender, e) =>
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "UpdateCheckOptions");
-                if (dialog != null && dialog.Visible)
-                {
-                    Application.Idle -= accept;
-                    ((Button)dialog.AcceptButton).PerformClick();
-                }
-            };
-            Application.Idle += accept;
+            AnswerDialog("UpdateCheckOptions", dialog => { });
 
             bool handled;
             _host.Session.Exec("GarbelioExtChangeUpdateCheck", null, out handled);
@@ -108,6 +100,65 @@ namespace Tests.Host
             Assert.Equal("(Default)", selected);
             // The default view keeps its own copy of the designer's layout.
             Assert.Equal(File.ReadAllText(_host.Dbml + ".layout"), File.ReadAllText(_host.Dbml + ".views_def.layout"));
+        }
+
+        [Fact]
+        public void EDMXCleanup_RemovesTheCheckedUnmappedStoreEntitySet()
+        {
+            // The sample model with a store entity set that nothing maps.
+            string edmx = Path.Combine(_host.Folder, "Cleanup.edmx");
+            XDocument model = XDocument.Load(_host.Edmx);
+            XElement storeSet = model.Descendants().First(e => e.Name.LocalName == "EntitySet" && (string)e.Attribute("Name") == "customer");
+            XElement storeType = model.Descendants().First(e => e.Name.LocalName == "EntityType" && e.Parent == storeSet.Parent.Parent);
+            storeSet.AddAfterSelf(new XElement(storeSet.Name, new XAttribute("Name", "orphan"), new XAttribute("EntityType", "ShopModel.Store.orphan"), new XAttribute("Schema", "dbo")));
+            XElement orphanType = new XElement(storeType);
+            orphanType.SetAttributeValue("Name", "orphan");
+            storeType.AddAfterSelf(orphanType);
+            model.Save(edmx);
+
+            _host.Session.Activate(edmx);
+            AnswerDialog("EDMXInconsistencyEditor", dialog =>
+            {
+                ((TreeView)dialog.Controls.Find("tvwSSDL", true)[0]).Nodes[0].Nodes["orphan"].Checked = true;
+                ((Button)dialog.Controls.Find("btnRemoveSSDL", true)[0]).PerformClick();
+            });
+            DTE2 dte = (DTE2)_host.Session.Dte.Proxy;
+            EDMXCleanup.CleanupEDMX(dte, dte.ActiveDocument);
+
+            var names = XDocument.Load(edmx).Descendants().Where(e => e.Name.LocalName == "EntitySet" || e.Name.LocalName == "EntityType").Select(e => (string)e.Attribute("Name")).ToList();
+            Assert.DoesNotContain("orphan", names);
+            Assert.Equal(4, names.Count(n => n == "customer"));
+        }
+
+        [Fact]
+        public void EDMXGenerateDDLNew_WritesTheStoreModelAsACreateScript()
+        {
+            _host.Session.Activate(_host.Edmx);
+            DTE2 dte = (DTE2)_host.Session.Dte.Proxy;
+            SSDLToDDL.GenerateDDL(dte, dte.ActiveDocument, true);
+
+            string ddl = File.ReadAllText(Directory.GetFiles(_host.Folder, "Shop.edmx_*.ddl.sql").Single());
+            Assert.Contains("Create Table dbo.customer (customer_id int not null identity, customer_name nvarchar(100) not null,  constraint PK_customer primary key (customer_id));", ddl);
+        }
+
+        /// <summary>
+        /// Answers the modal dialog of the given form type once it shows: runs the action on it,
+        /// then presses its OK button.
+        /// </summary>
+        private static void AnswerDialog(string formTypeName, Action<Form> action)
+        {
+            EventHandler answer = null;
+            answer = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == formTypeName);
+                if (dialog != null && dialog.Visible)
+                {
+                    Application.Idle -= answer;
+                    action(dialog);
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }
+            };
+            Application.Idle += answer;
         }
     }
 }
