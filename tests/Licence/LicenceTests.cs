@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -38,12 +37,7 @@ namespace Tests.Licence
                 {
                     string url = server.StandardOutput.ReadLine();
                     // The add-in reads the service URL through its Settings.Default; the test sets it in memory.
-                    foreach (string settings in new string[] { "DradeTec.Properties.Settings", "IxroTro.Properties.Settings" })
-                    {
-                        Type type = typeof(License).Assembly.GetType(settings);
-                        if (type != null)
-                            ((SettingsBase)type.GetProperty("Default").GetValue(null, null))[UrlSetting] = url;
-                    }
+                    IxroTro.Properties.Settings.Default[UrlSetting] = url;
 
                     string requestKey;
                     Assert.False(License.RegisterLicense("A User", "user@example.org", "KEY-1", out requestKey));
