@@ -113,15 +113,17 @@ namespace Tests.Catalog
         }
 
         /// <summary>Runs the sync job as its command does once past the protection check, without its dialogs.</summary>
-        private static void RunSync(string dbml, bool compareOnly, bool generateDDL)
+        private static void RunSync(string dbml, bool compareOnly, bool generateDDL, string ignoredView = null)
         {
             SyncPreferences preferences = SyncPreferences.GetDefaultPreferences(dbml + ".syncPrefs");
             preferences.ConnectString = ConnectString();
             preferences.SuppressDialog = true;
             preferences.SavePreferences = false;
-            preferences.NewTables = false;
-            preferences.NewViews = false;
+            preferences.NewTables = ignoredView != null;
+            preferences.NewViews = ignoredView != null;
             preferences.NewStoredProcedures = false;
+            if (ignoredView != null)
+                preferences.IgnoreTables.Add(ignoredView);
             using (FileStream file = File.Create(dbml + ".syncPrefs"))
             {
                 new XmlSerializer(typeof(SyncPreferences)).Serialize(file, preferences);
@@ -153,6 +155,20 @@ namespace Tests.Catalog
             string ddl = File.ReadAllText(Directory.GetFiles(Path.GetDirectoryName(dbml), "Catalog.dbml_*.ddl.sql").Single());
             Assert.Matches(new Regex(@"Alter Table dbo\.Customer\s+add\s+\[?Fax\]?\s+nvarchar\(20\)", RegexOptions.IgnoreCase), ddl);
             Assert.Equal(before, File.ReadAllText(dbml));
+        }
+
+        [Fact]
+        public void Compare_DropsTheTableTheModelLacks_ButNotAViewOnTheIgnoreList()
+        {
+            string dbml = CopySample("Catalog.dbml");
+            XDocument model = XDocument.Load(dbml);
+            model.Root.Elements(Dbml + "Table").Single(t => (string)t.Attribute("Name") == "Sales.[Order]").Remove();
+            model.Save(dbml);
+            RunSync(dbml, true, true, "dbo.CustomerOrders");
+
+            string ddl = File.ReadAllText(Directory.GetFiles(Path.GetDirectoryName(dbml), "Catalog.dbml_*.ddl.sql").Single());
+            Assert.Contains("Drop Table Sales.[Order];", ddl);
+            Assert.DoesNotContain("CustomerOrders", ddl);
         }
 
         [Fact]
