@@ -1,6 +1,7 @@
 using System;
-using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 
@@ -16,24 +17,24 @@ namespace SampleNameTool
     {
         public DictionaryFile()
         {
-            EntitySetNames = new List<NameEntry>();
-            EntityTypeNames = new List<NameEntry>();
-            PropertyNames = new List<MemberNameEntry>();
-            NavigationPropertyNames = new List<NameEntry>();
-            MethodNames = new List<NameEntry>();
-            RoleNames = new List<NameEntry>();
-            Pluralizations = new List<PluralizationEntry>();
-            Singularizations = new List<SingularizationEntry>();
+            EntitySetNames = new BindingList<NameEntry>();
+            EntityTypeNames = new BindingList<NameEntry>();
+            PropertyNames = new BindingList<MemberNameEntry>();
+            NavigationPropertyNames = new BindingList<NameEntry>();
+            MethodNames = new BindingList<NameEntry>();
+            RoleNames = new BindingList<NameEntry>();
+            Pluralizations = new BindingList<PluralizationEntry>();
+            Singularizations = new BindingList<SingularizationEntry>();
         }
 
-        public List<NameEntry> EntitySetNames { get; set; }
-        public List<NameEntry> EntityTypeNames { get; set; }
-        public List<MemberNameEntry> PropertyNames { get; set; }
-        public List<NameEntry> NavigationPropertyNames { get; set; }
-        public List<NameEntry> MethodNames { get; set; }
-        public List<NameEntry> RoleNames { get; set; }
-        public List<PluralizationEntry> Pluralizations { get; set; }
-        public List<SingularizationEntry> Singularizations { get; set; }
+        public BindingList<NameEntry> EntitySetNames { get; set; }
+        public BindingList<NameEntry> EntityTypeNames { get; set; }
+        public BindingList<MemberNameEntry> PropertyNames { get; set; }
+        public BindingList<NameEntry> NavigationPropertyNames { get; set; }
+        public BindingList<NameEntry> MethodNames { get; set; }
+        public BindingList<NameEntry> RoleNames { get; set; }
+        public BindingList<PluralizationEntry> Pluralizations { get; set; }
+        public BindingList<SingularizationEntry> Singularizations { get; set; }
 
         internal static string FileName
         {
@@ -87,20 +88,28 @@ namespace SampleNameTool
         /// </summary>
         internal void Save(string fileName)
         {
-            EntitySetNames.RemoveAll(e => string.IsNullOrEmpty(e.NewName));
-            EntityTypeNames.RemoveAll(e => string.IsNullOrEmpty(e.NewName));
-            PropertyNames.RemoveAll(e => string.IsNullOrEmpty(e.NewName));
-            NavigationPropertyNames.RemoveAll(e => string.IsNullOrEmpty(e.NewName));
-            MethodNames.RemoveAll(e => string.IsNullOrEmpty(e.NewName));
-            RoleNames.RemoveAll(e => string.IsNullOrEmpty(e.NewName));
-            Pluralizations.RemoveAll(e => string.IsNullOrEmpty(e.Plural));
-            Singularizations.RemoveAll(e => string.IsNullOrEmpty(e.Singular));
+            RemoveEmpty(EntitySetNames, e => e.NewName);
+            RemoveEmpty(EntityTypeNames, e => e.NewName);
+            RemoveEmpty(PropertyNames, e => e.NewName);
+            RemoveEmpty(NavigationPropertyNames, e => e.NewName);
+            RemoveEmpty(MethodNames, e => e.NewName);
+            RemoveEmpty(RoleNames, e => e.NewName);
+            RemoveEmpty(Pluralizations, e => e.Plural);
+            RemoveEmpty(Singularizations, e => e.Singular);
 
             XmlSerializer xmlFormatter = new XmlSerializer(typeof(DictionaryFile));
 
             using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
             {
                 xmlFormatter.Serialize(fs, this);
+            }
+        }
+
+        private static void RemoveEmpty<T>(BindingList<T> entries, Func<T, string> replacement)
+        {
+            foreach (T entry in entries.Where(e => string.IsNullOrEmpty(replacement(e))).ToList())
+            {
+                entries.Remove(entry);
             }
         }
 
@@ -124,9 +133,9 @@ namespace SampleNameTool
         /// When addIfMissing, a name not yet listed is added with an empty replacement so that it
         /// shows in the editor.
         /// </summary>
-        internal string Lookup(List<NameEntry> entries, string name, bool addIfMissing)
+        internal string Lookup(BindingList<NameEntry> entries, string name, bool addIfMissing)
         {
-            NameEntry entry = entries.Find(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase));
+            NameEntry entry = entries.FirstOrDefault(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase));
             if (entry == null)
             {
                 if (addIfMissing)
@@ -138,9 +147,9 @@ namespace SampleNameTool
             return string.IsNullOrEmpty(entry.NewName) ? null : entry.NewName;
         }
 
-        internal string Lookup(List<MemberNameEntry> entries, string parentName, string name, bool addIfMissing)
+        internal string Lookup(BindingList<MemberNameEntry> entries, string parentName, string name, bool addIfMissing)
         {
-            MemberNameEntry entry = entries.Find(e => string.Equals(e.ParentName ?? string.Empty, parentName ?? string.Empty, StringComparison.OrdinalIgnoreCase)
+            MemberNameEntry entry = entries.FirstOrDefault(e => string.Equals(e.ParentName ?? string.Empty, parentName ?? string.Empty, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase));
             if (entry == null)
             {
@@ -155,7 +164,7 @@ namespace SampleNameTool
 
         internal string Plural(string singular)
         {
-            PluralizationEntry entry = Pluralizations.Find(e => string.Equals(e.Singular, singular, StringComparison.OrdinalIgnoreCase));
+            PluralizationEntry entry = Pluralizations.FirstOrDefault(e => string.Equals(e.Singular, singular, StringComparison.OrdinalIgnoreCase));
             if (entry == null)
             {
                 Pluralizations.Add(new PluralizationEntry() { Singular = singular, Plural = string.Empty });
@@ -166,7 +175,7 @@ namespace SampleNameTool
 
         internal string Singular(string plural)
         {
-            SingularizationEntry entry = Singularizations.Find(e => string.Equals(e.Plural, plural, StringComparison.OrdinalIgnoreCase));
+            SingularizationEntry entry = Singularizations.FirstOrDefault(e => string.Equals(e.Plural, plural, StringComparison.OrdinalIgnoreCase));
             if (entry == null)
             {
                 Singularizations.Add(new SingularizationEntry() { Plural = plural, Singular = string.Empty });

@@ -35,6 +35,29 @@ namespace Tests.SampleNameTool
                 NameTools.ExternalNameToolName = prefs.ExternalNameTool;
 
                 Assert.Equal("Clients", NameTools.MemberName("tbl_customer", prefs.EntitySetPrefs, NameContextEnum.EntitySet));
+
+                // The editor, on the dictionary's one entity set entry: a replacement typed into its
+                // NewName cell is kept on OK and used by the next rename.
+                EventHandler edit = null;
+                edit = (sender, e) =>
+                {
+                    Form editor = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DictionaryEditor" && f.Visible);
+                    if (editor != null)
+                    {
+                        Application.Idle -= edit;
+                        DataGridView grid = (DataGridView)editor.Controls.Find("grdEntitySets", true)[0];
+                        grid.CurrentCell = grid.Rows[0].Cells["NewName"];
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = "Customers";
+                        grid.EndEdit();
+                        ((Button)editor.Controls.Find("btnOK", true)[0]).PerformClick();
+                    }
+                };
+                Application.Idle += edit;
+                new DictionaryNameTool().ShowSettingsDialog();
+
+                Assert.Contains("<NewName>Customers</NewName>", File.ReadAllText(dictionaryFile));
+                Assert.Equal("Customers", NameTools.MemberName("tbl_customer", prefs.EntitySetPrefs, NameContextEnum.EntitySet));
                 Assert.Equal("Octopodes", NameTools.MemberName("octopus", prefs.EntitySetPrefs, NameContextEnum.EntitySet));
             }
             finally
