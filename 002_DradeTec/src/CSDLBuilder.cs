@@ -139,7 +139,7 @@ namespace DradeTec
             foreach (XmlElement pty in scalarProperties)
             {
                 string sName = pty.GetAttribute("Name");
-                string uName = NameTools.MemberName(sName, NameContextEnum.TableColumnName);
+                string uName = NameTools.UniqueName(NameTools.MemberName(sName, NameContextEnum.TableColumnName), new string[] { qualifiedCSDLTypeName.Substring(qualifiedCSDLTypeName.LastIndexOf('.') + 1) });
                 // A column that is only a foreign key is left out, because the association set
                 // mapping maps it instead. A column that is both a foreign key and part of the
                 // primary key is kept, since the entity key needs it as a scalar property.
@@ -156,9 +156,9 @@ namespace DradeTec
 
         /// <summary>
         /// Creates the entity type with its Key first, then one Property for each kept column. This
-        /// method and CreateEntitySetMapping derive names in different ways. Here the name is also
-        /// made unique against the type name, while the mapping uses the plain member name, so the
-        /// two can differ when a column is named like its table.
+        /// method and CreateEntitySetMapping derive names in the same way. In both, the member name
+        /// is made unique against the type name, so a column named like its table gets the same
+        /// name in each.
         /// </summary>
         private XmlElement CreateCSDLEntityType(string csdlEntityTypeName, XmlElement csdlSchema, XmlNodeList keyProperties, XmlNodeList scalarProperties, XmlElement ssdlSchema, string ssdlNamespace, string ssdlEntityTypeName, StringBuilder output)
         {
@@ -325,7 +325,8 @@ namespace DradeTec
                 string ssdlSubjectSetName = ssdlEntityContainer.SelectSingleNode("ssdl:EntitySet[@EntityType='" + ssdlNamespace + "." + ssdlSubjectTypeName + "']/@Name", _nsm).InnerText;
                 string qualifiedCSDLReferencedTypeName = csdlNamespace + "." + userReferencedTypeName;
                 string qualifiedCSDLSubjectTypeName = csdlNamespace + "." + userSubjectTypeName;
-                string userReferencedSetName = csdlEntityContainer.SelectSingleNode("edm:EntitySet[@EntityType='" + qualifiedCSDLReferencedTypeName + "']/@Name", _nsm).InnerText;
+                XmlNode userReferencedSetNode = csdlEntityContainer.SelectSingleNode("edm:EntitySet[@EntityType='" + qualifiedCSDLReferencedTypeName + "']/@Name", _nsm);
+                string userReferencedSetName = userReferencedSetNode != null ? userReferencedSetNode.InnerText : null;
                 XmlElement csdlSubjectSetNode = (XmlElement)csdlEntityContainer.SelectSingleNode("edm:EntitySet[@EntityType='" + qualifiedCSDLSubjectTypeName + "']", _nsm);
                 // The subject set may not exist in the conceptual model yet, so the name stays
                 // null in that case.
@@ -637,13 +638,13 @@ namespace DradeTec
         }
 
         /// <summary>
-        /// Does nothing if a navigation property with the same name and roles already exists.
+        /// Does nothing if a navigation property for the same relationship and roles already exists.
         /// Otherwise a clash with any property or navigation property name is resolved by a numeric
         /// suffix. For example, "Orders" becomes "Orders1", then "Orders2".
         /// </summary>
         private void AddNavigationProperty(XmlElement type, string propertyName, string relationshipName, string fromRole, string toRole, StringBuilder output)
         {
-            if (type.SelectSingleNode("edm:NavigationProperty[@Name='" + propertyName + "'][@FromRole='" + fromRole + "'][@ToRole='" + toRole + "']", _nsm) == null)
+            if (type.SelectSingleNode("edm:NavigationProperty[@Relationship='" + relationshipName + "'][@FromRole='" + fromRole + "'][@ToRole='" + toRole + "']", _nsm) == null)
             {
                 string origPropertyName = propertyName;
                 //If navigation or scalar prop exists with same name, make it unique
@@ -694,6 +695,8 @@ namespace DradeTec
                     isFixedLength = true;
                     break;
                 case "datetime":
+                case "date":
+                case "datetime2":
                     ret = "DateTime";
                     break;
                 case "decimal":
@@ -740,6 +743,12 @@ namespace DradeTec
                     break;
                 case "smalldatetime":
                     ret = "DateTime";
+                    break;
+                case "time":
+                    ret = "Time";
+                    break;
+                case "datetimeoffset":
+                    ret = "DateTimeOffset";
                     break;
                 case "smallint":
                     ret = "Int16";
