@@ -124,6 +124,9 @@ namespace DradeTec
         /// </summary>
         private ShapeBounds GetNewShapeLocation(decimal width, decimal height)
         {
+            if (_addColumns ? _nextShapeY > _occupiedArea.Height : _nextShapeX > _occupiedArea.Width)
+                _occupiedArea = GetUsedAreaBounds();
+
             ShapeBounds retVal = new ShapeBounds(0M, 0M, width, height);
             retVal.X = _nextShapeX;
             retVal.Y = _nextShapeY;
@@ -131,14 +134,10 @@ namespace DradeTec
             if (_addColumns)
             {
                 _nextShapeY = _nextShapeY + height + 1.5M;
-                if (_nextShapeY > _occupiedArea.Height)
-                    _occupiedArea = GetUsedAreaBounds();
             }
             else
             {
                 _nextShapeX = _nextShapeX + height + 1.5M;
-                if (_nextShapeX > _occupiedArea.Width)
-                    _occupiedArea = GetUsedAreaBounds();
             }
 
             return retVal;
