@@ -76,8 +76,8 @@ namespace DradeTec
                 // 2000 only has sysobjects joined to sysusers, so each version gets its own query.
                 if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008)
                 {
-                    // Only the first match is kept; if no table matches, rv stays null and the
-                    // later property assignments throw NullReferenceException.
+                    // Only the first match is kept; if no table matches, rv stays null and null
+                    // is returned.
                     rv = (from so in dbsc.SysObjects
                           join ss in dbsc.SysSchemas
                           on so.SchemaID equals ss.SchemaID
@@ -113,9 +113,14 @@ namespace DradeTec
                     throw (new NotImplementedException("Unsupported database version."));
                 }
 
-                // The stored procedure gets the unqualified table name, so it does not receive the
+                if (rv == null)
+                {
+                    return (null);
+                }
+
+                // The stored procedure gets the qualified table name, so it also receives the
                 // schema.
-                var su = dbsc.spSpaceUsed(tableName, "false");
+                var su = dbsc.spSpaceUsed(qualifiedTableName, "false");
                 // Space usage is null when the procedure returns no rows.
                 rv.SpaceUsed = su.FirstOrDefault();
                 // Columns, indexes and foreign keys receive the qualified name and share this

@@ -138,6 +138,11 @@ namespace IxroTro
 					throw new NotImplementedException("Unsupported database version.");
 				}
 
+				// When no table matches, null is returned.
+				if (tInfo == null)
+				{
+					return null;
+				}
 
                 // Only the bare table name is passed here, while the three lookups below take the
                 // qualified name.
