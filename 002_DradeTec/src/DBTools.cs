@@ -254,8 +254,8 @@ namespace DradeTec
                 case "system.sbyte":
                     result = "smallint";
                     break;
-                case "system.time":
-                    result = "datetime";
+                case "system.timespan":
+                    result = "time";
                     break;
                 case "system.xml.linq.xelement":
                     result = "xml";
