@@ -188,14 +188,11 @@ namespace DradeTec.DDLProvider {
       if (_changedColumns.Count > 0) {
 
         string separator;
-        sb.Append(tableName);
-        // The first column gets " alter column " and every later one only ", ".
+        // Every column gets its own statement, since alter column takes one column only.
         separator = " alter column ";
         foreach (var dc in _changedColumns) {
-          sb.Append(separator + NameTools.EscapeName(dc.Name) + " " + dc.DataType);
-          separator = ", ";
+          sb.AppendLine(tableName + separator + NameTools.EscapeName(dc.Name) + " " + dc.DataType + ";");
         }
-        sb.AppendLine(";");
         // Checks and defaults go out as separate statements because alter column cannot carry
         // them; each gets a server-generated name.
         foreach (var cc in _changedColumns.Where(cc => cc.CheckConstraint != null)) {
