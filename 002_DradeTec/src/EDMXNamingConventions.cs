@@ -247,7 +247,7 @@ namespace DradeTec
 
                                 // in the mapping..
                                 foreach (XmlElement endtype in edmx.DocumentElement.SelectNodes("edmx:Runtime/edmx:Mappings/map:Mapping/map:EntityContainerMapping/map:EntitySetMapping/map:EntityTypeMapping[@TypeName='IsTypeOf(" + cspacenamespace + "." + classname + ")' or @TypeName='" + cspacenamespace + "." + classname + "']", nsmanager))
-                                    endtype.SetAttribute("TypeName", "IsTypeOf(" + cspacenamespace + "." + proposedname + ")");
+                                    endtype.SetAttribute("TypeName", endtype.GetAttribute("TypeName").StartsWith("IsTypeOf(", StringComparison.Ordinal) ? "IsTypeOf(" + cspacenamespace + "." + proposedname + ")" : cspacenamespace + "." + proposedname);
 
                                 //in the designer..
                                 // edmx:Designer/Diagrams/Diagram/EntityTypeShape
