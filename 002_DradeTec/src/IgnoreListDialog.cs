@@ -649,11 +649,21 @@ namespace DradeTec
 			var t = (Timer)sender;
 			// Stopped on the first tick, so the load runs only once per timer.
 			t.Stop();
-			PopulateDBTree();
-			// Set only after a successful populate. This flag decides whether UpdatePreferences
-			// rebuilds the database lists.
-			_dbTreeLoaded = true;
-			Application.UseWaitCursor = false;
+			try
+			{
+				PopulateDBTree();
+				// Set only after a successful populate. This flag decides whether UpdatePreferences
+				// rebuilds the database lists.
+				_dbTreeLoaded = true;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show("Loading database schema failed. " + ex.Message, AddinSettings.Settings.AppName);
+			}
+			finally
+			{
+				Application.UseWaitCursor = false;
+			}
 		}
 
 		private void tvwDB_BeforeExpand(object sender, TreeViewCancelEventArgs e)
