@@ -148,6 +148,12 @@ namespace DradeTec
                 {
                     XmlDocument xmlDoc = new XmlDocument();
                     xmlDoc.XmlResolver = null;
+                    // Unsaved edits in an open editor are written to disk first so that the
+                    // document loaded below includes them.
+                    if (_configFile.Document != null && !_configFile.Saved)
+                    {
+                        _configFile.Document.Save("");
+                    }
                     xmlDoc.Load(_configFileName);
 
                     // If the section is missing, it is created so that a first connection string
