@@ -479,7 +479,7 @@ namespace DradeTec
 				// and multiplicities are swapped together so that "parent" is always the "1" end.
 				// For example, visiting Orders in Order * : 1 Customer makes Customer the parent
 				// and Order the referenced side.
-				if ((csdlParentMultiplicity == "*") && (csdlReferencedMultiplicity == "1"))
+				if ((csdlParentMultiplicity == "*") && ((csdlReferencedMultiplicity == "1") || (csdlReferencedMultiplicity == "0..1")))
 				{
 					//Assigned 1:* as *:1, so flip assignments:
 					Swap<XmlElement>(ref csdlParentRoleEl, ref csdlReferencedRoleEl);
@@ -541,7 +541,11 @@ namespace DradeTec
 					}
 
 					//set set mapping
-					GetOrCreateAssocSetMapping(entityContainerMapping, csdlNamespace, csdlAssociationSetName, csdlParentType, csdlReferencedType, referencedSetName, output, followAssociationSetEnd, false);
+					bool parentKeyColumnTaken = false;
+					foreach (string parentKeyName in this.GetPKMembers(csdlParentType))
+						if (ssdlReferencedType.SelectSingleNode("ssdl:Property[@Name='" + parentKeyName + "']", _nsm) != null)
+							parentKeyColumnTaken = true;
+					GetOrCreateAssocSetMapping(entityContainerMapping, csdlNamespace, csdlAssociationSetName, csdlParentType, csdlReferencedType, referencedSetName, output, followAssociationSetEnd && parentKeyColumnTaken, false);
 
 					//create an association if needed
 					XmlElement ssdlAssociation = (XmlElement)ssdlSchema.SelectSingleNode("ssdl:Association[@Name='" + csdlAssociationName + "']", _nsm);
@@ -689,10 +693,10 @@ namespace DradeTec
 			if (parentSsdlAssociationSet == null)
 			{
 				parentSsdlAssociationSet = CreateSSDLAssociationSet(parentAssocSetName, parentAssocQualName, ssdlEntityContainer, null, output);
-				// Ends are taken by document position: the first End of the set and of the
-				// association goes to the parent-side FK set, and the second to the referenced
-				// side.
-				oneSideEndpoint = (XmlElement)csdlAssocationSetEndPoints[0];
+				// Ends are taken by role: the parent role's End of the set and of the
+				// association goes to the parent-side FK set, and the referenced role's End to
+				// the referenced side.
+				oneSideEndpoint = (XmlElement)csdlAssociationSet.SelectSingleNode("edm:End[@Role='" + parentRole + "']", _nsm);
 				CreateSSDLAssocSetEndpoint(parentSsdlAssociationSet, oneSideEndpoint);
 				CreateSSDLAssocSetEndpoint(parentSsdlAssociationSet, csdlAssociationName, csdlAssociationName);
 			}
@@ -700,7 +704,7 @@ namespace DradeTec
 			if (parentSsdlAssociation == null)
 			{
 				parentSsdlAssociation = CreateSSDLAssociation(parentAssocSetName, ssdlSchema, null, null, output);
-				oneSideEndpoint = (XmlElement)csdlAssocationEndPoints[0];
+				oneSideEndpoint = (XmlElement)csdlAssociation.SelectSingleNode("edm:End[@Role='" + parentRole + "']", _nsm);
 				CreateSSDLAssociationEndpoint(parentSsdlAssociation, oneSideEndpoint, "1");
 				// Each side is a one-to-many from the entity ("1") to the junction table ("*").
 				// The junction end is typed as the junction's qualified storage type.
@@ -721,7 +725,7 @@ namespace DradeTec
 			if (referencedSsdlAssociationSet == null)
 			{
 				referencedSsdlAssociationSet = CreateSSDLAssociationSet(referencedAssocSetName, referencedAssocQualName, ssdlEntityContainer, null, output);
-				manySideEndpoint = (XmlElement)csdlAssocationSetEndPoints[1];
+				manySideEndpoint = (XmlElement)csdlAssociationSet.SelectSingleNode("edm:End[@Role='" + referencedRole + "']", _nsm);
 				CreateSSDLAssocSetEndpoint(referencedSsdlAssociationSet, manySideEndpoint);
 				CreateSSDLAssocSetEndpoint(referencedSsdlAssociationSet, csdlAssociationName, csdlAssociationName);
 			}
@@ -730,7 +734,7 @@ namespace DradeTec
 			if (referencedSsdlAssociation == null)
 			{
 				referencedSsdlAssociation = CreateSSDLAssociation(referencedAssocSetName, ssdlSchema, null, null, output);
-				manySideEndpoint = (XmlElement)csdlAssocationEndPoints[1];
+				manySideEndpoint = (XmlElement)csdlAssociation.SelectSingleNode("edm:End[@Role='" + referencedRole + "']", _nsm);
 				CreateSSDLAssociationEndpoint(referencedSsdlAssociation, manySideEndpoint, "1");
 				CreateSSDLAssociationEndpoint(referencedSsdlAssociation, csdlAssociationName, ssdlNamespace + "." + csdlAssociationName, "*");
 
