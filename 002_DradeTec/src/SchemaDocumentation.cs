@@ -506,7 +506,11 @@ namespace DradeTec
 
                 status.Text = "Updating documentation...";
                 output.OutputString("Updating documentation...\r\n");
-                InsertDocumentation(codeInserts, docPrefs, status, lang);
+                foreach (var fileGroup in codeInserts.GroupBy(kv => (kv.Value.CodeClass != null ? kv.Value.CodeClass.ProjectItem : kv.Value.CodeProperty.ProjectItem).get_FileNames(1)))
+                {
+                    SortedDictionary<int, CodeInsert> fileInserts = new SortedDictionary<int, CodeInsert>(fileGroup.ToDictionary(kv => kv.Key, kv => kv.Value));
+                    InsertDocumentation(fileInserts, docPrefs, status, lang);
+                }
 
                 StatusBarExt.SetProgress(status, false, "", 0, 0);
                 output.OutputString("Completed updating documentation...\r\n");
@@ -564,7 +568,8 @@ namespace DradeTec
                     {
                         ProcessClass(cc2, documentationInfo, codeInserts, dbmlFile, nsm, docPrefs, output, status);
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(codeElement);
+                    if (!codeInserts.Values.Any(c => object.ReferenceEquals(c.CodeClass, cc2)))
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(codeElement);
                 }
                 else if (codeElement.Kind == vsCMElement.vsCMElementNamespace)
                 {

@@ -170,7 +170,11 @@ namespace IxroTro
                 doc = null;
                 status.Text = "Updating documentation...";
                 output.OutputString("Updating documentation...\r\n");
-                InsertDocumentation(codeInserts, docPrefs, status, codeLanguage);
+                // Each source file is rewritten on its own, from its own inserts.
+                foreach (var fileInserts in codeInserts.GroupBy(kv => (kv.Value.CodeClass != null ? kv.Value.CodeClass.ProjectItem : kv.Value.CodeProperty.ProjectItem).get_FileNames(1)))
+                {
+                    InsertDocumentation(new SortedDictionary<int, CodeInsert>(fileInserts.ToDictionary(kv => kv.Key, kv => kv.Value)), docPrefs, status, codeLanguage);
+                }
                 status.SetProgress(false, "", 0, 0);
                 output.OutputString("Completed updating documentation...\r\n");
             }
