@@ -60,10 +60,11 @@ namespace DradeTec
                 if (new FileInfo(prefFile).Exists)
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(SQLDDLPreferences));
-                    FileStream sr = new FileStream(prefFile, FileMode.Open, FileAccess.Read);
-
-                    var opts = (SQLDDLPreferences)serializer.Deserialize(sr);
-                    sr.Close();
+                    SQLDDLPreferences opts;
+                    using (FileStream sr = new FileStream(prefFile, FileMode.Open, FileAccess.Read))
+                    {
+                        opts = (SQLDDLPreferences)serializer.Deserialize(sr);
+                    }
                     opts.FileName = prefFile;
 
                     return opts;
