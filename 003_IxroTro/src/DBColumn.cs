@@ -199,7 +199,6 @@ namespace IxroTro
                     case "date":
                     case "time":
                     case "bit":
-                    case "binary":
                     case "text":
                     case "tinyint":
                     case "smallint":
@@ -221,14 +220,15 @@ namespace IxroTro
                              + (IsIdentity ? " IDENTITY" : ""));
                     case "decimal":
                     case "numeric":
-                        // Precision and scale are written only when both are positive, so
-                        // decimal(10,0) comes out as plain "decimal".
-                        return ("decimal" + ((Precision > 0 && Scale > 0) ? "(" + Precision + "," + Scale + ")" : "")
+                        // Precision and scale are written whenever precision is positive, so
+                        // decimal(10,0) keeps its precision.
+                        return ("decimal" + ((Precision > 0) ? "(" + Precision + "," + Scale + ")" : "")
                             + (!IsNullable ? " NOT NULL" : "") + (IsIdentity ? " IDENTITY" : ""));
 
                     case "varbinary":
                     case "varchar":
                     case "char":
+                    case "binary":
                         // MaxLength -1 means max; 0 writes no length.
                         return (TypeName + (MaxLength > 0 ? "(" + MaxLength.ToString() + ")" : (MaxLength == -1 ? "(max)" : ""))
                            + (!IsNullable ? " NOT NULL" : "") + (IsIdentity ? " IDENTITY" : ""));
