@@ -335,9 +335,9 @@ namespace IxroTro
                         }
 
                         string associationMember = associationName.InnerText;
-                        // The association is renamed whatever isSingleAssociation is; layout
-                        // monikers use the type name after the rename.
-                        string newAssociationName = NameTools.MemberName(associationMember, namePreferences.EntitySetPrefs, NameContextEnum.Association);
+                        // Single associations use the type preferences and others the set
+                        // preferences; layout monikers use the type name after the rename.
+                        string newAssociationName = NameTools.MemberName(associationMember, isSingleAssociation ? namePreferences.EntityTypePrefs : namePreferences.EntitySetPrefs, NameContextEnum.Association);
                         associationName.InnerText = newAssociationName;
                         //and the layout file
                         if (DBMLLayoutDoc != null)
