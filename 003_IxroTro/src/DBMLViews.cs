@@ -291,6 +291,13 @@ namespace IxroTro
                 if (statusBar != null) statusBar.SetProgress(true, "Switching view...", 20, 100);
                 // Shapes are moved in the view's own file while the document is still open; the
                 // designer file is overwritten only afterwards.
+                if (System.IO.File.Exists(modelFile + ".layout"))
+                {
+                    var currentViewLayoutFile = modelFile + currentView.LayoutFileName;
+                    writeFileAttributes = currentViewLayoutFile.MakeFileWriteable();
+                    System.IO.File.Copy(modelFile + ".layout", currentViewLayoutFile, true);
+                    currentViewLayoutFile.SetAttributes(writeFileAttributes);
+                }
                 if (currentView.EntitiesOfInterest.Count > 0)
                 {
                     MoveOutEntities(modelFile + currentView.LayoutFileName, currentView.EntitiesOfInterest);
