@@ -144,9 +144,8 @@ namespace IxroTro
 					return null;
 				}
 
-                // Only the bare table name is passed here, while the three lookups below take the
-                // qualified name.
-                spaceUsed = dbc.spSpaceUsed(tableName, "false");
+                // The qualified name is passed here, as in the three lookups below.
+                spaceUsed = dbc.spSpaceUsed(qualifiedTableName, "false");
 
 
 
