@@ -275,8 +275,8 @@ namespace IxroTro
                 case "system.sbyte":
                     sqlType = "smallint";
                     break;
-                case "system.time":
-                    sqlType = "datetime";
+                case "system.timespan":
+                    sqlType = "time";
                     break;
                 case "system.xml.linq.xelement":
                     sqlType = "xml";
