@@ -60,16 +60,12 @@ namespace IxroTro.DDLProvider
 
             if (_changedColumns.Count > 0)
             {
-                // Every changed column is listed after a single alter column keyword, separated by
-                // commas.
-                sb.Append(s);
+                // Every changed column gets its own alter column statement.
                 string cs = " alter column ";
                 foreach (TableColumn tc in _changedColumns)
                 {
-                    sb.Append(cs + NameTools.EscapeName(tc.Name) + " "  + tc.DataType);
-                    cs = ", ";
+                    sb.AppendLine(s + cs + NameTools.EscapeName(tc.Name) + " "  + tc.DataType + ";");
                 }
-                sb.AppendLine(";");
 
                 // Check constraints are added as separate statements after the type change, one
                 // per changed column that has one.
