@@ -18,12 +18,12 @@ namespace IxroTro.DDLProvider
         public string GetDDLCode()
         {
             StringBuilder sb = new StringBuilder();
-            // Appends AppliesTo through its ToString, not through its escaped column name.
-            sb.Append(this.AppliesTo);
+            // The escaped name of the AppliesTo column is rendered.
+            sb.Append(NameTools.EscapeName(this.AppliesTo.Name));
             switch (this.Operator)
             {
                 case ConstraintMemberOperator.Equals:
-                    sb.Append("==");
+                    sb.Append("=");
                     break;
                 case ConstraintMemberOperator.GreaterThan:
                     sb.Append(">");
