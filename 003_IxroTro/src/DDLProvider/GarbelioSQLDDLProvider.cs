@@ -52,6 +52,12 @@ namespace IxroTro.DDLProvider
         ddl.AppendLine("go");
       }
 
+      foreach (var st in CodeStatements.Where(st => st.GetType() == typeof(DropViewStatement)))
+      {
+        ddl.AppendLine(st.GetDDLCode());
+        ddl.AppendLine("go");
+      }
+
       foreach (var st in CodeStatements.Where(st => st.GetType() == typeof(DropTableStatement)))
       {
         ddl.AppendLine(st.GetDDLCode());
