@@ -123,14 +123,13 @@ namespace IxroTro
                 }
 
                 // The string is written to the project config only for integrated security. It is
-                // rebuilt from the user id and the model file, not copied from the validated
-                // string.
+                // built from the validated string and the model file.
                 if (useIntegratedSecurity)
                 {
 
                     ProjectConfigFile projectConfig = new ProjectConfigFile(_applicationObject,
                     item.ContainingProject);
-                    string edmxConnectString = EDMXUtils.MakeConnectionString(userId, fileName);
+                    string edmxConnectString = EDMXUtils.MakeConnectionString(connectString, fileName);
 
                     projectConfig.SetConnectionString(containerName, edmxConnectString, "System.Data.EntityClient");
                 }
