@@ -65,7 +65,7 @@ namespace IxroTro
                     smp.Remove();
                 }
                 /* Add/replace columns */
-                List<DBColumn> replaceCols = (from smp in smpList join column in columns on smp.Name equals column.ColName select column).ToList();
+                List<DBColumn> replaceCols = (from smp in smpList from column in columns where smp.Name.Equals(column.ColName, StringComparison.InvariantCultureIgnoreCase) select column).ToList();
                 AddOrUpdateTableToSSDL(table, replaceCols.Cast<object>().ToList());
             }
             /* Remove new association sets */
@@ -116,8 +116,9 @@ namespace IxroTro
                     ses.AssociationsFrom.ToList().ForEach(af => af.Remove());
                     ses.AssociationsTo.ToList().ForEach(at => at.Remove());
                     ses.Remove();
-                    set.Remove();
-                    WriteLog("Removed entity set " + ses.Name + " and entity type " + set.Name + " from storage model.");
+                    if (set != null)
+                        set.Remove();
+                    WriteLog("Removed entity set " + ses.Name + " and entity type " + (set != null ? set.Name : string.Empty) + " from storage model.");
                 }
                 else
                 {
@@ -125,10 +126,11 @@ namespace IxroTro
                     foreach (StoreMemberProperty member in esnode.Item3.OfType<StoreMemberProperty>())
                     {
                         // A member with no conceptual counterpart is removed, along with any
-                        // outgoing association whose keys use it.
+                        // outgoing association whose foreign key uses it and any incoming
+                        // association whose primary key uses it.
                         if (!member.ModelMembers.Any())
                         {
-                            ses.AssociationsFrom.Where(a => a.Keys.Any(k => k.Item1 == member)).ToList().ForEach(mem => mem.Remove());
+                            ses.AssociationsFrom.Where(a => a.Keys.Any(k => k.Item1 == member)).Concat(ses.AssociationsTo.Where(a => a.Keys.Any(k => k.Item2 == member))).Distinct().ToList().ForEach(mem => mem.Remove());
                             member.Remove();
                             WriteLog("  Removed member " + member.EntityType.Name + "." + member.Name + " from storage model.");
                         }
