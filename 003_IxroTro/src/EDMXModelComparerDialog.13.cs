@@ -78,14 +78,15 @@ namespace IxroTro
                                         fromNavigationProperty = toModelEntitySet.Name + x.ToString(); // must do it again since that Name can change, can call it whatever as long as it is not a clash with anything else
                                         ++x;
                                     }
-                                    // The two ends are checked only against their own types, so in
-                                    // a self-referencing pairing the from and to names can come
-                                    // out equal.
+                                    // Each end is checked against its own type, and in a
+                                    // self-referencing pairing the to name is also kept apart
+                                    // from the from name.
                                     string toNavigationProperty = fromModelEntitySet.Name;
                                     x = 1;
                                     while (toModelEntityType.MemberProperties.Any(mp => mp.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                                         || toModelEntityType.NavigationProperties.Any(np => np.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
-                                        || toModelEntityType.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
+                                        || toModelEntityType.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase)
+                                        || (toModelEntityType == fromModelEntityType && toNavigationProperty.Equals(fromNavigationProperty, StringComparison.InvariantCultureIgnoreCase)))
                                     {
                                         toNavigationProperty = fromModelEntitySet.Name + x.ToString();  // must do it again since that Name can change, can call it whatever as long as it is not a clash with anything else
                                         ++x;
