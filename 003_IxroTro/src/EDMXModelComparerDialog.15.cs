@@ -453,9 +453,10 @@ namespace IxroTro
                 {
                     if (!member.StoreMembers.Any())
                     {
-                        // Only associations starting at this entity that use the member as a from
-                        // key are removed with it.
-                        entitySet.AssociationsFrom.Where(a => a.Keys.Any(k => k.Item1 == member)).ToList().ForEach(assoc => assoc.Remove());
+                        // Associations starting at this entity that use the member as a from key,
+                        // and associations ending at it that use the member as a to key, are
+                        // removed with it.
+                        entitySet.AssociationsFrom.Where(a => a.Keys.Any(k => k.Item1 == member)).Concat(entitySet.AssociationsTo.Where(a => a.Keys.Any(k => k.Item2 == member))).Distinct().ToList().ForEach(assoc => assoc.Remove());
                         member.Remove();
                         try
                         {
