@@ -226,7 +226,7 @@ namespace IxroTro {
                         // Template and data ID are updated together under the lock so the worker
                         // thread sees a consistent pair when deciding whether its result is still
                         // current.
-                        lock(_currentReportTemplate) {
+                        lock(_reportStateLock) {
                             _currentReportTemplate = templateName;
                             _currentReportDataID = _refreshID;
                         }
@@ -245,18 +245,21 @@ namespace IxroTro {
             }
         }
 
+        private readonly object _reportStateLock = new object();
+
         private void GetReportHTML(object state) {
             var t = (Tuple<string, Guid, string>)state;
 
-            _reportTitle = t.Item3;
-            // Title and HTML are written before the staleness check, so a superseded request can
-            // still overwrite the fields later read by save.
-            _reportHTML = _modelDiffReport.GetReportHTML(t.Item1);
+            // Title and HTML are written only after the staleness check, so a superseded request
+            // cannot overwrite the fields later read by save.
+            string html = _modelDiffReport.GetReportHTML(t.Item1);
 
-            lock(_currentReportTemplate) {
+            lock(_reportStateLock) {
                 // Only the latest request updates the browser; a result for an older template or
                 // data ID is dropped.
                 if(_currentReportTemplate == t.Item1 && _currentReportDataID == t.Item2) {
+                    _reportTitle = t.Item3;
+                    _reportHTML = html;
                     // Browser controls must be touched on the UI thread, so the update is posted
                     // through the captured context.
                     _uiContext.Post(delegate(object v) {
