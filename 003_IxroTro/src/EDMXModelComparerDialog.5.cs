@@ -100,7 +100,7 @@ namespace IxroTro
 		{
 			// A node is a view when its store type is View. The comparison with isView keeps only
 			// views when isView is true and only tables when it is false.
-			if (ssdlMembersNotInDB.Any(t => t.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView))
+			if (ssdlMembersNotInDB.Any(t => t.Item1.EntitySet != null && t.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView))
 			{
 				// The count covers missing columns of every entry in the list, tables and views
 				// alike, not only the kind shown under this node.
@@ -113,7 +113,7 @@ namespace IxroTro
 				parentNode.Nodes.Add(ssdlEntityNode);
 
 				foreach (Tuple<StoreEntityType, DBTable, List<StoreMemberProperty>> tuple in
-					ssdlMembersNotInDB.Where(m => m.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView).ToArray())
+					ssdlMembersNotInDB.Where(m => m.Item1.EntitySet != null && m.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView).ToArray())
 				{
 					StoreEntitySet entitySet = tuple.Item1.EntitySet;
 					// Entries without an entity set get no node, though their columns are already
@@ -139,7 +139,7 @@ namespace IxroTro
 		{
 			// The header count is the whole list, but the child nodes below it are only entries of
 			// the requested kind with a non-null entity set. The two numbers can therefore differ.
-			if (ssdlEntitiesNotInDB.Any(t => t.EntitySet.StoreType == StoreTypeEnum.View == isView))
+			if (ssdlEntitiesNotInDB.Any(t => t.EntitySet != null && t.EntitySet.StoreType == StoreTypeEnum.View == isView))
 			{
 				TreeNode ssdlEntityNode = new TreeNode("Tables not in database (" + ssdlEntitiesNotInDB.Count.ToString() + ")")
 				{
