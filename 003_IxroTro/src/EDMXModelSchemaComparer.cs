@@ -748,8 +748,8 @@ namespace IxroTro
 					if (pkMembers.Any() && pkMemberDesc.Count == pkMembers.Count)
 					{
 						var fkCandidateTables = inferUsingRegex == false ? _tableMembers.Where(ft => (inferForTables && !ft.Key.IsView || inferForViews && ft.Key.IsView) && ft.Key != pkTable && ft.Value.Where(k => inferPKToPK || !k.IsPrimaryKey).Select(kt => kt.ColName + ":" + kt.TypeName).Intersect(pkMemberDesc).Count() == pkMemberDesc.Count)
-								: inferUsingRegex == true && ignorePKTable == false ? _tableMembers.Where(ft => (inferForTables && !ft.Key.IsView || inferForViews && ft.Key.IsView) && ft.Key != pkTable && ft.Value.Where(k => inferPKToPK || !k.IsPrimaryKey).Where(m => fkRegex.IsMatch(m.ColName)).Select(kt => fkRegex.Replace(kt.ColName, fkRegexReplacement) + ":" + kt.TypeName).Intersect(pkMemberDesc).Count() == pkMemberDesc.Count)
-								: _tableMembers.Where(ft => (inferForTables && !ft.Key.IsView || inferForViews && ft.Key.IsView) && ft.Key != pkTable && ft.Value.Where(k => inferPKToPK || !k.IsPrimaryKey).Where(m => fkRegex.IsMatch(m.ColName)).Select(kt => fkRegex.Replace(kt.ColName, fkRegexReplacement.Replace("%fktable%", ft.Key.TableName)) + ":" + kt.TypeName).Intersect(pkMemberDesc).Count() == pkMemberDesc.Count);
+								: inferUsingRegex == true && ignorePKTable == false ? _tableMembers.Where(ft => (inferForTables && !ft.Key.IsView || inferForViews && ft.Key.IsView) && ft.Key != pkTable && ft.Value.Where(k => inferPKToPK || !k.IsPrimaryKey).Where(m => fkRegex.IsMatch(m.ColName)).Select(kt => fkRegex.Replace(kt.ColName, fkRegexReplace) + ":" + kt.TypeName).Intersect(pkMemberDesc).Count() == pkMemberDesc.Count)
+								: _tableMembers.Where(ft => (inferForTables && !ft.Key.IsView || inferForViews && ft.Key.IsView) && ft.Key != pkTable && ft.Value.Where(k => inferPKToPK || !k.IsPrimaryKey).Where(m => fkRegex.IsMatch(m.ColName)).Select(kt => fkRegex.Replace(kt.ColName, fkRegexReplacement.Replace("%pktable%", pkTable.TableName).Replace("%fktable%", ft.Key.TableName)) + ":" + kt.TypeName).Intersect(pkMemberDesc).Count() == pkMemberDesc.Count);
 						foreach (var fkTable in fkCandidateTables)
 						{
 							if (inferUsingRegex && ignorePKTable)
