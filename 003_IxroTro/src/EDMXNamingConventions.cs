@@ -201,7 +201,7 @@ namespace IxroTro
                             //update the StorageMapping Fragments
                             foreach (XmlElement entityTypeMapping in edmxDoc.DocumentElement.SelectNodes("edmx:Runtime/edmx:Mappings/map:Mapping/map:EntityContainerMapping/map:EntitySetMapping/map:EntityTypeMapping[@TypeName='IsTypeOf(" + modelNamespace + "." + entityTypeName + ")' or @TypeName='" + modelNamespace + "." + entityTypeName + "']", nsm))
                             {
-                                entityTypeMapping.SetAttribute("TypeName", "IsTypeOf(" + modelNamespace + "." + newEntityTypeName + ")");
+                                entityTypeMapping.SetAttribute("TypeName", entityTypeMapping.GetAttribute("TypeName").StartsWith("IsTypeOf(") ? "IsTypeOf(" + modelNamespace + "." + newEntityTypeName + ")" : modelNamespace + "." + newEntityTypeName);
                             }
 
                             //update the designer info:
