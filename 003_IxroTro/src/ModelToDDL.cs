@@ -263,8 +263,8 @@ namespace IxroTro
             bool nullable = column.GetAttribute("Nullable").ToLower() != "false";
 
             int maxLength = 0;
-            // A missing or non-numeric MaxLength parses to 0 and adds no length, so "nvarchar"
-            // with MaxLength 50 becomes "nvarchar(50)".
+            // A missing MaxLength parses to 0 and adds no length, and "Max" adds "(max)", so
+            // "nvarchar" with MaxLength 50 becomes "nvarchar(50)".
             int.TryParse(column.GetAttribute("MaxLength"), out maxLength);
 
             string generatedType = column.GetAttribute("StoreGeneratedPattern");
@@ -273,6 +273,10 @@ namespace IxroTro
             if (maxLength > 0)
             {
                 dataType = dataType + "(" + maxLength.ToString() + ")";
+            }
+            else if (column.GetAttribute("MaxLength").Equals("max", StringComparison.InvariantCultureIgnoreCase))
+            {
+                dataType = dataType + "(max)";
             }
 
             if (!nullable)
