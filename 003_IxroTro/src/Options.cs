@@ -66,9 +66,11 @@ namespace IxroTro
                 if (new FileInfo(preferenceFile).Exists)
                 {
                     XmlSerializer x = new XmlSerializer(typeof(EDMXCompareOptions));
-                    FileStream stream = new FileStream(preferenceFile, FileMode.Open, FileAccess.Read);
-                    EDMXCompareOptions result = (EDMXCompareOptions)x.Deserialize(stream);
-                    stream.Close();
+                    EDMXCompareOptions result;
+                    using (FileStream stream = new FileStream(preferenceFile, FileMode.Open, FileAccess.Read))
+                    {
+                        result = (EDMXCompareOptions)x.Deserialize(stream);
+                    }
 
                     if (result.CSDLvsSSDL == null)
                     {
