@@ -234,8 +234,12 @@ namespace IxroTro
                         ProcessClass(codeClass, documentationInfo, codeInserts, dbmlFile, nsm, docPrefs, output, status);
                     }
                     // The COM wrappers for enumerated code elements are released as soon as they
-                    // are used, so references are not held through a long walk of the code model.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(element);
+                    // are used, unless an insert still holds them, so references are not held
+                    // through a long walk of the code model.
+                    if (!codeInserts.Values.Any(ci => ci.CodeClass == codeClass))
+                    {
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(element);
+                    }
                 }
                 else if (element.Kind == vsCMElement.vsCMElementNamespace)
                 {
@@ -596,9 +600,9 @@ namespace IxroTro
             }
             else
             {
-                // In C#, quotes are doubled and CRLF is written as the escape \r\n inside the
-                // literal.
-                att = "[" + attributeName + "(\"" + text.Replace("\"", "\"\"").Replace("\r\n", "\\r\\n") + "\")]\r\n";
+                // In C#, backslashes and quotes are escaped and CRLF is written as the escape \r\n
+                // inside the literal.
+                att = "[" + attributeName + "(\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\\r\\n") + "\")]\r\n";
             }
             return att;
         }
