@@ -106,6 +106,7 @@ namespace IxroTro
             chkChildNavigationProperty.Checked = !_preferences.ExcludeChildNavProp;
             chkDroppedForeignKeys.Checked = _preferences.DroppedForeignKeys;
             chkSavePreferences.Checked = _preferences.SavePreferences;
+            chkSuppressDialog.Checked = _preferences.SuppressDialog;
             chkUpdateDocumentation.Checked = _preferences.UpdateDocumentation;
             chkCreateNested.Checked = _preferences.CreateNestedEPClasses;
             chkNewProcs.Checked = _preferences.NewStoredProcedures;
@@ -260,9 +261,9 @@ namespace IxroTro
             btnConnection.Visible = true;
 
             // The new size is scaled by the current size. With Height 480 the result is 540, and
-            // with Width 570 it is 640. With Height 600 the result is 540 * 0.8 = 432.
-            this.Height = (int)(540 * (480 / (double)this.Height));
-            this.Width = (int)(640 * (570 / (double)this.Width));
+            // with Width 570 it is 640. With Height 600 the result is 540 * 1.25 = 675.
+            this.Height = (int)(540 * (this.Height / (double)480));
+            this.Width = (int)(640 * (this.Width / (double)570));
         }
 
         private void btnDocumentationSettings_Click(object sender, EventArgs e) {
