@@ -63,8 +63,11 @@ namespace Garbelio.DBMLTools.Runtime
                 else
                     throw new NotImplementedException("Unsupported database version.");
 
-                // Only the bare table name is passed here, so the lookup does not use the schema.
-                var spus = dbsc.spSpaceUsed(tableName, "false");
+                if (ti == null)
+                    throw new ArgumentException("Table not found: " + qualifiedTableName, "qualifiedTableName");
+
+                // The qualified table name is passed here, so the lookup uses the schema.
+                var spus = dbsc.spSpaceUsed(qualifiedTableName, "false");
                 ti.SpaceUsed = spus.FirstOrDefault();
 
                 ti.Columns = DBColumn.GetTableColumns(dbsc, qualifiedTableName, dbServerVersion);
