@@ -286,14 +286,11 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             // text such as the DBType output.
             if (_changedColumns.Count > 0)
             {
-                sb.Append(alterTableStatement);
                 string _s = " alter column ";
                 foreach (TableColumn c in _changedColumns)
                 {
-                    sb.Append(_s + NameTools.EscapeName(c.Name) + " " + c.DataType);
-                    _s = ", ";
+                    sb.AppendLine(alterTableStatement + _s + NameTools.EscapeName(c.Name) + " " + c.DataType + ";");
                 }
-                sb.AppendLine(";");
 
                 // Check and default constraints are re-added as separate statements after the
                 // alter, because "alter column" cannot carry them.
@@ -427,7 +424,7 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             }
             if (CheckConstraint != null)
             {
-                s.Append(" check " + CheckConstraint.GetDDLCode());
+                s.Append(" check (" + CheckConstraint.GetDDLCode() + ")");
             }
 
             return s.ToString();
@@ -463,12 +460,12 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
         public string GetDDLCode()
         {
             var sb = new StringBuilder();
-            // AppliesTo is a TableColumn, so Append uses its ToString, not its escaped name.
-            sb.Append(AppliesTo);
+            // AppliesTo is a TableColumn; its escaped name is rendered.
+            sb.Append(NameTools.EscapeName(AppliesTo.Name));
             switch (Operator)
             {
                 case ConstraintMemberOperator.Equals:
-                    sb.Append("==");
+                    sb.Append("=");
                     break;
                 case ConstraintMemberOperator.GreaterThan:
                     sb.Append(">");
