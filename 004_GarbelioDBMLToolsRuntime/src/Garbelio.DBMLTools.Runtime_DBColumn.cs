@@ -69,7 +69,6 @@ namespace Garbelio.DBMLTools.Runtime
                     case "image":
                     case "datetime":
                     case "bit":
-                    case "binary":
                     case "text":
                     case "tinyint":
                     case "smallint":
@@ -96,13 +95,14 @@ namespace Garbelio.DBMLTools.Runtime
 
                     case "decimal":
                     case "numeric":
-                        // Precision and scale are written only when both are above zero, so
-                        // decimal(10,0) comes out as bare "decimal".
-                        return "decimal" + (Precision > 0 && Scale > 0 ? "(" + Precision + "," + Scale + ")" : "") + (IsNullable ? "" : " NOT NULL") + (IsIdentity ? " IDENTITY" : "");
+                        // Precision and scale are written whenever precision is above zero, so
+                        // decimal(10,0) keeps its precision.
+                        return "decimal" + (Precision > 0 ? "(" + Precision + "," + Scale + ")" : "") + (IsNullable ? "" : " NOT NULL") + (IsIdentity ? " IDENTITY" : "");
 
                     case "varbinary":
                     case "varchar":
                     case "char":
+                    case "binary":
                         // MaxLength -1 marks a max-length column, giving "(max)"; 0 gives no
                         // length at all.
                         return TypeName + (MaxLength > 0 ? "(" + MaxLength.ToString() + ")" : ((MaxLength == -1) ? "(max)" : "")) + (IsNullable ? "" : " NOT NULL") + (IsIdentity ? " IDENTITY" : "");
