@@ -25,9 +25,8 @@ namespace DradeTec.DDLProvider {
         sb.Append(" default " + DefaultValue);
       }
       if (CheckConstraint != null) {
-        // A space separates "check" from the expression; the expression itself has no enclosing
-        // parentheses here.
-        sb.Append(" check " + CheckConstraint.GetDDLCode());
+        // The check expression is enclosed in the parentheses that T-SQL requires.
+        sb.Append(" check (" + CheckConstraint.GetDDLCode() + ")");
       }
       return sb.ToString();
     }

@@ -29,7 +29,7 @@ namespace IxroTro.DDLProvider
             }
             if (this.CheckConstraint != null)
             {
-                sb.Append(" check " + this.CheckConstraint.GetDDLCode());
+                sb.Append(" check (" + this.CheckConstraint.GetDDLCode() + ")");
             }
             return sb.ToString();
         }
