@@ -190,7 +190,6 @@ namespace DradeTec
                     case "date":
                     case "time":
                     case "bit":
-                    case "binary":
                     case "text":
                     case "tinyint":
                     case "smallint":
@@ -205,12 +204,13 @@ namespace DradeTec
                         return TypeName + (IsNullable ? "" : " NOT NULL") + (IsIdentity ? " IDENTITY" : "");
                     case "decimal":
                     case "numeric":
-                        // The precision and scale are added only when both are above zero, so a
-                        // scale of 0 drops both, e.g. decimal(18,0) becomes "decimal".
-                        return "decimal" + (Precision > 0 && Scale > 0 ? "(" + Precision + "," + Scale + ")" : "") + (!IsNullable ? " NOT NULL" : "") + (IsIdentity ? " IDENTITY" : "");
+                        // The precision and scale are added whenever the precision is above zero,
+                        // so decimal(18,0) keeps both.
+                        return "decimal" + (Precision > 0 ? "(" + Precision + "," + Scale + ")" : "") + (!IsNullable ? " NOT NULL" : "") + (IsIdentity ? " IDENTITY" : "");
                     case "varbinary":
                     case "varchar":
                     case "char":
+                    case "binary":
                         // A MaxLength of -1 gives "(max)", and 0 gives no length at all.
                         return TypeName + (MaxLength > 0 ? "(" + MaxLength.ToString() + ")" : (MaxLength == -1 ? "(max)" : "")) + (!IsNullable ? " NOT NULL" : "") + (IsIdentity ? " IDENTITY" : "");
                     case "nvarchar":
