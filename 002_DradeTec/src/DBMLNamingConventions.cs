@@ -367,7 +367,8 @@ namespace DradeTec
                         {
                             // An association that is not One is checked against its counterpart
                             // (same type, ThisKey equal to this OtherKey) and takes that side's
-                            // cardinality; cOne is not used further in this loop.
+                            // cardinality; single associations then take the type preferences and
+                            // others the set preferences.
                             bool cOne  = association.OwnerElement.GetAttribute("Cardinality").Equals("One", StringComparison.InvariantCultureIgnoreCase);
 
                             if (!cOne)
@@ -387,7 +388,7 @@ namespace DradeTec
                             }
 
                             string asocName = association.InnerText;
-                            string newAssociationName = NameTools.MemberName(asocName, prefs.EntitySetPrefs, NameContextEnum.AssociationFromDBML);
+                            string newAssociationName = NameTools.MemberName(asocName, cOne ? prefs.EntityTypePrefs : prefs.EntitySetPrefs, NameContextEnum.AssociationFromDBML);
                             association.InnerText = newAssociationName;
 
                             if (layout != null)
