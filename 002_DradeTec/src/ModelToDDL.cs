@@ -279,13 +279,17 @@ namespace DradeTec
 			// attribute means nullable.
 			bool nullable = (column.GetAttribute("Nullable").ToLower() != "false");
 			int maxLength = 0;
-			// A missing or non-numeric MaxLength leaves 0, so no length suffix is added.
+			// A missing MaxLength leaves 0, so no length suffix is added; "Max" adds "(max)".
 			Int32.TryParse(column.GetAttribute("MaxLength"), out maxLength);
 			string pattern = column.GetAttribute("StoreGeneratedPattern");
 
 			if (maxLength > 0)
 			{
 				dataType = dataType + "(" + maxLength.ToString() + ")";
+			}
+			else if (column.GetAttribute("MaxLength").Equals("max", StringComparison.InvariantCultureIgnoreCase))
+			{
+				dataType = dataType + "(max)";
 			}
 			if (!nullable)
 			{
