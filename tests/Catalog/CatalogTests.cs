@@ -146,6 +146,25 @@ namespace Tests.Catalog
         }
 
         [Fact]
+        public void Sync_PlacesTheShapesOfTheTablesItAddsApartInTheDiagram()
+        {
+            string dbml = CopySample("Catalog.dbml");
+            XDocument model = XDocument.Load(dbml);
+            model.Root.Elements(Dbml + "Table").Remove();
+            model.Save(dbml);
+            // The list of new tables offers both, checked.
+            Forms.FormsTests.Answer<TableList>(dialog => ((System.Windows.Forms.Button)dialog.AcceptButton).PerformClick());
+            RunSync(dbml, false, false, "dbo.CustomerOrders");
+
+            // Bounds are "x, y, width, height"; the model had no diagram, so both shapes are new.
+            decimal[][] shapes = XDocument.Load(dbml + ".layout").Descendants("classShape")
+                .Select(s => ((string)s.Attribute("absoluteBounds")).Split(',').Select(n => decimal.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            Assert.Equal(2, shapes.Length);
+            Assert.True(shapes[0][0] + shapes[0][2] <= shapes[1][0] || shapes[1][0] + shapes[1][2] <= shapes[0][0]
+                || shapes[0][1] + shapes[0][3] <= shapes[1][1] || shapes[1][1] + shapes[1][3] <= shapes[0][1], "the shapes overlap");
+        }
+
+        [Fact]
         public void GenerateDDL_WritesTheAlterForTheColumnTheDatabaseLacks_AndLeavesTheModelAsItWas()
         {
             string dbml = CopySample("Catalog.dbml");

@@ -43,7 +43,7 @@ namespace Tests.Forms
         }
 
         /// <summary>Runs the answer once, on the first idle moment at which a form of the type shows.</summary>
-        private static void Answer<T>(Action<T> answer) where T : Form
+        internal static void Answer<T>(Action<T> answer) where T : Form
         {
             EventHandler idle = null;
             idle = (sender, e) =>
