@@ -97,10 +97,13 @@ namespace Tests.Forms
                 model.Descendants(map + "ComplexProperty").Select(c => (string)c.Attribute("Name") + string.Concat(c.Elements(map + "ScalarProperty").Select(s => " " + (string)s.Attribute("Name") + ">" + (string)s.Attribute("ColumnName")))));
         }
 
-        [Fact]
-        public void ModelComparer_OpensOnTheModelAndLoadsTheDatabaseAndBothModelTrees()
+        /// <summary>
+        /// Opens the model comparer on the model against the seed catalog, runs the action once the
+        /// database, storage and conceptual trees have all loaded (OK is enabled then), and cancels
+        /// it. False when they do not load within a minute.
+        /// </summary>
+        private bool CompareWithDatabase(string edmx, Action<EDMXModelComparerDialog> loaded)
         {
-            string edmx = CopySample("Catalog", "Catalog.edmx");
             string connectString = "Data Source=" + Environment.GetEnvironmentVariable("BACKEND_SQL_SERVER") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
             using (SqlConnection connection = new SqlConnection(connectString))
             {
@@ -113,11 +116,9 @@ namespace Tests.Forms
                 new XmlSerializer(typeof(EDMXCompareOptions)).Serialize(file, options);
             }
 
-            string databaseNode = null;
-            bool loaded = false;
+            bool done = false;
             Answer<EDMXModelComparerDialog>(dialog =>
             {
-                // OK is enabled once the database, storage and conceptual trees have all loaded.
                 Button ok = Find<Button>(dialog, "btnOK");
                 DateTime until = DateTime.Now.AddSeconds(60);
                 System.Windows.Forms.Timer poll = new System.Windows.Forms.Timer { Interval = 200 };
@@ -126,8 +127,11 @@ namespace Tests.Forms
                     if (ok.Enabled || DateTime.Now > until)
                     {
                         poll.Stop();
-                        loaded = ok.Enabled;
-                        databaseNode = Find<TreeView>(dialog, "tvwDatabase").Nodes[0].Text;
+                        done = ok.Enabled;
+                        if (done)
+                        {
+                            loaded(dialog);
+                        }
                         dialog.CancelButton.PerformClick();
                     }
                 };
@@ -136,9 +140,37 @@ namespace Tests.Forms
 
             StandDte dte = new StandDte(_folder);
             EDMXModelComparer.ShowModelComparer((DTE2)dte.Proxy, (Document)dte.OpenWindow(edmx).Document.Proxy);
+            return done;
+        }
 
-            Assert.True(loaded);
+        [Fact]
+        public void ModelComparer_OpensOnTheModelAndLoadsTheDatabaseAndBothModelTrees()
+        {
+            string edmx = CopySample("Catalog", "Catalog.edmx");
+            string databaseNode = null;
+
+            Assert.True(CompareWithDatabase(edmx, dialog => databaseNode = Find<TreeView>(dialog, "tvwDatabase").Nodes[0].Text));
             Assert.StartsWith("Sample", databaseNode);
+        }
+
+        [Fact]
+        public void ModelComparer_ScriptsEachChangedColumnInAStatementOfItsOwn()
+        {
+            // The storage model gives Name, and an Email column, other lengths than the database has.
+            string edmx = CopySample("Catalog", "Catalog.edmx");
+            File.WriteAllText(edmx, File.ReadAllText(edmx).Replace("<Property Name=\"Name\" Type=\"nvarchar\" Nullable=\"false\" MaxLength=\"100\" />",
+                "<Property Name=\"Name\" Type=\"nvarchar\" Nullable=\"false\" MaxLength=\"50\" /><Property Name=\"Email\" Type=\"varchar\" MaxLength=\"100\" />"));
+
+            Assert.True(CompareWithDatabase(edmx, dialog =>
+            {
+                Find<TreeView>(dialog, "tvwDatabase").Nodes[0].Checked = true;
+                Find<Button>(dialog, "btnDBUpdateDB").PerformClick();
+            }));
+
+            // T-SQL's alter column takes one column.
+            string ddl = File.ReadAllText(Directory.GetFiles(_folder, "Catalog.edmx*.sql").Single());
+            Assert.Contains("Alter Table dbo.Customer  alter column Name nvarchar(50) NOT NULL;", ddl);
+            Assert.Contains("Alter Table dbo.Customer  alter column Email varchar(100);", ddl);
         }
 
         /// <summary>
