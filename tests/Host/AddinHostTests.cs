@@ -102,32 +102,62 @@ namespace Tests.Host
             Assert.Equal(File.ReadAllText(_host.Dbml + ".layout"), File.ReadAllText(_host.Dbml + ".views_def.layout"));
         }
 
-        [Fact]
-        public void EDMXCleanup_RemovesTheCheckedUnmappedStoreEntitySet()
+        /// <summary>
+        /// A copy of the sample model with a store entity set, orphan, that nothing maps. Its type is
+        /// the customer type's copy, with the given columns ("name type") added.
+        /// </summary>
+        private string ModelWithOrphanStoreSet(string fileName, params string[] columns)
         {
-            // The sample model with a store entity set that nothing maps.
-            string edmx = Path.Combine(_host.Folder, "Cleanup.edmx");
+            string edmx = Path.Combine(_host.Folder, fileName);
             XDocument model = XDocument.Load(_host.Edmx);
             XElement storeSet = model.Descendants().First(e => e.Name.LocalName == "EntitySet" && (string)e.Attribute("Name") == "customer");
             XElement storeType = model.Descendants().First(e => e.Name.LocalName == "EntityType" && e.Parent == storeSet.Parent.Parent);
             storeSet.AddAfterSelf(new XElement(storeSet.Name, new XAttribute("Name", "orphan"), new XAttribute("EntityType", "ShopModel.Store.orphan"), new XAttribute("Schema", "dbo")));
             XElement orphanType = new XElement(storeType);
             orphanType.SetAttributeValue("Name", "orphan");
+            orphanType.Add(columns.Select(c => new XElement(storeType.Name.Namespace + "Property", new XAttribute("Name", c.Split(' ')[0]), new XAttribute("Type", c.Split(' ')[1]))));
             storeType.AddAfterSelf(orphanType);
             model.Save(edmx);
+            return edmx;
+        }
 
+        /// <summary>Runs the cleanup job on the model, answering its dialog by checking the orphan store set and pressing the button.</summary>
+        private void CleanupWithOrphanChecked(string edmx, string button)
+        {
             _host.Session.Activate(edmx);
             AnswerDialog("EDMXInconsistencyEditor", dialog =>
             {
                 ((TreeView)dialog.Controls.Find("tvwSSDL", true)[0]).Nodes[0].Nodes["orphan"].Checked = true;
-                ((Button)dialog.Controls.Find("btnRemoveSSDL", true)[0]).PerformClick();
+                ((Button)dialog.Controls.Find(button, true)[0]).PerformClick();
             });
             DTE2 dte = (DTE2)_host.Session.Dte.Proxy;
             EDMXCleanup.CleanupEDMX(dte, dte.ActiveDocument);
+        }
+
+        [Fact]
+        public void EDMXCleanup_RemovesTheCheckedUnmappedStoreEntitySet()
+        {
+            string edmx = ModelWithOrphanStoreSet("Cleanup.edmx");
+            CleanupWithOrphanChecked(edmx, "btnRemoveSSDL");
 
             var names = XDocument.Load(edmx).Descendants().Where(e => e.Name.LocalName == "EntitySet" || e.Name.LocalName == "EntityType").Select(e => (string)e.Attribute("Name")).ToList();
             Assert.DoesNotContain("orphan", names);
             Assert.Equal(4, names.Count(n => n == "customer"));
+        }
+
+        [Fact]
+        public void EDMXCleanup_BuildsAConceptualTypeThatTheMappingMatchesForTheCheckedStoreEntitySet()
+        {
+            // A column named like its table, and a date column.
+            string edmx = ModelWithOrphanStoreSet("Create.edmx", "orphan nvarchar", "since date");
+            CleanupWithOrphanChecked(edmx, "btnCreateCSDL");
+
+            XNamespace edm = "http://schemas.microsoft.com/ado/2008/09/edm", map = "http://schemas.microsoft.com/ado/2008/09/mapping/cs";
+            XDocument model = XDocument.Load(edmx);
+            var properties = model.Descendants(edm + "EntityType").Single(t => (string)t.Attribute("Name") != "customer").Elements(edm + "Property").ToDictionary(p => (string)p.Attribute("Name"), p => (string)p.Attribute("Type"));
+            var mapped = model.Descendants(map + "MappingFragment").Single(f => (string)f.Attribute("StoreEntitySet") == "orphan").Elements(map + "ScalarProperty").ToDictionary(p => (string)p.Attribute("ColumnName"), p => (string)p.Attribute("Name"));
+            Assert.Equal(properties.Keys.OrderBy(n => n), mapped.Values.OrderBy(n => n));
+            Assert.Equal("DateTime", properties[mapped["since"]]);
         }
 
         [Fact]
