@@ -39,9 +39,13 @@ namespace Tests.Naming
 
                 RunWithDialogAccepted(Path.Combine(folder, "Shop.edmx"), EDMXNamingConventions.RenameEntities);
                 XNamespace edm = "http://schemas.microsoft.com/ado/2008/09/edm";
-                XElement schema = XDocument.Load(Path.Combine(folder, "Shop.edmx")).Descendants(edm + "Schema").Single();
+                XDocument edmx = XDocument.Load(Path.Combine(folder, "Shop.edmx"));
+                XElement schema = edmx.Descendants(edm + "Schema").Single();
                 Assert.Equal("Customers", (string)schema.Descendants(edm + "EntitySet").Single().Attribute("Name"));
                 Assert.Equal(new[] { "Id", "Name" }, schema.Element(edm + "EntityType").Elements(edm + "Property").Select(p => (string)p.Attribute("Name")));
+                // The mapping names the renamed type in its own form, here without IsTypeOf.
+                XNamespace map = "http://schemas.microsoft.com/ado/2008/09/mapping/cs";
+                Assert.Equal("ShopModel." + (string)schema.Element(edm + "EntityType").Attribute("Name"), (string)edmx.Descendants(map + "EntityTypeMapping").Single().Attribute("TypeName"));
             }
             finally
             {
