@@ -145,7 +145,7 @@ namespace IxroTro
 
       XmlNamespaceManager nsm = null;
       var dom = LoadDBMLFile(fileName, out nsm);
-      var enumerator = new List<string>();
+      var entries = new List<string>();
 
       XmlElement table;
       string tableName;
@@ -156,10 +156,10 @@ namespace IxroTro
 
         tableName = table.GetAttribute("Name");
         entityName = ((XmlElement)table.SelectSingleNode("dbml:Type", nsm)).GetAttribute("Name");
-        enumerator.Add(entityName + " : " + tableName);
+        entries.Add(entityName + " : " + tableName);
       }
 
-      return enumerator.ToArray();
+      return entries.ToArray();
 
     }
   }

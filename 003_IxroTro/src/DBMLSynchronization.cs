@@ -816,9 +816,9 @@ namespace IxroTro {
                 }
 
                 //First check row removal
-                foreach (XmlElement fieldType in table.SelectNodes("dbml:Type/dbml:Column", nsm)) {
-                    string fieldName = fieldType.GetAttribute("Name");
-                    string fieldMemberName = fieldType.GetAttribute("Member");
+                foreach (XmlElement columnElement in table.SelectNodes("dbml:Type/dbml:Column", nsm)) {
+                    string fieldName = columnElement.GetAttribute("Name");
+                    string fieldMemberName = columnElement.GetAttribute("Member");
                     if (fieldMemberName == null || fieldMemberName.Length == 0) {
                         fieldMemberName = fieldName;
                     }
@@ -828,19 +828,19 @@ namespace IxroTro {
                         if (preferences.DroppedColumns) {
                             //Dropped column - remove mapping
                             if (!(preferences.IgnoreMembers.Contains(typeName + "." + fieldMemberName) || preferences.IgnoreMembers.Contains(fieldMemberName))) {
-                                fieldType.ParentNode.RemoveChild(fieldType);
+                                columnElement.ParentNode.RemoveChild(columnElement);
                                 if (!compareOnly) {
-                                    output.OutputString("Removed member " + fieldMemberName + " from class " + className + " corresponding to removed field " + table.GetAttribute("Name") + "." + fieldType.GetAttribute("Name") + "\r\n");
+                                    output.OutputString("Removed member " + fieldMemberName + " from class " + className + " corresponding to removed field " + table.GetAttribute("Name") + "." + columnElement.GetAttribute("Name") + "\r\n");
                                 } else {
-                                    string reason = "The field " + table.GetAttribute("Name") + "." + fieldType.GetAttribute("Name") + " corresponding to " + className + "." + fieldMemberName + " was not found in the database.";
+                                    string reason = "The field " + table.GetAttribute("Name") + "." + columnElement.GetAttribute("Name") + " corresponding to " + className + "." + fieldMemberName + " was not found in the database.";
                                     output.OutputString(reason + "\r\n");
                                     // A member that exists only in the model is scripted as an
                                     // added column. If that member is part of the key, the key is
                                     // also dropped here; AddDDLPKs re-creates it after all column
                                     // passes have finished.
                                     if (dbmlToDDL != null) {
-                                        dbmlToDDL.AddColumn(schemaName, onlyTableName, fieldType, reason);
-                                        if (fieldType.GetAttribute("IsPrimaryKey").Equals("true", StringComparison.InvariantCultureIgnoreCase)) {
+                                        dbmlToDDL.AddColumn(schemaName, onlyTableName, columnElement, reason);
+                                        if (columnElement.GetAttribute("IsPrimaryKey").Equals("true", StringComparison.InvariantCultureIgnoreCase)) {
                                             dbmlToDDL.DropPK(schemaName, onlyTableName, "Primary key member(s) for " + schemaName + "." + onlyTableName + " has changed.");
                                         }
                                     }
@@ -854,10 +854,10 @@ namespace IxroTro {
 
                 // This repeats the removal check for columns declared on inheritance subtypes,
                 // which are nested Type elements.
-                foreach (XmlElement fieldType in table.SelectNodes("dbml:Type/dbml:Type/dbml:Column", nsm)) {
-                    string fieldName = fieldType.GetAttribute("Name");
-                    string fieldMemberName = fieldType.GetAttribute("Member");
-                    string parentClassName = ((XmlElement)fieldType.ParentNode).GetAttribute("Name");
+                foreach (XmlElement columnElement in table.SelectNodes("dbml:Type/dbml:Type/dbml:Column", nsm)) {
+                    string fieldName = columnElement.GetAttribute("Name");
+                    string fieldMemberName = columnElement.GetAttribute("Member");
+                    string parentClassName = ((XmlElement)columnElement.ParentNode).GetAttribute("Name");
                     if (fieldMemberName == null || fieldMemberName.Length == 0) {
                         fieldMemberName = fieldName;
                     }
@@ -865,15 +865,15 @@ namespace IxroTro {
                         if (preferences.DroppedColumns) {
                             //Dropped column - remove mapping
                             if (!(preferences.IgnoreMembers.Contains(parentClassName + "." + fieldMemberName) || preferences.IgnoreMembers.Contains(fieldMemberName))) {
-                                fieldType.ParentNode.RemoveChild(fieldType);
+                                columnElement.ParentNode.RemoveChild(columnElement);
                                 if (!compareOnly) {
-                                    output.OutputString("Removed member " + fieldMemberName + " from class " + className + " corresponding to removed field " + table.GetAttribute("Name") + "." + fieldType.GetAttribute("Name") + "\r\n");
+                                    output.OutputString("Removed member " + fieldMemberName + " from class " + className + " corresponding to removed field " + table.GetAttribute("Name") + "." + columnElement.GetAttribute("Name") + "\r\n");
                                 } else {
-                                    string reason = "The field " + table.GetAttribute("Name") + "." + fieldType.GetAttribute("Name") + " corresponding to " + className + "." + fieldMemberName + " is not defined in the database.";
+                                    string reason = "The field " + table.GetAttribute("Name") + "." + columnElement.GetAttribute("Name") + " corresponding to " + className + "." + fieldMemberName + " is not defined in the database.";
                                     output.OutputString(reason + "\r\n");
                                     if (dbmlToDDL != null) {
-                                        dbmlToDDL.AddColumn(schemaName, onlyTableName, fieldType, reason);
-                                        if (fieldType.GetAttribute("IsPrimaryKey").Equals("true", StringComparison.InvariantCultureIgnoreCase)) {
+                                        dbmlToDDL.AddColumn(schemaName, onlyTableName, columnElement, reason);
+                                        if (columnElement.GetAttribute("IsPrimaryKey").Equals("true", StringComparison.InvariantCultureIgnoreCase)) {
                                             dbmlToDDL.DropPK(schemaName, onlyTableName, "Primary key member(s) for " + schemaName + "." + onlyTableName + " has changed.");
                                         }
                                     }
@@ -1170,7 +1170,7 @@ namespace IxroTro {
         private static bool IsCLRType(string currentType) {
             // This returns true for the listed built-in type names and false for any other type
             // name.
-            bool hasCustomType = false;
+            bool isClrType = false;
             string fieldType = currentType;
             switch (fieldType) {
                 case "System.Data.Linq.Binary":
@@ -1190,13 +1190,13 @@ namespace IxroTro {
                 case "System.Char":
                 case "System.Xml.Linq.XElement":
                 case "System.DateTimeOffset":
-                    hasCustomType = true;
+                    isClrType = true;
                     break;
                 default:
-                    hasCustomType = false;
+                    isClrType = false;
                     break;
             }
-            return hasCustomType;
+            return isClrType;
         }
 
         private static bool UpdateExtendedProperties(ref XmlDocument dbmlFile, string filename, string namespaceName, string connectString, DBServerVersion dbServerVersion, XmlNamespaceManager nsm, OutputWindowPane output, StatusBar status, SyncPreferences preferences, NamePreferences namePreferences) {

@@ -28,8 +28,8 @@ namespace IxroTro
                 // drops exactly that token, e.g. "AttachDbFilename=|DataDirectory|\db.mdf" becomes
                 // "AttachDbFilename=<projectdir>\App_Data\db.mdf".
                 var sIndex = connectString.IndexOf("|DataDirectory|", StringComparison.InvariantCultureIgnoreCase);
-                var projctDirectory = Path.Combine(Path.GetDirectoryName(projectPath), "App_Data");
-                connectString = connectString.Substring(0, sIndex) + projctDirectory + connectString.Substring(sIndex + 15);
+                var dataDirectory = Path.Combine(Path.GetDirectoryName(projectPath), "App_Data");
+                connectString = connectString.Substring(0, sIndex) + dataDirectory + connectString.Substring(sIndex + 15);
             }
             return connectString;            
         }

@@ -248,9 +248,9 @@ namespace IxroTro
             try
             {
                 var prefix = chkInferPKsUseTableNamePrefix.Checked;
-                var rev = chkInferFKUseUnderscore.Checked;
+                var underscore = chkInferFKUseUnderscore.Checked;
 
-                var imgName = ".Resources.inferFK_" + (prefix ? "prefix" : "noprefix") + "_" + (rev ? "underscore" : "nounderscore") + ".png";
+                var imgName = ".Resources.inferFK_" + (prefix ? "prefix" : "noprefix") + "_" + (underscore ? "underscore" : "nounderscore") + ".png";
 
                 var thisExe = System.Reflection.Assembly.GetExecutingAssembly();
                 picInferFKPreview.Image = System.Drawing.Image.FromStream(thisExe.GetManifestResourceStream(thisExe.GetName().Name + imgName));

@@ -39,7 +39,7 @@ namespace IxroTro
         /// The delegate behind DDLUpdated: it is the one list of DDLGenerated, so the DDL of every
         /// update reaches the handlers attached through either name.
         /// </summary>
-        private EventHandler<DDLEventArgs> ji
+        private EventHandler<DDLEventArgs> DDLUpdatedHandlers
         {
             get { return DDLGenerated; }
             set { DDLGenerated = value; }

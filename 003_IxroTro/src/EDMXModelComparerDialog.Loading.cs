@@ -522,11 +522,11 @@ namespace IxroTro
                     }
                 }
 
-                foreach (var asType in EDMXFile.ConceptualModel.AssociationSets)
+                foreach (var assocSet in EDMXFile.ConceptualModel.AssociationSets)
                 {
                     try
                     {
-                        var val = asType.Name;
+                        var val = assocSet.Name;
                     }
                     catch { }
                 }
@@ -558,11 +558,11 @@ namespace IxroTro
                     }
                 }
 
-                foreach (var asType in EDMXFile.StorageModel.AssociationSets)
+                foreach (var assocSet in EDMXFile.StorageModel.AssociationSets)
                 {
                     try
                     {
-                        var val = asType.Name;
+                        var val = assocSet.Name;
                     }
                     catch { }
                 }

@@ -75,7 +75,7 @@ namespace IxroTro {
         /// objects) tuples; an empty collection returns an empty list.
         /// </summary>
         private List<Tuple<ObjectStatusEnum, object, List<object>>> GetSelectedCSDLObjects(TreeNodeCollection treeNodeCollection, int level, string status) {
-            List<Tuple<ObjectStatusEnum, object, List<object>>> newEntityObjects = new List<Tuple<ObjectStatusEnum, object, List<object>>>();
+            List<Tuple<ObjectStatusEnum, object, List<object>>> selectedObjects = new List<Tuple<ObjectStatusEnum, object, List<object>>>();
 
             foreach(TreeNode node in treeNodeCollection) {
                 string nodeName = (string)node.Name;
@@ -108,7 +108,7 @@ namespace IxroTro {
                             // own statuses and nested lists are dropped.
                             t.Item3.AddRange(from mp in GetSelectedCSDLObjects(child.Nodes, level + 1, status) select mp.Item2);
 
-                            newEntityObjects.Add(t);
+                            selectedObjects.Add(t);
                         }
                         // Cleared so the Add after the type checks does not add the last child's
                         // tuple a second time.
@@ -124,10 +124,10 @@ namespace IxroTro {
                         t.Item3.AddRange(from mp in GetSelectedCSDLObjects(node.Nodes, level + 1, status) select mp.Item2);
                     }
                     else if(node.Tag is ModelAssociationSet) {
-                        ModelAssociationSet type = (ModelAssociationSet)node.Tag;
+                        ModelAssociationSet assocSet = (ModelAssociationSet)node.Tag;
                         s = (status == "{missing}") ? ObjectStatusEnum.New : ObjectStatusEnum.Changed;
 
-                        t = new Tuple<ObjectStatusEnum, object, List<object>>(s, type, new List<object>());
+                        t = new Tuple<ObjectStatusEnum, object, List<object>>(s, assocSet, new List<object>());
                     }
                     else if(node.Tag is ModelMemberProperty) {
                         ModelMemberProperty mp = (ModelMemberProperty)node.Tag;
@@ -136,21 +136,21 @@ namespace IxroTro {
                         t = new Tuple<ObjectStatusEnum, object, List<object>>(s, mp, new List<object>());
                     }
                     else if(node.Tag is Tuple<ModelMemberProperty, StoreMemberProperty>) {
-                        var mp = (Tuple<ModelMemberProperty, StoreMemberProperty>)node.Tag;
+                        var memberPair = (Tuple<ModelMemberProperty, StoreMemberProperty>)node.Tag;
                         s = (status == "{missing}") ? ObjectStatusEnum.New : ObjectStatusEnum.Changed;
 
-                        t = new Tuple<ObjectStatusEnum, object, List<object>>(s, mp, new List<object>());
+                        t = new Tuple<ObjectStatusEnum, object, List<object>>(s, memberPair, new List<object>());
                     }
 
                     // A checked node whose Tag matches none of the types above contributes
                     // nothing, and its children are not searched.
-                    if(t != null) newEntityObjects.Add(t);
+                    if(t != null) selectedObjects.Add(t);
                 }
                 else {
-                    newEntityObjects.AddRange(GetSelectedCSDLObjects(node.Nodes, level + 1, status));
+                    selectedObjects.AddRange(GetSelectedCSDLObjects(node.Nodes, level + 1, status));
                 }
             }
-            return newEntityObjects;
+            return selectedObjects;
         }
 
         private void btnSettings_Click(object sender, EventArgs e) {

@@ -241,7 +241,7 @@ namespace IxroTro
         {
             TreeNode changedNode = null;
 
-            var esplNodes = new Dictionary<string, TreeNode>();
+            var changedEntitySetNodes = new Dictionary<string, TreeNode>();
 
             if (unmappedSSDLMembers != null && unmappedSSDLMembers.Any())
             {
@@ -253,7 +253,7 @@ namespace IxroTro
                     {
                         TreeNode esNode;
                         TreeNode etNode;
-                        GetOrCreateSSDLESandETNodes(esplNodes, unmappedMember.EntityType.EntitySet, out esNode, out etNode);
+                        GetOrCreateSSDLESandETNodes(changedEntitySetNodes, unmappedMember.EntityType.EntitySet, out esNode, out etNode);
 
                         var prNode = CreateSSDLPRNode(unmappedMember);
                         etNode.Nodes.Add(prNode);
@@ -271,7 +271,7 @@ namespace IxroTro
                     {
                         TreeNode esNode;
                         TreeNode etNode;
-                        GetOrCreateSSDLESandETNodes(esplNodes, changedSSDLMember.Item1.EntityType.EntitySet, out esNode, out etNode);
+                        GetOrCreateSSDLESandETNodes(changedEntitySetNodes, changedSSDLMember.Item1.EntityType.EntitySet, out esNode, out etNode);
 
                         // One property node is created for each conceptual property mapped to this
                         // store column. A column with two mappings therefore appears twice under
@@ -285,18 +285,18 @@ namespace IxroTro
                 }
             }
 
-            if (esplNodes.Any())
+            if (changedEntitySetNodes.Any())
             {
                 // The count is the number of distinct entity sets touched, not the number of
                 // changed columns. For example, 5 changed columns across 2 tables shows "Changed
                 // (2)".
-                changedNode = new TreeNode(string.Concat("Changed (", esplNodes.Count.ToString(), ")"))
+                changedNode = new TreeNode(string.Concat("Changed (", changedEntitySetNodes.Count.ToString(), ")"))
                 {
                     Name = "{changed}",
                     ImageKey = TreeIcons.Changed,
                     SelectedImageKey = TreeIcons.Changed
                 };
-                changedNode.Nodes.AddRange(esplNodes.Values.ToArray());
+                changedNode.Nodes.AddRange(changedEntitySetNodes.Values.ToArray());
             }
 
             return changedNode;

@@ -261,7 +261,7 @@ namespace IxroTro
                     // Each key member has to map to a store member of the storage type chosen for
                     // its end. One missing member stops the whole association, so a partial key is
                     // never added.
-                    StoreMemberProperty fromMember = fromSet.EntityType.MemberProperties.FirstOrDefault(mem => mem.ModelMembers.Any(sm => sm == key.Item1 && sm.EntityType == modelAssoc.FromEntityType));
+                    StoreMemberProperty fromMember = fromSet.EntityType.MemberProperties.FirstOrDefault(mem => mem.ModelMembers.Any(mm => mm == key.Item1 && mm.EntityType == modelAssoc.FromEntityType));
                     if (fromMember == null)
                     {
                         try
@@ -271,7 +271,7 @@ namespace IxroTro
                         catch { }
                         return null;
                     }
-                    StoreMemberProperty toMember = toSet.EntityType.MemberProperties.FirstOrDefault(mem => mem.ModelMembers.Any(sm => sm == key.Item2 && sm.EntityType == modelAssoc.ToEntityType));
+                    StoreMemberProperty toMember = toSet.EntityType.MemberProperties.FirstOrDefault(mem => mem.ModelMembers.Any(mm => mm == key.Item2 && mm.EntityType == modelAssoc.ToEntityType));
                     if (toMember == null)
                     {
                         try

@@ -205,9 +205,9 @@ namespace IxroTro
 
             // The generated DDL is passed on only when this delegate is set. The ignore lists
             // above are updated either way.
-            if (ji != null)
+            if (DDLUpdatedHandlers != null)
             {
-                ji(this, new DDLEventArgs() { SQLDDL = this.DDLProvider.GetSQLDDL() });
+                DDLUpdatedHandlers(this, new DDLEventArgs() { SQLDDL = this.DDLProvider.GetSQLDDL() });
             }
         }
 

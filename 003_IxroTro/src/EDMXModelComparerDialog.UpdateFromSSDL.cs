@@ -98,16 +98,16 @@ namespace IxroTro
             foreach (var esnode in selectedNodes.Where(o => o.Item2 is StoreEntitySet || o.Item2 is StoreEntityType))
             {
                 StoreEntitySet ses = null;
-                StoreEntityType set = null;
+                StoreEntityType storeEntityType = null;
                 if (esnode.Item2 is StoreEntitySet)
                 {
                     ses = (StoreEntitySet)esnode.Item2;
-                    set = ses.EntityType;
+                    storeEntityType = ses.EntityType;
                 }
                 else
                 {
-                    set = (StoreEntityType)esnode.Item2;
-                    ses = set.EntitySet;
+                    storeEntityType = (StoreEntityType)esnode.Item2;
+                    ses = storeEntityType.EntitySet;
                 }
                 // An entity set with no conceptual mapping is dropped entirely, together with the
                 // associations on either end.
@@ -116,13 +116,13 @@ namespace IxroTro
                     ses.AssociationsFrom.ToList().ForEach(af => af.Remove());
                     ses.AssociationsTo.ToList().ForEach(at => at.Remove());
                     ses.Remove();
-                    if (set != null)
-                        set.Remove();
-                    WriteLog("Removed entity set " + ses.Name + " and entity type " + (set != null ? set.Name : string.Empty) + " from storage model.");
+                    if (storeEntityType != null)
+                        storeEntityType.Remove();
+                    WriteLog("Removed entity set " + ses.Name + " and entity type " + (storeEntityType != null ? storeEntityType.Name : string.Empty) + " from storage model.");
                 }
                 else
                 {
-                    WriteLog("Updated store entity set " + ses.Name + " / entity type " + set.Name);
+                    WriteLog("Updated store entity set " + ses.Name + " / entity type " + storeEntityType.Name);
                     foreach (StoreMemberProperty member in esnode.Item3.OfType<StoreMemberProperty>())
                     {
                         // A member with no conceptual counterpart is removed, along with any
@@ -210,16 +210,16 @@ namespace IxroTro
             foreach (var esnode in selectedNodes.Where(o => o.Item2 is StoreEntitySet || o.Item2 is StoreEntityType))
             {
                 StoreEntitySet ses = null;
-                StoreEntityType set = null;
+                StoreEntityType storeEntityType = null;
                 if (esnode.Item2 is StoreEntitySet)
                 {
                     ses = (StoreEntitySet)esnode.Item2;
-                    set = ses.EntityType;
+                    storeEntityType = ses.EntityType;
                 }
                 else
                 {
-                    set = (StoreEntityType)esnode.Item2;
-                    ses = set.EntitySet;
+                    storeEntityType = (StoreEntityType)esnode.Item2;
+                    ses = storeEntityType.EntitySet;
                 }
                 var newES = default(ModelEntitySet);
                 var newET = default(ModelEntityType);
@@ -245,11 +245,11 @@ namespace IxroTro
                             entitySetName = NameTools.MemberName(ses.Name, _namePreferences.EntitySetPrefs, BrinoTia.NameContextEnum.EntitySet) + n.ToString();
                             n++;
                         }
-                        string entityTypeName = NameTools.MemberName(set.Name, _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.EntityType);
+                        string entityTypeName = NameTools.MemberName(storeEntityType.Name, _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.EntityType);
                         n = 1;
                         while (EDMXFile.ConceptualModel.EntityTypes.Any(et => et.Name.Equals(entityTypeName, StringComparison.InvariantCultureIgnoreCase)))
                         {
-                            entityTypeName = NameTools.MemberName(set.Name, _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.EntityType) + n.ToString();
+                            entityTypeName = NameTools.MemberName(storeEntityType.Name, _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.EntityType) + n.ToString();
                             n++;
                         }
                         // The unique name just computed makes Get-or-create produce a new set
@@ -263,14 +263,14 @@ namespace IxroTro
                         newES.EntityType = newET;
                         newET.DiagramShape.IsExpanded = true;
                         newET.DiagramShape.AutoPosition();
-                        if (!string.IsNullOrEmpty(set.ShortDescription))
-                            newET.ShortDescription = set.ShortDescription;
-                        if (!string.IsNullOrEmpty(set.LongDescription))
-                            newET.LongDescription = set.LongDescription;
+                        if (!string.IsNullOrEmpty(storeEntityType.ShortDescription))
+                            newET.ShortDescription = storeEntityType.ShortDescription;
+                        if (!string.IsNullOrEmpty(storeEntityType.LongDescription))
+                            newET.LongDescription = storeEntityType.LongDescription;
                         // The mapping is created before the members so that each new member can be
                         // mapped as it is added.
                         EntitySetMapping esm = EDMXFile.CSMapping.AddMapping(newES, ses);
-                        foreach (var member in set.MemberProperties)
+                        foreach (var member in storeEntityType.MemberProperties)
                         {
                             ModelMemberProperty newMember = AddModelMember(newET, member);
                             esm.AddMemberMapping(newMember, member);

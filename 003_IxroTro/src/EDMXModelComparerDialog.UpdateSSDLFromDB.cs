@@ -20,10 +20,10 @@ namespace IxroTro
         #region Error/status updated
         internal event EventHandler<DDLEventArgs> DDLUpdated
         {
-            // Subscriptions are forwarded to the ji delegate, so raising ji reaches every handler
-            // attached through DDLUpdated.
-            add { ji += value; }
-            remove { ji -= value; }
+            // Subscriptions are forwarded to the DDLUpdatedHandlers delegate, so raising it reaches
+            // every handler attached through DDLUpdated.
+            add { DDLUpdatedHandlers += value; }
+            remove { DDLUpdatedHandlers -= value; }
         }
         #endregion
 

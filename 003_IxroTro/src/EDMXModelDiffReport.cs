@@ -84,13 +84,13 @@ namespace IxroTro
                     // in the templates must bind this exact namespace URI, or they will match
                     // nothing.
                     System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(EDMXModelDiffReport), "http://www.garbelio.com/edmxtools/ModelComparer/");
-                    MemoryStream sb = new MemoryStream();
-                    xs.Serialize(sb, this);
+                    MemoryStream xmlStream = new MemoryStream();
+                    xs.Serialize(xmlStream, this);
 
                     // The stream must be rewound after serializing, otherwise XPathDocument would
                     // start reading at the end and find no document.
-                    sb.Position = 0;
-                    _reportData = new System.Xml.XPath.XPathDocument(sb);
+                    xmlStream.Position = 0;
+                    _reportData = new System.Xml.XPath.XPathDocument(xmlStream);
                 }
 
                 // hook up the xslt extensions object

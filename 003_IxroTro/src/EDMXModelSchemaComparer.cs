@@ -395,7 +395,7 @@ namespace IxroTro
                     if (_compareOptions.SSDL.IgnoreEntitySets.Any(ies => ies.Name.Equals(et.EntitySet.FullName, StringComparison.InvariantCultureIgnoreCase)))
                         return false;
 
-                    if (_compareOptions.SSDL.IgnoreEntityTypes.Any(ies => ies.Name.Equals(et.FullName, StringComparison.InvariantCultureIgnoreCase)))
+                    if (_compareOptions.SSDL.IgnoreEntityTypes.Any(iet => iet.Name.Equals(et.FullName, StringComparison.InvariantCultureIgnoreCase)))
                         return false;
 
                     // The entity is reported when no loaded database table has its schema and

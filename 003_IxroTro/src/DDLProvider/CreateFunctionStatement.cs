@@ -33,9 +33,9 @@ namespace IxroTro.DDLProvider
 
             sb.Append("/* Create Function " + NameTools.QualifyTableName(this.SchemaName, this.FunctionName) + " (");
             string cs = "";
-            foreach (ProcedureParameter tc in _parameters)
+            foreach (ProcedureParameter parameter in _parameters)
             {
-                sb.Append(cs + tc.GetDDLCode());
+                sb.Append(cs + parameter.GetDDLCode());
                 cs = ", ";
             }
 

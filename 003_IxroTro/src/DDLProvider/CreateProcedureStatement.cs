@@ -32,9 +32,9 @@ namespace IxroTro.DDLProvider
             // The opening marker here is closed at the end of the last appended line.
             sb.Append("/* Create Procedure " + NameTools.QualifyTableName(this.SchemaName, this.ProcedureName) + " (");
             string cs = "";
-            foreach (ProcedureParameter tc in _parameters)
+            foreach (ProcedureParameter parameter in _parameters)
             {
-                sb.Append(cs + tc.GetDDLCode());
+                sb.Append(cs + parameter.GetDDLCode());
                 cs = ", ";
             }
 
