@@ -334,8 +334,8 @@ namespace DradeTec
                 if (csdlSubjectSetNode != null)
                     userSubjectSetName = csdlSubjectSetNode.GetAttribute("Name");
                 
-                string ssdlPrincipalRole = ssdlAssociation.SelectSingleNode("ssdl:End[@Role=../ssdl:ReferentialConstraint/ssdl:Principal/@Role]/@Multiplicity", _nsm).InnerText;
-                string ssdlDependentRole = ssdlAssociation.SelectSingleNode("ssdl:End[@Role=../ssdl:ReferentialConstraint/ssdl:Dependent/@Role]/@Multiplicity", _nsm).InnerText;
+                string principalMultiplicity = ssdlAssociation.SelectSingleNode("ssdl:End[@Role=../ssdl:ReferentialConstraint/ssdl:Principal/@Role]/@Multiplicity", _nsm).InnerText;
+                string dependentMultiplicity = ssdlAssociation.SelectSingleNode("ssdl:End[@Role=../ssdl:ReferentialConstraint/ssdl:Dependent/@Role]/@Multiplicity", _nsm).InnerText;
 
                 // A junction table gets no conceptual type of its own. The link is rebuilt as a
                 // many-to-many between the referenced table and the table on the junction's other
@@ -363,8 +363,8 @@ namespace DradeTec
 
                     // In a many-to-many both ends are "*", whatever multiplicities the two store
                     // associations have.
-                    ssdlPrincipalRole = "*";
-                    ssdlDependentRole = "*";
+                    principalMultiplicity = "*";
+                    dependentMultiplicity = "*";
                 }
 
                 // If either conceptual type is missing, the association is skipped silently and
@@ -413,8 +413,8 @@ namespace DradeTec
 
                     if (newAssoc)
                     {
-                        CreateCSDLAssocEndpoint(userPrincipalRoleName, qualifiedCSDLReferencedTypeName, ssdlPrincipalRole, csdlAssoc);
-                        CreateCSDLAssocEndpoint(userDependentRoleName, qualifiedCSDLSubjectTypeName, ssdlDependentRole, csdlAssoc);
+                        CreateCSDLAssocEndpoint(userPrincipalRoleName, qualifiedCSDLReferencedTypeName, principalMultiplicity, csdlAssoc);
+                        CreateCSDLAssocEndpoint(userDependentRoleName, qualifiedCSDLSubjectTypeName, dependentMultiplicity, csdlAssoc);
 
                         // A conceptual ReferentialConstraint is added only for a one-to-many whose
                         // foreign key partly overlaps the dependent's key. Junction links never
@@ -425,8 +425,8 @@ namespace DradeTec
                         if (isPK && secondaryType == null)
                         {
                             //Partial PK Referential Constraint
-                            XmlElement ssdlReferentialConstraint = _edmxFile.CreateElement("ReferentialConstraint", _edmNSURI);
-                            csdlAssoc.AppendChild(ssdlReferentialConstraint);
+                            XmlElement csdlReferentialConstraint = _edmxFile.CreateElement("ReferentialConstraint", _edmNSURI);
+                            csdlAssoc.AppendChild(csdlReferentialConstraint);
                             XmlNodeList ssdlPrincipalProperties = ssdlAssociation.SelectNodes("ssdl:ReferentialConstraint/ssdl:Principal/ssdl:PropertyRef", _nsm);
                             List<string> principalColumns = GetCSDLConstraintColumnListFromSSDL(ssdlPrincipalProperties);
                             XmlNodeList ssdlDependentProperties = ssdlAssociation.SelectNodes("ssdl:ReferentialConstraint/ssdl:Dependent/ssdl:PropertyRef", _nsm);
@@ -434,11 +434,11 @@ namespace DradeTec
 
                             XmlElement csdlPrincipal = _edmxFile.CreateElement("Principal", _edmNSURI);
                             csdlPrincipal.SetAttribute("Role", userPrincipalRoleName);
-                            ssdlReferentialConstraint.AppendChild(csdlPrincipal);
+                            csdlReferentialConstraint.AppendChild(csdlPrincipal);
                             EDMXUtils.AddConstraintColumns(_edmxFile, csdlPrincipal, principalColumns, _edmNSURI);
                             XmlElement csdlDependent = _edmxFile.CreateElement("Dependent", _edmNSURI);
                             csdlDependent.SetAttribute("Role", userDependentRoleName);
-                            ssdlReferentialConstraint.AppendChild(csdlDependent);
+                            csdlReferentialConstraint.AppendChild(csdlDependent);
                             EDMXUtils.AddConstraintColumns(_edmxFile, csdlDependent, dependentColumns, _edmNSURI);
 
                         }

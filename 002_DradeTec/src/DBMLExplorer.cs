@@ -39,14 +39,14 @@ namespace DradeTec
                 XmlDocument dbmlFile = DBMLFile.LoadDBMLFile(documentFileName, out nsm);
 
                 bool connectionStringChanged = false;
-                string serverVersionId = null;
+                string connectString = null;
                 DBServerVersion serverVersion = DBServerVersion.Unknown;
                 XmlElement dbmlConnection = (XmlElement)dbmlFile.DocumentElement.SelectSingleNode("dbml:Connection", nsm);
                 if (dbmlConnection == null)
                 {
                     // A diagram with no Connection element still goes to validation, with this
                     // placeholder as its string.
-                    serverVersionId = "unknown";
+                    connectString = "unknown";
                 }
                 else
                 {
@@ -59,15 +59,15 @@ namespace DradeTec
                         //Read the string from that file
                         string settingsObjectAndPropertyName = dbmlConnection.GetAttribute("SettingsObjectName") + "." + dbmlConnection.GetAttribute("SettingsPropertyName");
                         ProjectConfigFile configFile = new ProjectConfigFile(applicationObject, projectItem.ContainingProject);
-                        serverVersionId = configFile.GetConnectionString(settingsObjectAndPropertyName);
+                        connectString = configFile.GetConnectionString(settingsObjectAndPropertyName);
                     }
                     else
                     {
-                        serverVersionId = dbmlConnection.GetAttribute("ConnectionString");
+                        connectString = dbmlConnection.GetAttribute("ConnectionString");
                     }
                 }
 
-                if (!DBTools.ValidateConnectString(ref serverVersionId, out connectionStringChanged, out serverVersion, projectFolder))
+                if (!DBTools.ValidateConnectString(ref connectString, out connectionStringChanged, out serverVersion, projectFolder))
                 {   //get a checked connection
                     MessageBox.Show("Unable to connect to the database.\r\n", AddinSettings.Settings.AppName);
                     return;
@@ -78,7 +78,7 @@ namespace DradeTec
                 {   //update the connection string if we have new login information
                     dbmlConnection = (XmlElement)dbmlFile.DocumentElement.SelectSingleNode("dbml:Connection", nsm);
                     if (dbmlConnection != null)
-                        dbmlConnection.SetAttribute("ConnectionString", serverVersionId);
+                        dbmlConnection.SetAttribute("ConnectionString", connectString);
                 }
 
                 License license = License.GetLicense();

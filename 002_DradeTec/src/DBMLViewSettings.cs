@@ -90,18 +90,18 @@ namespace DradeTec
 
         private List<string> GetSelectedEntities(TreeNodeCollection nodes)
         {
-            List<string> searchString = new List<string>();
+            List<string> selectedEntities = new List<string>();
             foreach (TreeNode tn in nodes)
             {
                 // The data context root uses a different image key and is never saved; subtypes
                 // use Table and are saved.
                 if (tn.ImageKey == NodeTypeCodes.Table && tn.Checked)
                 {
-                    searchString.Add(tn.Name);
+                    selectedEntities.Add(tn.Name);
                 }
-                searchString.AddRange(GetSelectedEntities(tn.Nodes));
+                selectedEntities.AddRange(GetSelectedEntities(tn.Nodes));
             }
-            return searchString;
+            return selectedEntities;
         }
 
         private void tvwDBML_AfterCheck(object sender, TreeViewEventArgs e)

@@ -445,17 +445,17 @@ namespace DradeTec
             { // entity is of interest
               // Keys must be unique, so equal positions are nudged by 0.01. Example: two shapes at
               // 2.5 get keys 2.5 and 2.51, and the first one met sorts first.
-              decimal ypos = bounds.X; // sort classes by horizontal position (increasing order):
-              while (xSorted.ContainsKey(ypos))
-                ypos += 0.01m;
+              decimal sortKey = bounds.X; // sort classes by horizontal position (increasing order):
+              while (xSorted.ContainsKey(sortKey))
+                sortKey += 0.01m;
 
-              xSorted.Add(ypos, _classShape);
+              xSorted.Add(sortKey, _classShape);
 
-              ypos = bounds.Y; // sort classes by vertical position (increasing order):
-              while (ySorted.ContainsKey(ypos))
-                ypos += 0.01m;
+              sortKey = bounds.Y; // sort classes by vertical position (increasing order):
+              while (ySorted.ContainsKey(sortKey))
+                sortKey += 0.01m;
 
-              ySorted.Add(ypos, _classShape);
+              ySorted.Add(sortKey, _classShape);
 
             }
           }

@@ -38,10 +38,10 @@ namespace DradeTec
                 
                 // Only the first |DataDirectory| is replaced. The 15 below is the length of
                 // "|DataDirectory|".
-                int lastIndex = connectString.IndexOf("|DataDirectory|", StringComparison.InvariantCultureIgnoreCase);
+                int dataDirectoryIndex = connectString.IndexOf("|DataDirectory|", StringComparison.InvariantCultureIgnoreCase);
                 // App_Data is assumed to sit directly beside the project file.
                 string appDataPath = Path.Combine(Path.GetDirectoryName(projectPath), "App_Data");
-                connectString = connectString.Substring(0, lastIndex) + appDataPath + connectString.Substring(lastIndex + 15);
+                connectString = connectString.Substring(0, dataDirectoryIndex) + appDataPath + connectString.Substring(dataDirectoryIndex + 15);
             }
 
             bool connected = false;

@@ -242,7 +242,7 @@ namespace DradeTec
             rootNode.SelectedImageKey = rootNode.ImageKey;
             this.tvwSSDL.Nodes.Add(rootNode);
             int unmappedEntities = 0;
-            int j2me = 0;
+            int junctionTables = 0;
             foreach (XmlElement ee in edmxRoot.SelectNodes("edmx:Runtime/edmx:StorageModels/ssdl:Schema/ssdl:EntityContainer/ssdl:EntitySet", _nsm))
             {
                 string entitySetName = ee.GetAttribute("Name");
@@ -281,12 +281,12 @@ namespace DradeTec
                     }
                     else 
                     {
-                        j2me ++;
+                        junctionTables ++;
                     }
                 }
             }
             // Both counts cover unmapped sets only. Mapped sets are not counted.
-            this._output.OutputString("Found " + unmappedEntities.ToString() + " unmapped SSDL entity sets. (" + j2me.ToString() + " many-to-many junction tables)\r\n");
+            this._output.OutputString("Found " + unmappedEntities.ToString() + " unmapped SSDL entity sets. (" + junctionTables.ToString() + " many-to-many junction tables)\r\n");
             // With nothing listed, checkboxes are turned off so the placeholder root cannot be
             // checked.
             if (rootNode.Nodes.Count == 0)

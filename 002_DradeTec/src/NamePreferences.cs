@@ -164,10 +164,10 @@ namespace DradeTec
             System.IO.FileAttributes? fileAttributes = IOExtensions.MakeFileWriteable(this.FileName);
 
             XmlSerializer serializer = new XmlSerializer(typeof(NamePreferences));
-            System.IO.FileStream streamReader = new System.IO.FileStream(this.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-            serializer.Serialize(streamReader, this);
-            streamReader.Flush();
-            streamReader.Close();
+            System.IO.FileStream writeStream = new System.IO.FileStream(this.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+            serializer.Serialize(writeStream, this);
+            writeStream.Flush();
+            writeStream.Close();
 
             IOExtensions.SetAttributes(this.FileName, fileAttributes);
 

@@ -110,7 +110,7 @@ namespace DradeTec
             InterfaceGenerator interfaceGen, string containingNamespace, string codeLanguage)
         {
             int numberOfGeneratedClasses = 0;
-            int numberOfPartialClasses = 0;
+            int elementCount = 0;
 
             foreach (CodeElement element in codeElements)
             {
@@ -130,9 +130,9 @@ namespace DradeTec
                         {
                             if (partialClass.IsEntityClass())
                             {
-                                if (numberOfPartialClasses == 0)
+                                if (elementCount == 0)
                                 {
-                                    numberOfPartialClasses = codeElements.Count;
+                                    elementCount = codeElements.Count;
                                 }
                                 numberOfGeneratedClasses++;
                                 EnumerateMembers(partialClass, interfaceGen, containingNamespace, codeLanguage);
@@ -144,9 +144,9 @@ namespace DradeTec
                     {
                         if (codeClass.IsEntityClass())
                         {
-                            if (numberOfPartialClasses == 0)
+                            if (elementCount == 0)
                             {
-                                numberOfPartialClasses = codeElements.Count;
+                                elementCount = codeElements.Count;
                             }
                             numberOfGeneratedClasses++;
                             EnumerateMembers(codeClass, interfaceGen, containingNamespace, codeLanguage);
@@ -154,12 +154,12 @@ namespace DradeTec
 
                         }
                     }
-                    if (numberOfPartialClasses > 0 && numberOfGeneratedClasses > 0)
+                    if (elementCount > 0 && numberOfGeneratedClasses > 0)
                     {
                         // The maximum is kept above the value: with 5 elements and 2 classes done
                         // it shows 2 of 5; with 5 done it shows 5 of 6, so the bar never reads
                         // complete here.
-                        StatusBarExt.SetProgress(_status, true, _status.Text, numberOfGeneratedClasses, numberOfPartialClasses > numberOfGeneratedClasses ? numberOfPartialClasses : numberOfGeneratedClasses + 1);
+                        StatusBarExt.SetProgress(_status, true, _status.Text, numberOfGeneratedClasses, elementCount > numberOfGeneratedClasses ? elementCount : numberOfGeneratedClasses + 1);
                     }
                 }
                 else if (element.Kind == vsCMElement.vsCMElementNamespace)

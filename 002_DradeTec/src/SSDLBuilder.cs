@@ -646,16 +646,16 @@ namespace DradeTec
 					prefix = csdlParentType;
 				else
 					prefix = null;
-				XmlNodeList parentverticalsations = parentCSDLType.SelectNodes("edm:Key/edm:PropertyRef", _nsm);
-				this.CreateMapEndpoint(assocSetMapping, csdlParentType, parentverticalsations, prefix);
+				XmlNodeList keyPropertyRefs = parentCSDLType.SelectNodes("edm:Key/edm:PropertyRef", _nsm);
+				this.CreateMapEndpoint(assocSetMapping, csdlParentType, keyPropertyRefs, prefix);
 
 				string csdlReferencedType = referencedCSDLType.GetAttribute("Name");
 				if (useRefPrefix)
 					prefix = csdlReferencedType;
 				else
 					prefix = null;
-				parentverticalsations = referencedCSDLType.SelectNodes("edm:Key/edm:PropertyRef", _nsm);
-				this.CreateMapEndpoint(assocSetMapping, csdlReferencedType, parentverticalsations, prefix);
+				keyPropertyRefs = referencedCSDLType.SelectNodes("edm:Key/edm:PropertyRef", _nsm);
+				this.CreateMapEndpoint(assocSetMapping, csdlReferencedType, keyPropertyRefs, prefix);
 			}
 			return assocSetMapping;
 		    }

@@ -235,14 +235,14 @@ namespace DradeTec
                             tableName = ent.Substring(defaultSchemaNS.Length + 1);
 
                         // This is the cache key, and the name DocumentationBase is created with.
-                        string copyOfTable = schemaName + "." + tableName;
+                        string qualifiedTableName = schemaName + "." + tableName;
 
                         DocumentationBase tableDescription = null;
-                        if (docInfo.Keys.Contains(copyOfTable))
-                            tableDescription = docInfo[copyOfTable];
+                        if (docInfo.Keys.Contains(qualifiedTableName))
+                            tableDescription = docInfo[qualifiedTableName];
                         else
                         {
-                            tableDescription = new DocumentationBase(copyOfTable, docPrefs);
+                            tableDescription = new DocumentationBase(qualifiedTableName, docPrefs);
                             docInfo.Add(tableDescription.TableName, tableDescription);
                         }
 
@@ -531,8 +531,8 @@ namespace DradeTec
             {
                 if (codeElement.Kind == vsCMElement.vsCMElementNamespace)
                 {
-                    CodeNamespace costumeNamespace = (CodeNamespace)codeElement;
-                    return costumeNamespace.Name;
+                    CodeNamespace codeNamespace = (CodeNamespace)codeElement;
+                    return codeNamespace.Name;
                 }
             }
             return null;
@@ -573,8 +573,8 @@ namespace DradeTec
                 }
                 else if (codeElement.Kind == vsCMElement.vsCMElementNamespace)
                 {
-                    CodeNamespace costumNamespace = (CodeNamespace)codeElement;
-                    ParseCodeAndGetDocumentation(costumNamespace.Members, documentationInfo,codeInserts, dbmlFile, nsm, docPrefs, output, status);
+                    CodeNamespace codeNamespace = (CodeNamespace)codeElement;
+                    ParseCodeAndGetDocumentation(codeNamespace.Members, documentationInfo,codeInserts, dbmlFile, nsm, docPrefs, output, status);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(codeElement);
                 }
             }

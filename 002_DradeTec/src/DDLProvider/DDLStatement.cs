@@ -166,7 +166,7 @@ namespace DradeTec.DDLProvider {
 
     public override string GetDDLCode() {
 
-      string tableName = "Alter Table " + NameTools.QualifyTableName(this.SchemaName, this.TableName) +" ";
+      string alterTableStatement = "Alter Table " + NameTools.QualifyTableName(this.SchemaName, this.TableName) +" ";
 
       StringBuilder sb = new StringBuilder();
       if (!string.IsNullOrEmpty(CommentText)) {
@@ -176,7 +176,7 @@ namespace DradeTec.DDLProvider {
       // Dropping first frees the names, so a column can be dropped and re-added with the same name
       // in one statement.
       if (_dropColumns.Count > 0) {
-        sb.Append(tableName + " drop column ");
+        sb.Append(alterTableStatement + " drop column ");
         string seperator = "";
         foreach (var dc in _dropColumns) {
           sb.Append(seperator + NameTools.EscapeName(dc.Name));
@@ -191,19 +191,19 @@ namespace DradeTec.DDLProvider {
         // Every column gets its own statement, since alter column takes one column only.
         separator = " alter column ";
         foreach (var dc in _changedColumns) {
-          sb.AppendLine(tableName + separator + NameTools.EscapeName(dc.Name) + " " + dc.DataType + ";");
+          sb.AppendLine(alterTableStatement + separator + NameTools.EscapeName(dc.Name) + " " + dc.DataType + ";");
         }
         // Checks and defaults go out as separate statements because alter column cannot carry
         // them; each gets a server-generated name.
         foreach (var cc in _changedColumns.Where(cc => cc.CheckConstraint != null)) {
-          sb.AppendLine(tableName + " add check (" + cc.CheckConstraint.GetDDLCode() + ");");
+          sb.AppendLine(alterTableStatement + " add check (" + cc.CheckConstraint.GetDDLCode() + ");");
           separator = ", ";
         }
 
         // The default value is inserted as written, so it must already be a valid T-SQL literal or
         // expression.
         foreach (var cc in _changedColumns.Where(cc => !string.IsNullOrEmpty(cc.DefaultValue))) {
-          sb.AppendLine(tableName + " add default " + cc.DefaultValue + " for " + cc.Name + ";");
+          sb.AppendLine(alterTableStatement + " add default " + cc.DefaultValue + " for " + cc.Name + ";");
           separator = ", ";
         }
       }
@@ -212,7 +212,7 @@ namespace DradeTec.DDLProvider {
       // New columns go after alterations, with default and check inline through
       // TableColumn.GetDDLCode.
       if (_addColumns.Count > 0) {
-        sb.Append(tableName + " add ");
+        sb.Append(alterTableStatement + " add ");
         string separator = "";
         foreach (var ac in _addColumns) {
           sb.Append(separator + ac.GetDDLCode());
