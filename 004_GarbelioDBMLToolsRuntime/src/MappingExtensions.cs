@@ -350,10 +350,10 @@ namespace Garbelio.DBMLTools.Runtime
             string name = null;
             NameTools.UnQualifyTableName(table.TableName, out schema, out name);
 
-            var addpkstmt = new AlterTableColsStatement() { SchemaName = schema, TableName = name };
-            addpkstmt.AddColumns.Add(new TableColumn() { Name = member.MappedName, DataType = member.DbType });
+            var addColumnStatement = new AlterTableColsStatement() { SchemaName = schema, TableName = name };
+            addColumnStatement.AddColumns.Add(new TableColumn() { Name = member.MappedName, DataType = member.DbType });
 
-            return addpkstmt.GetDDLCode();
+            return addColumnStatement.GetDDLCode();
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace GarbelioEDMXTools
             return end == null ? null : end.GetAttribute(attribute);
         }
 
-        internal string SetEndEntitySet(string role)
+        internal string EndEntitySetName(string role)
         {
             XmlElement end = XmlHelper.Children(Element, "End", Element.NamespaceURI).FirstOrDefault(e => e.GetAttribute("Role") == role);
             return end == null ? null : end.GetAttribute("EntitySet");
@@ -159,12 +159,12 @@ namespace GarbelioEDMXTools
 
         public ModelEntitySet FromEntitySet
         {
-            get { return Index.FindModelEntitySet(SetEndEntitySet(FromRoleName)); }
+            get { return Index.FindModelEntitySet(EndEntitySetName(FromRoleName)); }
         }
 
         public ModelEntitySet ToEntitySet
         {
-            get { return Index.FindModelEntitySet(SetEndEntitySet(ToRoleName)); }
+            get { return Index.FindModelEntitySet(EndEntitySetName(ToRoleName)); }
         }
 
         public ModelEntityType FromEntityType
@@ -253,12 +253,12 @@ namespace GarbelioEDMXTools
 
         public StoreEntitySet FromEntitySet
         {
-            get { return Index.FindStoreEntitySet(SetEndEntitySet(FromRoleName)); }
+            get { return Index.FindStoreEntitySet(EndEntitySetName(FromRoleName)); }
         }
 
         public StoreEntitySet ToEntitySet
         {
-            get { return Index.FindStoreEntitySet(SetEndEntitySet(ToRoleName)); }
+            get { return Index.FindStoreEntitySet(EndEntitySetName(ToRoleName)); }
         }
 
         public StoreEntityType FromEntityType
