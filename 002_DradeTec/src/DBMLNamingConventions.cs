@@ -248,7 +248,7 @@ namespace DradeTec
 
                         foreach (XmlElement col in table.SelectNodes("dbml:Type/dbml:Column", xmlNSMgr))
                         {
-                            string oldmemberName = (string)col.GetAttribute("Member");
+                            string oldmemberName = col.GetAttribute("Member");
                             string name = col.GetAttribute("Name");
                             // A column without a Member attribute uses its Name as the property
                             // name.
@@ -373,7 +373,7 @@ namespace DradeTec
 
                             if (!cOne)
                             {
-                                XmlElement member = (XmlElement)association.OwnerElement;
+                                XmlElement member = association.OwnerElement;
                                 string memberTypeName = member.GetAttribute("Type");
                                 string memberOtherKey = member.GetAttribute("OtherKey");
 

@@ -85,8 +85,7 @@ namespace DradeTec
                         typeName = string.Empty;
                         break;
                 }
-                string theName = QualifiedName + typeName;
-                return theName;
+                return QualifiedName + typeName;
             }
             private set
             {

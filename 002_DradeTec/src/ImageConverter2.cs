@@ -36,7 +36,7 @@ namespace DradeTec
         /// <returns>An Image object.</returns>
         public static System.Drawing.Image IPictureToImage(stdole.StdPicture picture)
         {
-            return (Image)GetPictureFromIPicture(picture);
+            return GetPictureFromIPicture(picture);
         }
 
         /// <summary>

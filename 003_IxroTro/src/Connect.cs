@@ -471,7 +471,7 @@ namespace IxroTro
             TraceLog.WriteLog("button/menu: " + (button!=null ? button.Caption : "null") + ", " + (button!=null ? button.DescriptionText : string.Empty) + " " + (bitmap==null ? "no bitmap" : bitmap.Size.ToString()));
 
             // the following lines convert "Magenta" transparent backgrounds of 16x16 bmps into proper transparent images.
-            pic = ImageConverter2.ImageToIpicture((Bitmap)bitmap);
+            pic = ImageConverter2.ImageToIpicture(bitmap);
             button.Picture = (stdole.StdPicture)pic;
             // The mask is only built for versions below 10. A failure there is logged and ignored,
             // so the button keeps its picture without transparency.
@@ -479,7 +479,7 @@ namespace IxroTro
             {
                 try
                 {
-                    mask = ImageConverter2.GetIPictureDispMask((Bitmap)bitmap, Color.White, Color.Black, Color.Fuchsia);
+                    mask = ImageConverter2.GetIPictureDispMask(bitmap, Color.White, Color.Black, Color.Fuchsia);
                     button.Mask = (stdole.StdPicture)mask;
                     TraceLog.WriteLog("Mask: " + ((stdole.Picture)button.Mask).Handle.ToString());
                 }

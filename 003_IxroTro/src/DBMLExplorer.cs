@@ -147,13 +147,10 @@ namespace IxroTro
       var dom = LoadDBMLFile(fileName, out nsm);
       var entries = new List<string>();
 
-      XmlElement table;
       string tableName;
       string entityName;
-      foreach (XmlElement el in dom.DocumentElement.SelectNodes("dbml:Table", nsm))
+      foreach (XmlElement table in dom.DocumentElement.SelectNodes("dbml:Table", nsm))
       {
-        table = (XmlElement)el;
-
         tableName = table.GetAttribute("Name");
         entityName = ((XmlElement)table.SelectSingleNode("dbml:Type", nsm)).GetAttribute("Name");
         entries.Add(entityName + " : " + tableName);

@@ -145,7 +145,7 @@ namespace IxroTro
                         //rename all associations of the old entity set name to new set name.
                         foreach (XmlElement atnode in (DBMLDoc.DocumentElement.SelectNodes("//dbml:Association[@Member='" + entitySetName + "' or @Name='" + entitySetName + "']", NameSpaceManager)))
                         {
-                            ((XmlElement)atnode).SetAttribute("Member", newEntitySetName);
+                            atnode.SetAttribute("Member", newEntitySetName);
                         }
                     }
 
@@ -316,7 +316,7 @@ namespace IxroTro
                     {
                         // One-sided association; for a many side, the matching association in the
                         // other table is checked to decide whether it is effectively single.
-                        bool isSingleAssociation = (((XmlElement)associationName.OwnerElement).GetAttribute("Cardinality").Equals("One", StringComparison.InvariantCultureIgnoreCase));
+                        bool isSingleAssociation = (associationName.OwnerElement.GetAttribute("Cardinality").Equals("One", StringComparison.InvariantCultureIgnoreCase));
 
                         //if association isn't singular, see if linked table also lacks a singularity
                         if (!isSingleAssociation)

@@ -701,12 +701,12 @@ namespace IxroTro {
 
                 // The user's choices in the dialog are applied through the Create flags on
                 // dbTables.
-                int grandTotal = dbTables.Where(t => t.IsNew && t.Create).Select(tbl => tbl).Count();
+                int grandTotal = dbTables.Where(t => t.IsNew && t.Create).Count();
                 if (grandTotal > 0) {
                     StatusBarExt.SetProgress(status, true, status.Text, 0, grandTotal);
                 }
                 int current = 0;
-                foreach (DBTable tbl in dbTables.Where(t => t.IsNew && t.Create).Select(tbl => tbl)) {
+                foreach (DBTable tbl in dbTables.Where(t => t.IsNew && t.Create)) {
                     //Also inserts the new dbml:Table tbl into the dbml. If name preferences indicate eliminating prefixes and suffixes, then this is done in AddToDBML, so the dataContextMemberName will be different from tbl.EntityClassName.
                     string dataContextMemberName = null;
                     string entityClassName = null;
@@ -1171,8 +1171,7 @@ namespace IxroTro {
             // This returns true for the listed built-in type names and false for any other type
             // name.
             bool isClrType = false;
-            string fieldType = currentType;
-            switch (fieldType) {
+            switch (currentType) {
                 case "System.Data.Linq.Binary":
                 case "System.String":
                 case "System.Guid":

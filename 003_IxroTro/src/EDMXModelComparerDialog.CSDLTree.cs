@@ -356,8 +356,7 @@ namespace IxroTro
             }
             // Text is name, type description and, if a store side exists, "/" plus the store type,
             // e.g. "Id T/S". The tooltip repeats the part after the name.
-            TreeNode prNode =
-                new TreeNode(mmp.Name + " " + mmp.TypeDescription + (smp != null ? "/" + smp.DataTypeLongDescription : string.Empty))
+            return new TreeNode(mmp.Name + " " + mmp.TypeDescription + (smp != null ? "/" + smp.DataTypeLongDescription : string.Empty))
                 {
                     Tag = tag,
                     Name = mmp.Name,
@@ -365,31 +364,28 @@ namespace IxroTro
                     ImageKey = iconKey,
                     SelectedImageKey = iconKey
                 };
-            return prNode;
         }
 
         private TreeNode CreateCSDLETNode(ModelEntityType met)
         {
-            TreeNode etNode = new TreeNode(met.Name)
+            return new TreeNode(met.Name)
             {
                 Tag = met,
                 Name = met.Name,
                 ImageKey = TreeIcons.EntityType,
                 SelectedImageKey = TreeIcons.EntityType
             };
-            return etNode;
         }
 
         private TreeNode CreateCSDLESNode(ModelEntitySet mes)
         {
-            TreeNode esNode = new TreeNode(mes.Name)
+            return new TreeNode(mes.Name)
             {
                 Tag = mes,
                 Name = mes.Name,
                 ImageKey = TreeIcons.EntitySet,
                 SelectedImageKey = TreeIcons.EntitySet
             };
-            return esNode;
         }
 
         private void tvwCSDL_AfterCheck(object sender, TreeViewEventArgs e)

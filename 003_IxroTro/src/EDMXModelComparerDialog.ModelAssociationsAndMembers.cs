@@ -291,8 +291,7 @@ namespace IxroTro
         /// </summary>
         private void SetCSMemberProperties(GarbelioEDMXTools.ModelMemberProperty modelMember, GarbelioEDMXTools.StoreMemberProperty storeMember)
         {
-            GarbelioEDMXTools.CSDLType csdlType = storeMember.CSDLType;
-            modelMember.TypeName = csdlType.CLRTypeName;
+            modelMember.TypeName = storeMember.CSDLType.CLRTypeName;
             modelMember.Nullable = storeMember.Nullable;
             // IsKey is set only for members that do not belong to a complex type.
             if (modelMember.ModelComplexType == null)

@@ -78,7 +78,7 @@ namespace IxroTro {
             List<Tuple<ObjectStatusEnum, object, List<object>>> selectedObjects = new List<Tuple<ObjectStatusEnum, object, List<object>>>();
 
             foreach(TreeNode node in treeNodeCollection) {
-                string nodeName = (string)node.Name;
+                string nodeName = node.Name;
 
                 // A node named in braces, such as "{missing}", marks a status group; the status
                 // passes down to every descendant until another such node overrides it, and also

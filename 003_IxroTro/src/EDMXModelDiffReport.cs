@@ -104,8 +104,7 @@ namespace IxroTro
                 stylesheet.Transform(_reportData, xslArg, ms);
                 // The output bytes are decoded as UTF-8. Templates should emit UTF-8 so that
                 // non-ASCII names survive intact.
-                string transformed = Encoding.UTF8.GetString(ms.ToArray());
-                return transformed;
+                return Encoding.UTF8.GetString(ms.ToArray());
             }
             catch
             {

@@ -194,9 +194,7 @@ namespace IxroTro
             {
                 if (element.Kind == vsCMElement.vsCMElementNamespace)
                 {
-                    CodeNamespace namespaceElement = (CodeNamespace)element;
-                    string nameSpace = namespaceElement.Name;
-                    return nameSpace;
+                    return ((CodeNamespace)element).Name;
                 }
             }
             return null;

@@ -67,8 +67,7 @@ namespace Garbelio.DBMLTools.Runtime
                     throw new ArgumentException("Table not found: " + qualifiedTableName, "qualifiedTableName");
 
                 // The qualified table name is passed here, so the lookup uses the schema.
-                var spus = dbsc.spSpaceUsed(qualifiedTableName, "false");
-                ti.SpaceUsed = spus.FirstOrDefault();
+                ti.SpaceUsed = dbsc.spSpaceUsed(qualifiedTableName, "false").FirstOrDefault();
 
                 ti.Columns = DBColumn.GetTableColumns(dbsc, qualifiedTableName, dbServerVersion);
                 ti.Indexes = DBIndex.GetTableIndexes(dbsc, qualifiedTableName, dbServerVersion);

@@ -102,8 +102,7 @@ namespace Garbelio.DBMLTools.Runtime
                 // The cache is cleared only after the drop, so later calls reload the index list
                 // without the old key.
                 connection.ExecuteCommand(table.DropPKStatement());
-                var ci = connection.GetConnectionInfo();
-                ci.RemoveCachedTableInfo(table.TableName);
+                connection.GetConnectionInfo().RemoveCachedTableInfo(table.TableName);
             }
         }
 

@@ -257,8 +257,7 @@ namespace GarbelioEDMXTools
         {
             get
             {
-                string schema = GetAttribute("Schema") ?? Element.GetAttribute("Schema", EDMXFile.StoreNamespace);
-                return schema ?? String.Empty;
+                return GetAttribute("Schema") ?? Element.GetAttribute("Schema", EDMXFile.StoreNamespace) ?? String.Empty;
             }
             set { SetStoreAttribute("Schema", "Schema", value); }
         }
