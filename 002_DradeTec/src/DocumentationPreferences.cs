@@ -93,7 +93,7 @@ namespace DradeTec
 				if (!PersistConnectString)
 				{
 					this.ConnectString = null;
-					this.DBServerVersion = 0;
+					this.DBServerVersion = (int)IxroTro.DBServerVersion.Unknown;
 				}
 				// The attributes returned here are put back once the file is written.
 				var attributes = IOExtensions.MakeFileWriteable(this.FileName);

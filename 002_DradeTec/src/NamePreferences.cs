@@ -115,15 +115,15 @@ namespace DradeTec
 
                     // Zero means the element was missing in an older file, so it is filled with
                     // the same defaults as a new file uses.
-                    if (preferences.EntitySetPrefs.Pluralization == 0) preferences.EntitySetPrefs.Pluralization = PluralizationType.Pluralize;
-                    if (preferences.EntityTypePrefs.Pluralization == 0) preferences.EntityTypePrefs.Pluralization = PluralizationType.Singularize;
-                    if (preferences.PropertyPrefs.Pluralization == 0) preferences.PropertyPrefs.Pluralization = PluralizationType.None;
+                    if (preferences.EntitySetPrefs.Pluralization == PluralizationType.Unknown) preferences.EntitySetPrefs.Pluralization = PluralizationType.Pluralize;
+                    if (preferences.EntityTypePrefs.Pluralization == PluralizationType.Unknown) preferences.EntityTypePrefs.Pluralization = PluralizationType.Singularize;
+                    if (preferences.PropertyPrefs.Pluralization == PluralizationType.Unknown) preferences.PropertyPrefs.Pluralization = PluralizationType.None;
                     if (!preferences.EntitySetPrefs.DualLetterEndingToUpper.HasValue) preferences.EntitySetPrefs.DualLetterEndingToUpper = false;
                     if (!preferences.EntityTypePrefs.DualLetterEndingToUpper.HasValue) preferences.EntityTypePrefs.DualLetterEndingToUpper = false;
                     if (!preferences.PropertyPrefs.DualLetterEndingToUpper.HasValue) preferences.PropertyPrefs.DualLetterEndingToUpper = true;
-                    if (preferences.EntitySetPrefs.RegExUsage == 0) preferences.EntitySetPrefs.RegExUsage = RegExUsage.NoRegex;
-                    if (preferences.EntityTypePrefs.RegExUsage == 0) preferences.EntityTypePrefs.RegExUsage = RegExUsage.NoRegex;
-                    if (preferences.PropertyPrefs.RegExUsage == 0) preferences.PropertyPrefs.RegExUsage = RegExUsage.NoRegex;
+                    if (preferences.EntitySetPrefs.RegExUsage == RegExUsage.Unknown) preferences.EntitySetPrefs.RegExUsage = RegExUsage.NoRegex;
+                    if (preferences.EntityTypePrefs.RegExUsage == RegExUsage.Unknown) preferences.EntityTypePrefs.RegExUsage = RegExUsage.NoRegex;
+                    if (preferences.PropertyPrefs.RegExUsage == RegExUsage.Unknown) preferences.PropertyPrefs.RegExUsage = RegExUsage.NoRegex;
                     if (preferences.ProcedurePrefs == null)
                     {
                         preferences.ProcedurePrefs = new NamePreference()
@@ -142,7 +142,7 @@ namespace DradeTec
                     }
                     // Older files without NameBase default to CurrentName here, whereas new files
                     // default to DBObject.
-                    if (preferences.NameBase == 0) preferences.NameBase = NameBaseEnum.CurrentName;
+                    if (preferences.NameBase == NameBaseEnum.Unknown) preferences.NameBase = NameBaseEnum.CurrentName;
 
                     preferences.FileName = preferenceFile;
                     return preferences;

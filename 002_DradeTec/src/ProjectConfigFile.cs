@@ -43,7 +43,7 @@ namespace DradeTec
                     // loads then fail, and those failures are swallowed.
                     if (_configFile.Document == null)
                     {
-                        Window configWindow = _configFile.Open("{00000000-0000-0000-0000-000000000000}");
+                        Window configWindow = _configFile.Open(EnvDTE.Constants.vsViewKindPrimary);
                         _configFileName = _configFile.Document.FullName;
                         configWindow.Close(vsSaveChanges.vsSaveChangesNo);
                     }
@@ -74,8 +74,7 @@ namespace DradeTec
                     {
                         if (item != null)
                         {
-                            // This GUID is the EnvDTE kind for a physical file.
-                            if (item.Name != null && item.Kind == "{6BB5F8EE-4483-11D3-8BCF-00C04F8EC28C}")
+                            if (item.Name != null && item.Kind == EnvDTE.Constants.vsProjectItemKindPhysicalFile)
                             {
                                 if (item.Name.ToLower() == "app.config" || item.Name.ToLower() == "web.config")
                                 {
@@ -198,7 +197,7 @@ namespace DradeTec
                         IOExtensions.SetAttributes(_configFileName, attribs);
                         if (reopenConfigFile)
                         {
-                            _configFile.Open("{00000000-0000-0000-0000-000000000000}");
+                            _configFile.Open(EnvDTE.Constants.vsViewKindPrimary);
                         }
                     }
                 }

@@ -901,7 +901,7 @@ namespace DradeTec
             // doubled, and CRLF becomes a vbCrLf concatenation. For example, a"b becomes
             // <Name("a""b")> _ followed by a newline. The trailing " _" continues the attribute
             // onto the declaration line.
-            if (codeLanguage == "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}")//"VisualBasic")
+            if (codeLanguage == CodeLanguage.codeLanguageVB)
                 attribute = "<" + attributeName + "(\"" + text.Replace("\"", "\"\"").Replace("\r\n", "\" + vbCrLf + \"") + "\")> _\r\n";
             else
                 attribute = "[" + attributeName + "(\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\\r\\n") + "\")]\r\n";
@@ -913,7 +913,7 @@ namespace DradeTec
             string summary = null;
             // Every CRLF in the description begins a new comment line, so multi-line descriptions
             // stay inside the comment.
-            if(codeLanguage == "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}")//"VisualBasic")
+            if(codeLanguage == CodeLanguage.codeLanguageVB)
                 summary = "'''<doc><summary>" + text.Replace("\r\n", "\r\n'''") + "</summary></doc>";
             else
                 summary = "///<doc><summary>" + text.Replace("\r\n", "\r\n///") + "</summary></doc>";

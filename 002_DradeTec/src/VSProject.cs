@@ -25,9 +25,9 @@ namespace DradeTec {
             try {
                 // A project item's own Open is tried first; if it throws, the file is opened by
                 // path through ItemOperations with the same view GUID.
-                window = projectItem.Open("{00000000-0000-0000-0000-000000000000}");
+                window = projectItem.Open(EnvDTE.Constants.vsViewKindPrimary);
             } catch {
-                window = applicationObject.ItemOperations.OpenFile(fileName, "{00000000-0000-0000-0000-000000000000}");
+                window = applicationObject.ItemOperations.OpenFile(fileName, EnvDTE.Constants.vsViewKindPrimary);
             }
             // A null window is returned as is, without activating anything.
             if (window != null) {

@@ -110,7 +110,7 @@ namespace IxroTro
                 if (!this.PersistConnectString)
                 {
                     this.ConnectString = null;
-                    this.DBServerVersion = 0;
+                    this.DBServerVersion = (int)IxroTro.DBServerVersion.Unknown;
                 }
 
                 // The file's attributes are captured and made writable first, then restored after

@@ -590,7 +590,7 @@ namespace IxroTro
         {
             string att = null;
             // This language GUID selects Visual Basic syntax. Any other language gets C# syntax.
-            if (codeLanguage == "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}")
+            if (codeLanguage == CodeLanguage.codeLanguageVB)
             {
                 // In Visual Basic, quotes are doubled and line breaks become string concatenations
                 // with vbCrLf. The trailing " _" continues the attribute onto the next line.
@@ -608,7 +608,7 @@ namespace IxroTro
         private static string GetCodeComment(string text, string codeLanguage)
         {
             string com = null;
-            if (codeLanguage == "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}")
+            if (codeLanguage == CodeLanguage.codeLanguageVB)
             {
                 // Each line of the description gets the comment prefix. For example "a\r\nb"
                 // becomes '''<doc><summary>a, then '''b</summary></doc>.
