@@ -279,7 +279,7 @@ namespace DradeTec
                 xe_Parameter.SetAttribute("Type", param.CLRType);
                 xe_Parameter.SetAttribute("DbType", param.DBType);
 
-                // issue #119, we need parameter names to be valid c# identifiers. They cannot be an integer.
+                // Parameter names must be valid C# identifiers, which cannot start with a digit.
                 char c1 = param.EscapedParamName[0]; //peek at first character
                 // Only the first character is checked; a name such as 1st is written with
                 // Parameter set to _1st.

@@ -899,7 +899,8 @@ namespace IxroTro {
                         if (preferences.NewColumns) {
                             XmlElement colNode = dbmlFile.CreateElement("Column", nsm.LookupNamespace("dbml"));
                             string colMember = NameTools.MemberName(col.EscapedColName, namePreferences.PropertyPrefs, className, NameContextEnum.Column);
-                            //Fix #102
+                            // Linq-to-SQL needs the column name as the member name of a
+                            // generated key that is not an integer identity.
                             if (col.IsDBGenerated(preferences) && col.IsPrimaryKey && !namePreferences.Disable381883 && !preferences.Disable381883) {
                                 if (!col.DBType.ToLower().Contains("identity")
                                     || !(col.CLRType == "System.Int32" || col.CLRType == "System.Int16" || col.CLRType == "System.Int64" || col.CLRType == "System.Byte")) {
@@ -925,7 +926,7 @@ namespace IxroTro {
                             colNode.SetAttribute("Member", colMember);
                             colNode.SetAttribute("Type", col.CLRType);
                             colNode.SetAttribute("DbType", col.DBType);
-                            //Fix #130
+                            // A rowversion column is marked IsVersion, not IsDbGenerated.
                             if (col.DBType.ToLower().Contains("rowversion")) {
                                 colNode.SetAttribute("IsVersion", "true");
                             } else {
@@ -1007,7 +1008,8 @@ namespace IxroTro {
                             changed_dbGen = true;
                         }
 
-                        //Fix #102
+                        // Linq-to-SQL needs the column name as the member name of a
+                        // generated key that is not an integer identity.
                         if (col.IsDBGenerated(preferences) && col.IsPrimaryKey && !namePreferences.Disable381883 && !preferences.Disable381883) {
                             if (
                        !col.DBType.ToLower().Contains("identity")
