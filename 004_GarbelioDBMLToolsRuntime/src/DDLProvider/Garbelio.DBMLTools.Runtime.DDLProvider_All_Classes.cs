@@ -70,18 +70,18 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             // ParentColumns and ReferencedColumns are paired by position, so both lists must be
             // set, have the same length and follow the same order; a null list throws here.
             sb.Append("Alter Table " + NameTools.QualifyTableName(SchemaName, TableName) + " add constraint " + NameTools.EscapeName(ConstraintName) + " foreign key (");
-            var l = "";
+            var sep = "";
             foreach (var c in ParentColumns)
             {
-                sb.Append(l + NameTools.EscapeName(c));
-                l = ", ";
+                sb.Append(sep + NameTools.EscapeName(c));
+                sep = ", ";
             }
             sb.Append(") references " + NameTools.QualifyTableName(ReferencedTableSchema, ReferencedTableName) + " (");
-            l = "";
+            sep = "";
             foreach (var c in ReferencedColumns)
             {
-                sb.Append(l + NameTools.EscapeName(c));
-                l = ", ";
+                sb.Append(sep + NameTools.EscapeName(c));
+                sep = ", ";
             }
             sb.Append(");");
             return sb.ToString();
@@ -179,11 +179,11 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
 
             if (_primaryKeyMembers.Count > 0)
             {
-                var _s = "";
+                var sep = "";
                 foreach (TableColumn c in _primaryKeyMembers)
                 {
-                    sb.Append(_s + NameTools.EscapeName(c.Name));
-                    _s = ", ";
+                    sb.Append(sep + NameTools.EscapeName(c.Name));
+                    sep = ", ";
                 }
             }
 
@@ -219,11 +219,11 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             // table Orders with columns A,B gives IX_OrdersA_B. The same table and columns
             // therefore always give the same name, and creating it twice collides.
             sb.Append("Create Index " + NameTools.EscapeName("IX_" + TableName + string.Join("_", (from cn in _columns select cn.Name).ToArray())) + " on " + NameTools.QualifyTableName(SchemaName, TableName) + " (");
-            var l = "";
+            var sep = "";
             foreach (var cc in ( from cn in _columns select cn.Name ))
             {
-                sb.Append(l + NameTools.EscapeName(cc));
-                l = ", ";
+                sb.Append(sep + NameTools.EscapeName(cc));
+                sep = ", ";
             }
             sb.Append(");");
             return sb.ToString();
@@ -273,11 +273,11 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             if (_dropColumns.Count > 0)
             {
                 sb.Append(alterTableStatement + " drop column ");
-                var _s = "";
+                var sep = "";
                 foreach (TableColumn c in _dropColumns)
                 {
-                    sb.Append(_s + NameTools.EscapeName(c.Name));
-                    _s = ", ";
+                    sb.Append(sep + NameTools.EscapeName(c.Name));
+                    sep = ", ";
                 }
                 sb.AppendLine(";");
             }
@@ -286,10 +286,9 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             // text such as the DBType output.
             if (_changedColumns.Count > 0)
             {
-                string _s = " alter column ";
                 foreach (TableColumn c in _changedColumns)
                 {
-                    sb.AppendLine(alterTableStatement + _s + NameTools.EscapeName(c.Name) + " " + c.DataType + ";");
+                    sb.AppendLine(alterTableStatement + " alter column " + NameTools.EscapeName(c.Name) + " " + c.DataType + ";");
                 }
 
                 // Check and default constraints are re-added as separate statements after the
@@ -297,7 +296,6 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
                 foreach (TableColumn c in from cc in _changedColumns where cc.CheckConstraint != null select cc)
                 {
                     sb.AppendLine(alterTableStatement + " add check (" + c.CheckConstraint.GetDDLCode() + ");");
-                    _s = ", "; // doesn't matter which as the list now ends with ';'
                 }
 
                 foreach (TableColumn c in from cc in _changedColumns where !string.IsNullOrEmpty(cc.DefaultValue) select cc)
@@ -305,7 +303,6 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
                     // The column name is used here without EscapeName, unlike the other
                     // statements, and DefaultValue is inserted as raw SQL text.
                     sb.AppendLine(alterTableStatement + " add default " + c.DefaultValue + " for " + c.Name + ";");
-                    _s = ", "; // doesn't matter which as the list now ends with ';'
                 }
             }
 
@@ -314,11 +311,11 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
             if (_addColumns.Count > 0)
             {
                 sb.Append(alterTableStatement + " add ");
-                var _s= "";
+                var sep = "";
                 foreach (TableColumn c in _addColumns)
                 {
-                    sb.Append(_s + c.GetDDLCode());
-                    _s = ", ";
+                    sb.Append(sep + c.GetDDLCode());
+                    sep = ", ";
                 }
                 sb.AppendLine(";");
             }
