@@ -127,7 +127,7 @@ namespace IxroTro
                 if (fromMapping != null)
                 {
                     GarbelioEDMXTools.ModelEntitySet fromModelSet = fromMapping.ModelEntitySet;
-                    // The entity type is looked up before the null check on the model set at 109.
+                    // The entity type is looked up before the null check on the model set below.
                     // The checks below guard only the set, not the type.
                     GarbelioEDMXTools.ModelEntityType fromModelEntityType = fromMapping.EntityTypeFor(storeAssoc.FromEntitySet);
 

@@ -116,8 +116,8 @@ namespace IxroTro
 				if (incompleteColumns.Any(pk => pk.IsKey))
 				{
 					string commentString = "Table changes for " + NameTools.QualifyTableName(esObj.Schema, esObj.TableName) + " involve primary key changes. PK dropped and recreated.";
-					// The drop is queued after the ALTER for the columns, so the key is removed
-					// only after columns are altered.
+					// The drop is queued after the ALTER for the columns; the script still drops
+					// keys before it alters columns, as GetSQLDDL writes each kind in its order.
 					this.DDLProvider.CodeStatements.Add(new DropTablePKStatement
 					{
 						SchemaName = esObj.Schema,

@@ -165,7 +165,7 @@ namespace GarbelioEDMXTools
         }
 
         /// <summary>
-        /// Removes the ScalarProperty mappings and Conditions of a column.
+        /// Removes the ScalarProperty mappings of a column.
         /// </summary>
         internal void RemoveScalarProperties(StoreMemberProperty column)
         {
