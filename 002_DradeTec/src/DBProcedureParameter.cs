@@ -113,7 +113,6 @@ namespace DradeTec
                     case "image":
                     case "datetime":
                     case "bit":
-                    case "binary":
                     case "text":
                     case "tinyint":
                     case "smallint":
@@ -133,13 +132,14 @@ namespace DradeTec
 
                     case "decimal":
                     case "numeric":
-                        // Precision and scale are shown only when both are positive, so
-                        // decimal(10,0) is written as plain decimal.
-                        return "decimal" + ((this.Precision > 0 && this.Scale > 0) ? "(" + this.Precision + "," + this.Scale + ")" : "");
+                        // Precision and scale are written whenever precision is positive, so
+                        // decimal(10,0) keeps its precision.
+                        return "decimal" + ((this.Precision > 0) ? "(" + this.Precision + "," + this.Scale + ")" : "");
 
                     case "varbinary":
                     case "varchar":
                     case "char":
+                    case "binary":
                         if (this.MaxLength > 0) maxLength = "(" + this.MaxLength.ToString() + ")";
                         else if (this.MaxLength == -1) maxLength = "(max)";
                         return this.TypeName + maxLength;
