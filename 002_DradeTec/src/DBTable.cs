@@ -142,9 +142,9 @@ namespace DradeTec
         /// <returns>List of DBTable objects.</returns>
         public static List<DBTable> GetDBTables(DBSchemaDataContext dc, DBServerVersion dbServerVersion, bool includeTables, bool includeViews)
         {
-            // SQL Server 2005 and 2008 share the sys.objects and sys.schemas catalog; 2000 is read
-            // through the older system tables on the other branch.
-            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008)
+            // SQL Server 2005 and later, and Azure, share the sys.objects and sys.schemas catalog;
+            // 2000 is read through the older system tables on the other branch.
+            if (dbServerVersion == DBServerVersion.SQL2005 || dbServerVersion == DBServerVersion.SQL2008 || dbServerVersion == DBServerVersion.SQLAzure || dbServerVersion == DBServerVersion.SQL2012 || dbServerVersion == DBServerVersion.SQL2014)
             {
                 return (from tbl in dc.SysObjects
                         join sch in dc.SysSchemas
@@ -182,8 +182,8 @@ namespace DradeTec
             }
             else
             {
-                // Only the three listed server versions are read; any other value ends the call
-                // here rather than returning an empty list.
+                // Only the listed server versions are read; any other value ends the call here
+                // rather than returning an empty list.
                 throw new NotImplementedException("Unsupported database version.");
             }
 
