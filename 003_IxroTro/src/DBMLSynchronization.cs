@@ -387,7 +387,7 @@ namespace IxroTro {
                         if (string.IsNullOrEmpty(columnName)) {
                             columnName = NameTools.EscapeName(colMemberName);
                             output.OutputString("Column name for " + typeName + "." + colMemberName + " set to " + columnName + "\r\n");
-                            column.SetAttribute("Name", NameTools.EscapeName(columnName));
+                            column.SetAttribute("Name", columnName);
                             hasChanged = true;
                         }
                         if (string.IsNullOrEmpty(colDbType)) {
