@@ -696,7 +696,7 @@ namespace DradeTec
 
                                 if (modelColumnName != col.ColName) differences = true;
                                 if (modelColumnType != col.CLRType) differences = true;
-                                if (modelColumnDbType != col.DBType) differences = true;
+                                if (!modelColumnDbType.Equals(col.DBType, StringComparison.InvariantCultureIgnoreCase)) differences = true;
                                 bool modelColumnIsNullable = xe_Column.GetAttribute("CanBeNull") == "true";
                                 if (modelColumnIsNullable != col.IsNullable) differences = true;
 
