@@ -75,10 +75,9 @@ namespace IxroTro.DDLProvider
                     cs = ", ";
                 }
 
-                // Unlike the other places, the column name here is not passed through EscapeName.
                 foreach (TableColumn tc in _changedColumns.Where(cc => !String.IsNullOrEmpty(cc.DefaultValue)))
                 {
-                    sb.AppendLine(s + " add default " + tc.DefaultValue + " for " + tc.Name + ";");
+                    sb.AppendLine(s + " add default " + tc.DefaultValue + " for " + NameTools.EscapeName(tc.Name) + ";");
                     cs = ", ";
                 }
             }

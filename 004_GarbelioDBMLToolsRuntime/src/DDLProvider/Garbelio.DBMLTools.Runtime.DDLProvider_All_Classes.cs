@@ -300,9 +300,8 @@ namespace Garbelio.DBMLTools.Runtime.DDLProvider
 
                 foreach (TableColumn c in from cc in _changedColumns where !string.IsNullOrEmpty(cc.DefaultValue) select cc)
                 {
-                    // The column name is used here without EscapeName, unlike the other
-                    // statements, and DefaultValue is inserted as raw SQL text.
-                    sb.AppendLine(alterTableStatement + " add default " + c.DefaultValue + " for " + c.Name + ";");
+                    // DefaultValue is inserted as raw SQL text.
+                    sb.AppendLine(alterTableStatement + " add default " + c.DefaultValue + " for " + NameTools.EscapeName(c.Name) + ";");
                 }
             }
 
