@@ -37,6 +37,10 @@ BEGIN
     WHERE o.[CustomerID] = @CustomerID;
 END
 GO
+CREATE PROCEDURE [dbo].[SetOrderHash] @Amount decimal(10,0), @Hash binary(16)
+AS
+SELECT @Amount AS [Amount], @Hash AS [Hash];
+GO
 INSERT INTO [dbo].[Customer] ([Name], [Email]) VALUES (N'Alice', 'alice@example.org');
 INSERT INTO [dbo].[Customer] ([Name], [Email]) VALUES (N'Bob', NULL);
 INSERT INTO [Sales].[Order] ([CustomerID], [Total], [Shipped]) VALUES (1, 12.50, 1);

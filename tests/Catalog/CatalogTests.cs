@@ -88,6 +88,8 @@ namespace Tests.Catalog
             var tables = DBTable.GetDBTables(cs, Version, true, true);
             Assert.Equal("People who order", tables.Single(t => t.TableName == "Customer").DescriptionText);
             Assert.Equal(new[] { "CustomerOrders" }, tables.Where(t => t.IsView).Select(t => t.TableName));
+            // A 2012 server, as DBTools.ValidateConnectString accepts it, is read through the same catalog views.
+            Assert.Equal(tables.Select(t => t.TableName), DBTable.GetDBTables(cs, DBServerVersion.SQL2012, true, true).Select(t => t.TableName));
         }
 
         [Fact]
@@ -98,6 +100,8 @@ namespace Tests.Catalog
             Assert.Equal(new[] { "dbo.GetCustomerOrders.@CustomerID int" }, procedure.Parameters.Select(p => p.FullName + " " + p.DBType));
             Assert.False(procedure.IsComposable);
             Assert.Null(procedure.ReturnType);
+            // decimal(10,0) keeps its precision and binary its length: plain decimal and binary would be decimal(18,0) and binary(1).
+            Assert.Equal(new[] { "decimal(10,0)", "binary(16)" }, DBProcedure.GetProcedures(cs, Version).Single(p => p.ProcedureName == "SetOrderHash").Parameters.Select(p => p.DBType));
 
             XmlDocument model = new XmlDocument();
             model.LoadXml("<Database xmlns=\"" + Dbml + "\" />");
@@ -110,6 +114,12 @@ namespace Tests.Catalog
             Assert.Equal("dbo.GetCustomerOrders", (string)function.Attribute("Name"));
             Assert.Equal(new[] { "CustomerID int" }, function.Elements(Dbml + "Parameter").Select(p => (string)p.Attribute("Name") + " " + (string)p.Attribute("DbType")));
             Assert.Equal(new[] { "OrderID", "Total", "Name" }, function.Element(Dbml + "ElementType").Elements(Dbml + "Column").Select(c => (string)c.Attribute("Name")));
+
+            // The designer writes result column types in its own case; that is no change.
+            XmlElement column = (XmlElement)model.SelectSingleNode("//dbml:Column", nsm);
+            column.SetAttribute("DbType", column.GetAttribute("DbType").ToUpper());
+            string oldSignature, newSignature, errorMessage;
+            Assert.False(procedure.HasChanged(model, nsm, (XmlElement)model.SelectSingleNode("dbml:Database/dbml:Function", nsm), cs, out oldSignature, out newSignature, out errorMessage));
         }
 
         /// <summary>Runs the sync job as its command does once past the protection check, without its dialogs.</summary>
@@ -182,8 +192,11 @@ namespace Tests.Catalog
             string dbml = CopySample("Catalog.dbml");
             XDocument model = XDocument.Load(dbml);
             model.Root.Elements(Dbml + "Table").Single(t => (string)t.Attribute("Name") == "Sales.[Order]").Remove();
+            // A column with no name, whose member is a keyword, is given the escaped member name.
+            model.Root.Element(Dbml + "Table").Element(Dbml + "Type").Add(new XElement(Dbml + "Column", new XAttribute("Member", "Key"), new XAttribute("Type", "System.Int32"), new XAttribute("DbType", "Int")));
             model.Save(dbml);
             RunSync(dbml, true, true, "dbo.CustomerOrders");
+            Assert.Equal("[Key]", (string)XDocument.Load(dbml).Descendants(Dbml + "Column").Single(c => (string)c.Attribute("Member") == "Key").Attribute("Name"));
 
             string ddl = File.ReadAllText(Directory.GetFiles(Path.GetDirectoryName(dbml), "Catalog.dbml_*.ddl.sql").Single());
             Assert.Contains("Drop Table Sales.[Order];", ddl);

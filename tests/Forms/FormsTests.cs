@@ -173,6 +173,32 @@ namespace Tests.Forms
             Assert.Contains("Alter Table dbo.Customer  alter column Email varchar(100);", ddl);
         }
 
+        [Fact]
+        public void ModelComparer_ScriptsTheDefaultOfAChangedColumnForItsEscapedName()
+        {
+            // A table of this test's own, whose column name needs brackets; the storage model gives the column a default.
+            string connectString = "Data Source=" + Environment.GetEnvironmentVariable("BACKEND_SQL_SERVER") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
+            Runtime.UpdateDBSchemaTests.Execute(connectString, "create table dbo.Shipment ([Order Date] varchar(20) null)");
+            try
+            {
+                string edmx = CopySample("Catalog", "Catalog.edmx");
+                File.WriteAllText(edmx, File.ReadAllText(edmx)
+                    .Replace("Schema=\"dbo\" />", "Schema=\"dbo\" /><EntitySet Name=\"Shipment\" EntityType=\"SampleModel.Store.Shipment\" store:Type=\"Tables\" Schema=\"dbo\" />")
+                    .Replace("</Schema>\n    </edmx:StorageModels>", "<EntityType Name=\"Shipment\"><Property Name=\"Order Date\" Type=\"varchar\" MaxLength=\"20\" DefaultValue=\"soon\" /></EntityType></Schema></edmx:StorageModels>"));
+
+                Assert.True(CompareWithDatabase(edmx, dialog =>
+                {
+                    Find<TreeView>(dialog, "tvwDatabase").Nodes[0].Checked = true;
+                    Find<Button>(dialog, "btnDBUpdateDB").PerformClick();
+                }));
+                Assert.Contains("Alter Table dbo.Shipment  add default 'soon' for [Order Date];", File.ReadAllText(Directory.GetFiles(_folder, "Catalog.edmx*.sql").Single()));
+            }
+            finally
+            {
+                Runtime.UpdateDBSchemaTests.Execute(connectString, "drop table dbo.Shipment");
+            }
+        }
+
         /// <summary>
         /// The dialogs that the jobs show open with their resources: none lays two of its visible
         /// controls on one spot, and each lies inside its parent. The named resource sets are found.

@@ -109,7 +109,7 @@ namespace Tests.Runtime
             Assert.Equal(new[] { "RtKeyed.A False", "RtKeyed.B False", "RtRef.K False", "RtKeyed PK_RtKeyed True A" }, ReadSchema(cs, "RtKeyed", "RtRef"));
         }
 
-        static void Execute(string connection, string sql)
+        internal static void Execute(string connection, string sql)
         {
             using (var cn = new SqlConnection(connection))
             {
