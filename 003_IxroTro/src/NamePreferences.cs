@@ -118,14 +118,13 @@ namespace IxroTro
                     var prefs = (NamePreferences)x.Deserialize(fs);
                     fs.Close();
 
-                    // Files written by older versions can deserialize with None or missing values;
-                    // these checks fill them with defaults. A stored None on sets or types is
-                    // therefore never kept.
-                    if (prefs.EntitySetPrefs.Pluralization == PluralizationType.None)
+                    // Files written by older versions can deserialize with Unknown or missing values;
+                    // these checks fill them with defaults.
+                    if (prefs.EntitySetPrefs.Pluralization == PluralizationType.Unknown)
                         prefs.EntitySetPrefs.Pluralization = PluralizationType.Pluralize;
-                    if (prefs.EntityTypePrefs.Pluralization == PluralizationType.None)
+                    if (prefs.EntityTypePrefs.Pluralization == PluralizationType.Unknown)
                         prefs.EntityTypePrefs.Pluralization = PluralizationType.Singularize;
-                    if (prefs.PropertyPrefs.Pluralization == PluralizationType.None)
+                    if (prefs.PropertyPrefs.Pluralization == PluralizationType.Unknown)
                         prefs.PropertyPrefs.Pluralization = PluralizationType.None;
 
                     // Missing values differ per kind: properties default to true, sets and types
@@ -163,9 +162,8 @@ namespace IxroTro
                                 };
                     }
 
-                    // A stored DBObject is always replaced, so loaded preferences never keep that
-                    // name base.
-                    if (prefs.NameBase == NameBaseEnum.DBObject)
+                    // Older files may lack a name base; an Unknown one becomes CurrentName.
+                    if (prefs.NameBase == NameBaseEnum.Unknown)
                     {
                         prefs.NameBase = NameBaseEnum.CurrentName;
                     }
