@@ -157,7 +157,7 @@ namespace IxroTro
                     if (namePreferences.NameBase == NameBaseEnum.CurrentName)
                         newEntityTypeName = NameTools.MemberName(oldEntityTypeName, namePreferences.EntityTypePrefs, NameContextEnum.EntityType);
                     else //use the table name
-                        newEntityTypeName = NameTools.MemberName(NameTools.PrettifyTableName(tableNode.GetAttribute("Name"), namePreferences.EntitySetPrefs.FullyQualifiedName), namePreferences.EntityTypePrefs, NameContextEnum.EntityType);
+                        newEntityTypeName = NameTools.MemberName(NameTools.PrettifyTableName(tableNode.GetAttribute("Name"), namePreferences.EntityTypePrefs.FullyQualifiedName), namePreferences.EntityTypePrefs, NameContextEnum.EntityType);
 
                     if (oldEntityTypeName != newEntityTypeName)
                     {
