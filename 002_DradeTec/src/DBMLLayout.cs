@@ -118,7 +118,7 @@ namespace DradeTec
         }
 
         /// <summary>
-        /// Returns the next slot and moves the cursor on by the shape height plus a 1.5 gap. Once
+        /// Returns the next slot and moves the cursor on by the shape height or width plus a 1.5 gap. Once
         /// the cursor passes the occupied area, the area is measured again. That also resets the
         /// cursor past every shape added so far.
         /// </summary>
@@ -137,7 +137,7 @@ namespace DradeTec
             }
             else
             {
-                _nextShapeX = _nextShapeX + height + 1.5M;
+                _nextShapeX = _nextShapeX + width + 1.5M;
             }
 
             return retVal;
