@@ -161,17 +161,27 @@ namespace Tests.Catalog
             string dbml = CopySample("Catalog.dbml");
             XDocument model = XDocument.Load(dbml);
             model.Root.Elements(Dbml + "Table").Remove();
-            model.Save(dbml);
-            // The list of new tables offers both, checked.
-            Forms.FormsTests.Answer<TableList>(dialog => ((System.Windows.Forms.Button)dialog.AcceptButton).PerformClick());
-            RunSync(dbml, false, false, "dbo.CustomerOrders");
+            Func<decimal[][]> sync = () =>
+            {
+                model.Save(dbml);
+                // The list of new tables offers both, checked.
+                Forms.FormsTests.Answer<TableList>(dialog => ((System.Windows.Forms.Button)dialog.AcceptButton).PerformClick());
+                RunSync(dbml, false, false, "dbo.CustomerOrders");
+                return XDocument.Load(dbml + ".layout").Descendants("classShape")
+                    .Select(s => ((string)s.Attribute("absoluteBounds")).Split(',').Select(n => decimal.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            };
 
             // Bounds are "x, y, width, height"; the model had no diagram, so both shapes are new.
-            decimal[][] shapes = XDocument.Load(dbml + ".layout").Descendants("classShape")
-                .Select(s => ((string)s.Attribute("absoluteBounds")).Split(',').Select(n => decimal.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            decimal[][] shapes = sync();
             Assert.Equal(2, shapes.Length);
             Assert.True(shapes[0][0] + shapes[0][2] <= shapes[1][0] || shapes[1][0] + shapes[1][2] <= shapes[0][0]
                 || shapes[0][1] + shapes[0][3] <= shapes[1][1] || shapes[1][1] + shapes[1][3] <= shapes[0][1], "the shapes overlap");
+
+            // A diagram wider than high takes the new shapes in a row, each a 1.5 gap past the one before.
+            File.WriteAllText(dbml + ".layout", "<ordesignerObjectsDiagram absoluteBounds=\"0, 0, 30, 10\"><DataContextMoniker Name=\"/Dc\" />"
+                + "<nestedChildShapes><classShape absoluteBounds=\"0, 0, 20, 1\" /></nestedChildShapes></ordesignerObjectsDiagram>");
+            shapes = sync();
+            Assert.Equal(shapes[1][0] + shapes[1][2] + 1.5M, shapes[2][0]);
         }
 
         [Fact]

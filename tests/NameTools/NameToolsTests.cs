@@ -21,7 +21,7 @@ namespace Tests.Naming
     public class NameToolsTests
     {
         [Fact]
-        public void RenameJobsNameSetsTypesAndMembersByTheDefaultPreferences()
+        public void RenameJobsNameSetsTypesAndMembersByTheDefaultAndSavedPreferences()
         {
             string folder = Path.Combine(Path.GetTempPath(), "nametools-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -46,6 +46,19 @@ namespace Tests.Naming
                 // The mapping names the renamed type in its own form, here without IsTypeOf.
                 XNamespace map = "http://schemas.microsoft.com/ado/2008/09/mapping/cs";
                 Assert.Equal("ShopModel." + (string)schema.Element(edm + "EntityType").Attribute("Name"), (string)edmx.Descendants(map + "EntityTypeMapping").Single().Attribute("TypeName"));
+
+                // Saved choices survive the reload: None on sets and types, "Database names", and the
+                // type's own "fully qualified" box deciding the type name.
+                NamePreferences saved = NamePreferences.GetDefaultPreferences(Path.Combine(folder, "Shop.dbml.namePrefs"));
+                saved.EntitySetPrefs.Pluralization = PluralizationType.None;
+                saved.EntityTypePrefs.Pluralization = PluralizationType.None;
+                saved.EntityTypePrefs.FullyQualifiedName = true;
+                saved.Save(null);
+                RunWithDialogAccepted(Path.Combine(folder, "Shop.dbml"), DBMLNamingConventions.RenameEntities);
+                order = XDocument.Load(Path.Combine(folder, "Shop.dbml")).Descendants(dbml + "Table").Single(t => (string)t.Attribute("Name") == "dbo.order");
+                Assert.Equal("Order DboOrder", (string)order.Attribute("Member") + " " + (string)order.Element(dbml + "Type").Attribute("Name"));
+                saved = NamePreferences.GetPreferences(Path.Combine(folder, "Shop.dbml"));
+                Assert.Equal("DBObject None None", saved.NameBase + " " + saved.EntitySetPrefs.Pluralization + " " + saved.EntityTypePrefs.Pluralization);
             }
             finally
             {
