@@ -158,6 +158,8 @@ namespace IxroTro {
                     } else {
                         connectString = syncOptions.ConnectString;
                         writePassToFile = syncOptions.PersistConnectString;
+                        preferences = syncOptions.Preferences;
+                        namePreferences = syncOptions.NamePreferences;
                         bool databaseChanged = false;
                         // The third out argument goes to a throwaway local, so writePassToFile
                         // keeps the choice made in the dialog. The string is persisted again only
