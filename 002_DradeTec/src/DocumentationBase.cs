@@ -98,7 +98,7 @@ namespace DradeTec
             string docText = null;
             if (ExtendedProperties != null)
             {
-                object extPropDesc = ExtendedProperties.Where(ep => ep.ColumnName == columnName).Select(ep => ep.Value).FirstOrDefault();
+                object extPropDesc = ExtendedProperties.Where(ep => ep.ColumnName == columnName || (ep.ColumnName != null && NameTools.EscapeName(ep.ColumnName) == columnName)).Select(ep => ep.Value).FirstOrDefault();
                 if (extPropDesc != null && extPropDesc.GetType() == typeof(string))
                 {
                     docText = (string)extPropDesc;
