@@ -174,7 +174,7 @@ namespace DradeTec
 							ImageKey = inhClassColNodeKey,
 							SelectedImageKey = inhClassColNodeKey
 						};
-						tNode.Nodes.Add(cNode);
+						iNode.Nodes.Add(cNode);
 					}
 				}
 
