@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -122,12 +123,12 @@ namespace Tests.Catalog
             Assert.False(procedure.HasChanged(model, nsm, (XmlElement)model.SelectSingleNode("dbml:Database/dbml:Function", nsm), cs, out oldSignature, out newSignature, out errorMessage));
         }
 
-        /// <summary>Runs the sync job as its command does once past the protection check, without its dialogs.</summary>
-        private static void RunSync(string dbml, bool compareOnly, bool generateDDL, string ignoredView = null)
+        /// <summary>Runs the sync job as its command does once past the protection check, without its dialogs, or with answer given to its options dialog.</summary>
+        private static void RunSync(string dbml, bool compareOnly, bool generateDDL, string ignoredView = null, Action<SyncOptions> answer = null)
         {
             SyncPreferences preferences = SyncPreferences.GetDefaultPreferences(dbml + ".syncPrefs");
             preferences.ConnectString = ConnectString();
-            preferences.SuppressDialog = true;
+            preferences.SuppressDialog = answer == null;
             preferences.SavePreferences = false;
             preferences.NewTables = ignoredView != null;
             preferences.NewViews = ignoredView != null;
@@ -138,6 +139,8 @@ namespace Tests.Catalog
             {
                 new XmlSerializer(typeof(SyncPreferences)).Serialize(file, preferences);
             }
+            if (answer != null)
+                Forms.FormsTests.Answer(answer);
             StandDte dte = new StandDte(Path.GetDirectoryName(dbml));
             DBMLSynchronization.SyncDBMLToDatabase((DTE2)dte.Proxy, (Document)dte.OpenWindow(dbml).Document.Proxy, compareOnly, generateDDL);
         }
@@ -146,13 +149,42 @@ namespace Tests.Catalog
         public void Sync_AddsTheDatabasesColumnAndForeignKeyToTheModelAndDropsTheColumnItLacks()
         {
             string dbml = CopySample("Catalog.dbml");
-            RunSync(dbml, false, false);
+            NamePreferences names = NamePreferences.GetDefaultPreferences(dbml + ".namePrefs");
+            names.SavePreferences = false;
+            names.Save(null);
+            // Reset in the options, answering Yes to reset the naming rules too; the passes over new
+            // tables, views and procedures, which would ask more, are turned off before OK.
+            SyncOptions options = null;
+            RunSync(dbml, false, false, null, dialog =>
+            {
+                options = dialog;
+                EventHandler yes = null;
+                yes = (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog);
+                    if (box != null)
+                    {
+                        Application.Idle -= yes;
+                        box.DialogResult = DialogResult.Yes;
+                    }
+                };
+                Application.Idle += yes;
+                ((Button)dialog.Controls.Find("btnReset", true).Single()).PerformClick();
+                foreach (string name in new[] { "chkNewTables", "chkNewViews", "chkNewProcs" })
+                    ((CheckBox)dialog.Controls.Find(name, true).Single()).Checked = false;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            // Mono leaves the message box owned by the options; disposed here, not by a finalizer at unload.
+            options.Dispose();
 
             XElement[] types = XDocument.Load(dbml).Root.Elements(Dbml + "Table").Select(t => t.Element(Dbml + "Type")).ToArray();
             Assert.Equal(new[] { "CustomerID", "Name", "Email", "Notes", "Created" }, types[0].Elements(Dbml + "Column").Select(c => (string)c.Attribute("Name")));
             Assert.Equal("VarChar(255)", (string)types[0].Elements(Dbml + "Column").Single(c => (string)c.Attribute("Name") == "Email").Attribute("DbType"), StringComparer.OrdinalIgnoreCase);
             XElement association = types[1].Elements(Dbml + "Association").Single();
             Assert.Equal("true CustomerID CustomerID Customer", (string)association.Attribute("IsForeignKey") + " " + (string)association.Attribute("ThisKey") + " " + (string)association.Attribute("OtherKey") + " " + (string)association.Attribute("Type"));
+            // The run took the dialog's options and naming rules, whose defaults save themselves.
+            Assert.True(SyncPreferences.GetPreferences(dbml).SavePreferences);
+            Assert.True(NamePreferences.GetPreferences(dbml).SavePreferences);
         }
 
         [Fact]
@@ -234,6 +266,20 @@ namespace Tests.Catalog
             Assert.Equal("dbo.Customer: People who order\nIndexes:\nPK_Customer (CustomerID)", (string)entity.Element(edm + "Documentation").Element(edm + "Summary"));
             Assert.Equal(new[] { "dbo.Customer.CustomerID: PK_Customer (CustomerID)", "dbo.Customer.Name: Display name" },
                 entity.Elements(edm + "Property").Select(p => (string)p.Element(edm + "Documentation").Element(edm + "Summary")));
+
+            // A column named escaped, as the DBML sync writes [Order], finds its description too; a database
+            // of its own holds that column.
+            using (SqlConnection connection = new SqlConnection(preferences.ConnectString))
+            {
+                connection.Open();
+                new SqlCommand("IF DB_ID(N'CatalogDocs') IS NOT NULL DROP DATABASE [CatalogDocs]; CREATE DATABASE [CatalogDocs];", connection).ExecuteNonQuery();
+                connection.ChangeDatabase("CatalogDocs");
+                new SqlCommand("CREATE TABLE dbo.Customer (CustomerID int NOT NULL, [Order] int NULL); EXEC sys.sp_addextendedproperty N'MS_Description', N'Place in line', N'SCHEMA', N'dbo', N'TABLE', N'Customer', N'COLUMN', N'Order';", connection).ExecuteNonQuery();
+            }
+            preferences.ConnectString = preferences.ConnectString.Replace("Catalog=Sample", "Catalog=CatalogDocs");
+            ((XmlElement)model.SelectSingleNode("//map:ScalarProperty[@Name='Name']", nsm)).SetAttribute("ColumnName", "[Order]");
+            SchemaDocumentation.UpdateEDMXDocumentation(dte, model, nsm, dte.ToolWindows.OutputWindow.OutputWindowPanes.Add("Documentation"), dte.StatusBar, null, preferences);
+            Assert.Equal("dbo.Customer.[Order]: Place in line", (string)XDocument.Parse(model.OuterXml).Descendants(edm + "Property").Single(p => (string)p.Attribute("Name") == "Name").Element(edm + "Documentation").Element(edm + "Summary"));
         }
     }
 }
