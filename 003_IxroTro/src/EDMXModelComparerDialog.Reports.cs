@@ -64,7 +64,7 @@ namespace IxroTro {
             None = 0,
             New = 1,
             Changed = 2,
-            Missing = 3,
+            Missing = New,
         }
         
         #endregion
