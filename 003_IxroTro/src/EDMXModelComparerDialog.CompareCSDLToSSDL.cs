@@ -63,7 +63,10 @@ namespace IxroTro
 					}
 				}
 				else
+				{
 					unmappedEntitySets = null;
+					unmappedEntityTypes = null;
+				}
 				// Widen the ignore list with the FullNames of the unmapped sets so the member
 				// queries below skip those sets. Their members were already covered by the set
 				// being reported. For example, ignore {A} and unmapped {B} become {A, B}, and
