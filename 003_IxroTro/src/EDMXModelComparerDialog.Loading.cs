@@ -186,9 +186,8 @@ namespace IxroTro
                 this._settings = AddinSettings.Settings.ModelComparer;
                 LoadWindowState();
 
-                // The strategy list is only shown when the model-first strategy is
-                // table-per-hierarchy with a discriminator column.
-                this.ddlInheritanceStrategy.Visible = _compareOptions.ModelFirstOptions.InheritanceStrategy == EDMXInheritanceStrategyEnum.TablePerHierarchyUsingDiscriminatorColumn;
+                // The strategy list is only shown for the minimal (mixed) model-first strategy.
+                this.ddlInheritanceStrategy.Visible = _compareOptions.ModelFirstOptions.InheritanceStrategy == EDMXInheritanceStrategyEnum.ModelFirstMinimal;
 
                 if (this.ddlInheritanceStrategy.SelectedIndex < 0)
                 {
