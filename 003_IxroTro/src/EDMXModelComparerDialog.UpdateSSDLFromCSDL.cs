@@ -100,8 +100,7 @@ namespace IxroTro
                             MessageBoxDefaultButton.Button2);
 
                         // Only an explicit Yes switches the strategy, because No is the default
-                        // button. Otherwise the set keeps its earlier strategy, but the code below
-                        // still branches on the dialog-level strategy.
+                        // button. Otherwise the set keeps its earlier strategy.
                         if (dr == DialogResult.Yes)
                         {
                             modelEntSet.InheritanceStrategy = inheritanceStrategy;
@@ -159,7 +158,7 @@ namespace IxroTro
 				{
 					// Only the subtype strategies and TPH are handled here. For any other value,
 					// storeEntType stays null and AddEntityTypeMapping receives null.
-					switch (inheritanceStrategy)
+					switch (modelInheritance)
 					{
                         case EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES:
                         case EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED:
@@ -216,18 +215,18 @@ namespace IxroTro
 					// Under the subtypes strategy, the table holds only the type's own members
 					// plus the keys, so that the subtype table can share its key with the base
 					// table.
-					if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES)
+					if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES)
 					{
 						// Sorting by base-type depth puts inherited columns (from shallower types)
 						// before the derived ones. The column order follows the hierarchy.
 						tableProperties = modelEntType.MemberProperties.Where(mp => mp.EntityType == modelEntType || mp.IsKey)
 							.OrderBy(mp => mp.EntityType != null ? mp.EntityType.BaseTypes.Count() : 0).ToList();
 					}
-					else if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED)
+					else if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED)
 					{
 						tableProperties = modelEntType.MemberProperties.OrderBy(mp => mp.EntityType != null ? mp.EntityType.BaseTypes.Count() : 0).ToList();
 					}
-					else if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY)
+					else if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY)
 					{
 						tableProperties = modelEntType.MemberProperties.OrderBy(mp => mp.EntityType != null ? mp.EntityType.BaseTypes.Count() : 0).ToList();
 					}
@@ -251,7 +250,7 @@ namespace IxroTro
 
                         // A subtype table's key copies the base row's key, so it must not be
                         // store-generated even when the model key is an identity.
-                        if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES && modelEntType.HasBaseType)
+                        if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES && modelEntType.HasBaseType)
                             storeMember.StoreGeneratedPattern = StoreGeneratedPatternEnum.NONE;
 
 						entitySetMapping.AddMemberMapping(modelMember, storeMember, modelEntType);
@@ -271,7 +270,7 @@ namespace IxroTro
 				else
 				{
 					List<ModelMemberProperty> modelMembers = null;
-					if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES)
+					if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES)
 					{
 						// The root type's keys are unioned in even if they were not selected,
 						// because the subtype table needs them to join to the base table. Union
@@ -280,14 +279,14 @@ namespace IxroTro
 							.Union(modelEntType.HasBaseType ? modelEntType.TopLevelBaseType.MemberProperties.Where(mp => mp.IsKey) : new List<ModelMemberProperty>())
 							.OrderBy(mp => mp.EntityType != null ? mp.EntityType.BaseTypes.Count() : 0).ToList();
 					}
-					else if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED)
+					else if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED)
 					{
 						// For nested subtypes and TPH, the direct base type's members are included
 						// so that inherited columns are present in this table.
 						modelMembers = entity.Item3.OfType<ModelMemberProperty>().Union(modelEntType.HasBaseType ? modelEntType.BaseType.MemberProperties : new List<ModelMemberProperty>())
 							.OrderBy(mp => mp.EntityType != null ? mp.EntityType.BaseTypes.Count() : 0).ToList();
 					}
-					else if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY)
+					else if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY)
 					{
 						modelMembers = entity.Item3.OfType<ModelMemberProperty>().Union(modelEntType.HasBaseType ? modelEntType.BaseType.MemberProperties : new List<ModelMemberProperty>())
 							.OrderBy(mp => mp.EntityType != null ? mp.EntityType.BaseTypes.Count() : 0).ToList();
@@ -299,9 +298,9 @@ namespace IxroTro
 						// A member counts as already present when, under the subtype strategies,
 						// it has a column in this type's own table. Under TPH, any existing column
 						// counts, because the table is shared.
-						if (storeMemberProperties.Any(sm => (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES || 
-                                                             inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED) && sm.EntityType == storeEntType || 
-                                                             inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY) == false)
+						if (storeMemberProperties.Any(sm => (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES || 
+                                                             modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES_NESTED) && sm.EntityType == storeEntType || 
+                                                             modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY) == false)
 						{
 							// storeEntType can be null under strategies not handled in the switch.
 							// In that case the member is skipped.
@@ -318,9 +317,9 @@ namespace IxroTro
                                 var storeMember = storeEntType.GetOrCreateMember(storeName);
 								SetSMMemberProperties(storeMember, modelMember);
 
-								if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES && modelEntType.HasBaseType)
+								if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES && modelEntType.HasBaseType)
 									storeMember.StoreGeneratedPattern = StoreGeneratedPatternEnum.NONE;
-                                else if(inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY && modelMember.IsKey == false && modelMember.Nullable == false)
+                                else if(modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY && modelMember.IsKey == false && modelMember.Nullable == false)
                                 {
                                     // The TPH nullability change is applied to both the model and
                                     // the store, so that the two stay consistent on the next
@@ -353,7 +352,7 @@ namespace IxroTro
 							{
 								SetSMMemberProperties(smp, modelMember);
 
-								if (inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY &&
+								if (modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY &&
 									modelMember.IsKey == false && modelMember.Nullable == false)
 								{
                                     if (modelEntType.HasBaseType || modelEntType.HasSubTypes)
@@ -403,7 +402,7 @@ namespace IxroTro
 
                 // Under the subtypes strategy, the subtype table references the base table through
                 // its shared key columns.
-                if (modelEntType.HasBaseType && inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES)
+                if (modelEntType.HasBaseType && modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_ENTITIES_FOR_SUBTYPES)
                 {
                     // If the base entity type is part of some store entity set, we need to add an association between the store entity sets
 
@@ -439,7 +438,7 @@ namespace IxroTro
                                                                        );
                     }
                 }
-                else if (modelEntType.HasBaseType && inheritanceStrategy == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY)
+                else if (modelEntType.HasBaseType && modelInheritance == EDMXInheritanceStrategyEnum.EDMX_INHERITANCE_STRATEGY_TABLE_PER_HIERARCHY)
                 {
                     // For TPH inheritance add the discriminator column
                     var discriminatorColumnName = "discriminator" + (modelEntType.BaseTypes.Count() > 1 ? "_" + modelEntType.BaseTypes.Count().ToString() : String.Empty);
