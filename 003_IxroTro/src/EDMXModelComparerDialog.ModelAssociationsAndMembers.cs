@@ -211,24 +211,24 @@ namespace IxroTro
                             associationName = storeAssoc.Name.Replace(" ", "_") + "_" + x.ToString();
                             ++x;
                         }
-                        // a many end on a side means that side should use an EntitySet name, otherwise an EntityType name
-                        string fromNavigationProperty = NameTools.MemberName(toModelEntityType.Name, (fromMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty);
+                        // a navigation property whose target end is many uses an EntitySet name, otherwise an EntityType name
+                        string fromNavigationProperty = NameTools.MemberName(toModelEntityType.Name, (toMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty);
                         x = 1;
                         while (fromModelEntityType.MemberProperties.Any(mp => mp.Name.Equals(fromNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                             || fromModelEntityType.NavigationProperties.Any(np => np.Name.Equals(fromNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                             || fromModelEntityType.Name.Equals(fromNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            fromNavigationProperty = NameTools.MemberName(toModelEntityType.Name, (fromMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty) + x.ToString(); // must do it again since that Name can change, can call it whatever as long as it is not a clash with anything else
+                            fromNavigationProperty = NameTools.MemberName(toModelEntityType.Name, (toMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty) + x.ToString(); // must do it again since that Name can change, can call it whatever as long as it is not a clash with anything else
                             ++x;
                         }
-                        string toNavigationProperty = NameTools.MemberName(fromModelEntityType.Name, (toMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty);
+                        string toNavigationProperty = NameTools.MemberName(fromModelEntityType.Name, (fromMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty);
                         x = 1;
                         while (toModelEntityType.MemberProperties.Any(mp => mp.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                             || toModelEntityType.NavigationProperties.Any(np => np.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                             || toModelEntityType.Name.Equals(toNavigationProperty, StringComparison.InvariantCultureIgnoreCase)
                             || toNavigationProperty.Equals(fromNavigationProperty, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            toNavigationProperty = NameTools.MemberName(fromModelEntityType.Name, (toMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty) + x.ToString(); // must do it again since that Name can change, can call it whatever as long as it is not a clash with anything else
+                            toNavigationProperty = NameTools.MemberName(fromModelEntityType.Name, (fromMultiplicity == GarbelioEDMXTools.MultiplicityTypeEnum.many) ? _namePreferences.EntitySetPrefs : _namePreferences.EntityTypePrefs, BrinoTia.NameContextEnum.NavigationProperty) + x.ToString(); // must do it again since that Name can change, can call it whatever as long as it is not a clash with anything else
                             ++x;
                         }
 
