@@ -102,9 +102,7 @@ namespace IxroTro
 			// views when isView is true and only tables when it is false.
 			if (ssdlMembersNotInDB.Any(t => t.Item1.EntitySet != null && t.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView))
 			{
-				// The count covers missing columns of every entry in the list, tables and views
-				// alike, not only the kind shown under this node.
-				TreeNode ssdlEntityNode = new TreeNode("Columns not in database (" + ssdlMembersNotInDB.SelectMany((i) => i.Item3).Count().ToString() + ")")
+				TreeNode ssdlEntityNode = new TreeNode("Columns not in database (" + ssdlMembersNotInDB.Where(t => t.Item1.EntitySet != null && t.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView).SelectMany((i) => i.Item3).Count().ToString() + ")")
 				{
 					Name = "{changed}",
 					ImageKey = TreeIcons.Changed,
@@ -116,8 +114,7 @@ namespace IxroTro
 					ssdlMembersNotInDB.Where(m => m.Item1.EntitySet != null && m.Item1.EntitySet.StoreType == StoreTypeEnum.View == isView).ToArray())
 				{
 					StoreEntitySet entitySet = tuple.Item1.EntitySet;
-					// Entries without an entity set get no node, though their columns are already
-					// counted in the header.
+					// Entries without an entity set get no node.
 					if (entitySet != null)
 					{
 						TreeNode entitySetNode = new TreeNode(entitySet.Name + " (" + NameTools.QualifyTableName(entitySet.Schema, entitySet.TableName) + ")") 
@@ -137,11 +134,9 @@ namespace IxroTro
 
 		private void AddSSDLMissingTablesOrViews(TreeNode parentNode, bool isView, List<StoreEntityType> ssdlEntitiesNotInDB)
 		{
-			// The header count is the whole list, but the child nodes below it are only entries of
-			// the requested kind with a non-null entity set. The two numbers can therefore differ.
 			if (ssdlEntitiesNotInDB.Any(t => t.EntitySet != null && t.EntitySet.StoreType == StoreTypeEnum.View == isView))
 			{
-				TreeNode ssdlEntityNode = new TreeNode("Tables not in database (" + ssdlEntitiesNotInDB.Count.ToString() + ")")
+				TreeNode ssdlEntityNode = new TreeNode("Tables not in database (" + ssdlEntitiesNotInDB.Count(t => t.EntitySet != null && t.EntitySet.StoreType == StoreTypeEnum.View == isView).ToString() + ")")
 				{
 					Name = "{missing}",
 					ImageKey = TreeIcons.Missing,
