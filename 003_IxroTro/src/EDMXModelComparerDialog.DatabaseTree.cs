@@ -313,7 +313,6 @@ namespace IxroTro
 			return dbColumn.DBType
 				+ (dbColumn.IsPrimaryKey ? ", PK" : string.Empty)
 				+ (dbColumn.IsAlternateKey ? ", AK" : string.Empty)
-				+ (dbColumn.IsComputed ? ", computed" : string.Empty)
 				+ (dbColumn.IsIdentity || (dbColumn.IsPrimaryKey && _compareOptions.DB.IdentityConstraints.Any(ic => DBTools.ConstraintEquals(ic, dbColumn.DefaultConstraint))) ? ", identity" : string.Empty)
 				+ (!dbColumn.IsIdentity && (dbColumn.IsComputed || dbColumn.IsTimestamp || _compareOptions.DB.ComputedConstraints.Any(ic => DBTools.ConstraintEquals(ic, dbColumn.DefaultConstraint))) ? ", computed" : string.Empty)
 				+ (!string.IsNullOrEmpty(dbColumn.DefaultConstraint) ? ", default " + dbColumn.DefaultConstraint : string.Empty)
