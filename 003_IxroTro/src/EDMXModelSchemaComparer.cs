@@ -64,6 +64,7 @@ namespace IxroTro
 					edmxFile.StorageModel.ProviderManifestToken = "2008";
 					break;
 
+				case IxroTro.DBServerVersion.SQL2014:
 				case IxroTro.DBServerVersion.SQL2012: /* SQL2012 will use the same manifest as SQL2008 */
 					edmxFile.StorageModel.ProviderManifestToken = "2008";
 					break;
