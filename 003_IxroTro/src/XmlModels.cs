@@ -24,7 +24,7 @@ namespace IxroTro
         internal XmlDBTableChangeSet(Tuple<DBTable, StoreEntitySet, List<Tuple<DBColumn, StoreMemberProperty>>> ct)
         {
             this.Table = new XmlDBTable(ct.Item1);
-            this.StoreEntity = new XmlStoreEntity(ct.Item2);
+            this.StoreEntity = new XmlStoreEntity(ct.Item2, new List<StoreMemberProperty>());
             // ToList takes the pairs once, so later changes to the source list do not show up in
             // the snapshot. Each entry keeps a database column next to its store member. An empty
             // source list gives an empty ChangedMembers element, not a missing one.
