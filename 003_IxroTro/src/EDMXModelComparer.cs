@@ -110,26 +110,26 @@ namespace IxroTro
                     connectStringOrg = "Data Source=(local);Initial Catalog=[database];Integrated Security=true;MultipleActiveResultSets=True;";
                 }
 
-                bool useIntegratedSecurity;
-                string userId;
+                bool persistConnectString;
+                string persistableConnectString;
                 // Validation works on a copy and may rewrite it through the ref parameter. The
                 // dialog receives the validated string.
                 string connectString = connectStringOrg;
-                if (false == DBTools.ValidateConnectString(ref connectString, out userId,
-                     out useIntegratedSecurity, out dbServerVersion, projectPath, _applicationObject))
+                if (false == DBTools.ValidateConnectString(ref connectString, out persistableConnectString,
+                     out persistConnectString, out dbServerVersion, projectPath, _applicationObject))
                 {
                     outputWindow.OutputString("Unable to connect to the database; can not compare the Entity Data Model with the database.\r\n");
                     return;
                 }
 
-                // The string is written to the project config only for integrated security. It is
-                // built from the validated string and the model file.
-                if (useIntegratedSecurity)
+                // The string is written to the project config only when it may be persisted. It is
+                // built from the persistable string (|DataDirectory| unresolved) and the model file.
+                if (persistConnectString)
                 {
 
                     ProjectConfigFile projectConfig = new ProjectConfigFile(_applicationObject,
                     item.ContainingProject);
-                    string edmxConnectString = EDMXUtils.MakeConnectionString(connectString, fileName);
+                    string edmxConnectString = EDMXUtils.MakeConnectionString(persistableConnectString, fileName);
 
                     projectConfig.SetConnectionString(containerName, edmxConnectString, "System.Data.EntityClient");
                 }
@@ -144,7 +144,7 @@ namespace IxroTro
                 dialog.EDMXFile = edmx;
                 dialog.DBServerVersion = dbServerVersion;
                 dialog.ConnectString = connectString;
-                dialog.PersistConnectstring = useIntegratedSecurity;
+                dialog.PersistConnectstring = persistConnectString;
                 dialog.ProjectItem = item;
                 dialog.StatusUpdate += new EventHandler<StatusEventArgs>(CompareDialog_StatusUpdate);
                 dialog.LogUpdate += new EventHandler<LogEventArgs>(CompareDialog_LogUpdate);
