@@ -42,13 +42,13 @@ namespace Tests.Forms
             return copy;
         }
 
-        /// <summary>Runs the answer once, on the first idle moment at which a form of the type shows.</summary>
+        /// <summary>Runs the answer once, on the first idle moment at which a form of the type shows (the last opened).</summary>
         internal static void Answer<T>(Action<T> answer) where T : Form
         {
             EventHandler idle = null;
             idle = (sender, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
                 if (form != null)
                 {
                     Application.Idle -= idle;
@@ -100,9 +100,9 @@ namespace Tests.Forms
         /// <summary>
         /// Opens the model comparer on the model against the seed catalog, runs the action once the
         /// database, storage and conceptual trees have all loaded (OK is enabled then), and cancels
-        /// it. False when they do not load within a minute.
+        /// it. False when they do not load within a minute. configure, if given, sets the options first.
         /// </summary>
-        private bool CompareWithDatabase(string edmx, Action<EDMXModelComparerDialog> loaded)
+        private bool CompareWithDatabase(string edmx, Action<EDMXModelComparerDialog> loaded, Action<EDMXCompareOptions> configure = null)
         {
             string connectString = "Data Source=" + Environment.GetEnvironmentVariable("BACKEND_SQL_SERVER") + ";Initial Catalog=Sample;User ID=sa;Password=sa;Pooling=false";
             using (SqlConnection connection = new SqlConnection(connectString))
@@ -111,6 +111,10 @@ namespace Tests.Forms
             }
             EDMXCompareOptions options = EDMXCompareOptions.LoadOptions(edmx);
             options.ConnectString = connectString;
+            if (configure != null)
+            {
+                configure(options);
+            }
             using (FileStream file = File.Create(edmx + ".compareOptions"))
             {
                 new XmlSerializer(typeof(EDMXCompareOptions)).Serialize(file, options);
@@ -132,6 +136,11 @@ namespace Tests.Forms
                         {
                             loaded(dialog);
                         }
+                        else
+                        {
+                            // An error's message box would keep the dialog open.
+                            Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList().ForEach(f => f.Close());
+                        }
                         dialog.CancelButton.PerformClick();
                     }
                 };
@@ -151,7 +160,15 @@ namespace Tests.Forms
 
             Assert.True(CompareWithDatabase(edmx, dialog => databaseNode = Find<TreeView>(dialog, "tvwDatabase").Nodes[0].Text));
             Assert.StartsWith("Sample", databaseNode);
+
+            // A conceptual subtype with no mapping is not shown while "Entities not in SSDL" is off.
+            File.WriteAllText(edmx, File.ReadAllText(edmx).Replace("<EntityContainer Name=\"SampleEntities\"", VipCustomer));
+            TreeNode[] missing = null;
+            Assert.True(CompareWithDatabase(edmx, dialog => missing = Find<TreeView>(dialog, "tvwCSDL").Nodes.Find("{missing}", true), options => options.CSDL.EntitiesNotInSSDL = false));
+            Assert.Empty(missing);
         }
+
+        private const string VipCustomer = "<EntityType Name=\"VipCustomer\" BaseType=\"SampleModel.Customer\"><Property Name=\"Level\" Type=\"Int32\" Nullable=\"false\" /></EntityType><EntityContainer Name=\"SampleEntities\"";
 
         [Fact]
         public void ModelComparer_ScriptsEachChangedColumnInAStatementOfItsOwn()
@@ -171,6 +188,38 @@ namespace Tests.Forms
             string ddl = File.ReadAllText(Directory.GetFiles(_folder, "Catalog.edmx*.sql").Single());
             Assert.Contains("Alter Table dbo.Customer  alter column Name nvarchar(50) NOT NULL;", ddl);
             Assert.Contains("Alter Table dbo.Customer  alter column Email varchar(100);", ddl);
+            // The Order table, ticked under "Missing in storage model", is dropped.
+            Assert.Contains("Drop Table Sales.[Order];", ddl);
+        }
+
+        [Fact]
+        public void ModelComparer_UpdatesEachModelFromTheOther()
+        {
+            // Customers was made table per hierarchy, and its subtype has no mapping; the option is table per type.
+            string edmx = CopySample("Catalog", "Catalog.edmx");
+            File.WriteAllText(edmx, File.ReadAllText(edmx).Replace("<EntityContainer Name=\"SampleEntities\"", VipCustomer)
+                .Replace("EntityType=\"SampleModel.Customer\" />", "EntityType=\"SampleModel.Customer\" garbelio:InheritanceStrategy=\"TablePerHierarchy\" xmlns:garbelio=\"http://schemas.example/edmxtools\" />"));
+            string[] tables = null;
+            Assert.True(CompareWithDatabase(edmx, dialog =>
+            {
+                Find<TreeView>(dialog, "tvwCSDL").Nodes.Find("{missing}", true).Single().Checked = true;
+                // A message box tells that the set keeps its strategy while it has mappings.
+                Answer<Form>(box => box.Close());
+                Find<Button>(dialog, "btnCSDLUpdateSSDL").PerformClick();
+                tables = dialog.EDMXFile.StorageModel.EntitySets.Select(s => s.Name + ":" + string.Join(",", s.EntityType.MemberProperties.Select(m => m.Name))).ToArray();
+            }));
+            Assert.Equal(new[] { "Customer:CustomerID,Name,Level,discriminator" }, tables);
+
+            // The store foreign key Order(*) -> Customer(1) has no conceptual association.
+            string shop = CopySample("EDMX", "Shop4.edmx");
+            string[] navigation = null;
+            Assert.True(CompareWithDatabase(shop, dialog =>
+            {
+                Find<TreeView>(dialog, "tvwSSDL").Nodes.Find("{conceptual model differences}", true).Single().Checked = true;
+                Find<Button>(dialog, "btnSSDLUpdateCSDL").PerformClick();
+                navigation = dialog.EDMXFile.ConceptualModel.EntityTypes.SelectMany(t => t.NavigationProperties.Select(n => t.Name + "." + n.Name)).ToArray();
+            }));
+            Assert.Equal(new[] { "Customer.Orders", "Order.Customer" }, navigation);
         }
 
         [Fact]
