@@ -428,9 +428,9 @@ namespace DradeTec
                             XmlElement csdlReferentialConstraint = _edmxFile.CreateElement("ReferentialConstraint", _edmNSURI);
                             csdlAssoc.AppendChild(csdlReferentialConstraint);
                             XmlNodeList ssdlPrincipalProperties = ssdlAssociation.SelectNodes("ssdl:ReferentialConstraint/ssdl:Principal/ssdl:PropertyRef", _nsm);
-                            List<string> principalColumns = GetCSDLConstraintColumnListFromSSDL(ssdlPrincipalProperties);
+                            List<string> principalColumns = GetCSDLConstraintColumnListFromSSDL(ssdlPrincipalProperties, userReferencedTypeName);
                             XmlNodeList ssdlDependentProperties = ssdlAssociation.SelectNodes("ssdl:ReferentialConstraint/ssdl:Dependent/ssdl:PropertyRef", _nsm);
-                            List<string> dependentColumns = GetCSDLConstraintColumnListFromSSDL(ssdlDependentProperties);
+                            List<string> dependentColumns = GetCSDLConstraintColumnListFromSSDL(ssdlDependentProperties, userSubjectTypeName);
 
                             XmlElement csdlPrincipal = _edmxFile.CreateElement("Principal", _edmNSURI);
                             csdlPrincipal.SetAttribute("Role", userPrincipalRoleName);
@@ -453,7 +453,7 @@ namespace DradeTec
                         // This is the principal end. Its member names come from the principal key
                         // columns, and each is paired by position with the dependent's foreign key
                         // column in the subject store table.
-                        CreateAssociationSetMappingEndpoint(userPrincipalRoleName, principalKeys, dependentKeys, csdlAssocSetMapping, ssdlSubjectType);
+                        CreateAssociationSetMappingEndpoint(userPrincipalRoleName, userReferencedTypeName, principalKeys, dependentKeys, csdlAssocSetMapping, ssdlSubjectType);
 
                         // For a junction, the second end is mapped through the junction's other
                         // foreign key. Otherwise the dependent end maps the subject's own key
@@ -468,7 +468,7 @@ namespace DradeTec
                            principalKeys = ssdlSubjectType.SelectNodes("ssdl:Key/ssdl:PropertyRef", _nsm);
                            dependentKeys = principalKeys;
                         }
-                        CreateAssociationSetMappingEndpoint(userDependentRoleName, principalKeys, dependentKeys, csdlAssocSetMapping, ssdlSubjectType);
+                        CreateAssociationSetMappingEndpoint(userDependentRoleName, userSubjectTypeName, principalKeys, dependentKeys, csdlAssocSetMapping, ssdlSubjectType);
 
                     }
 
@@ -523,12 +523,12 @@ namespace DradeTec
             return false;
         }
 
-        private List<string> GetCSDLConstraintColumnListFromSSDL(XmlNodeList ssdlConstraintColumns)
+        private List<string> GetCSDLConstraintColumnListFromSSDL(XmlNodeList ssdlConstraintColumns, string csdlTypeName)
         {
             List<string> result = new List<string>();
             foreach (XmlElement node in ssdlConstraintColumns)
             {
-                result.Add(NameTools.MemberName(node.GetAttribute("Name"), NameContextEnum.TableColumnName));
+                result.Add(NameTools.UniqueName(NameTools.MemberName(node.GetAttribute("Name"), NameContextEnum.TableColumnName), new string[] { csdlTypeName }));
             }
             return result;
         }
@@ -538,7 +538,7 @@ namespace DradeTec
         /// keyProperties[i] and the column from keyColProperties[i], so both lists must be in the
         /// same order. The second list must have at least as many items as the first.
         /// </summary>
-        private void CreateAssociationSetMappingEndpoint(string csdlRoleName, XmlNodeList keyProperties, XmlNodeList keyColProperties, XmlElement associationSetMapping, XmlElement ssdlEntityType)
+        private void CreateAssociationSetMappingEndpoint(string csdlRoleName, string csdlTypeName, XmlNodeList keyProperties, XmlNodeList keyColProperties, XmlElement associationSetMapping, XmlElement ssdlEntityType)
         {
             XmlElement ep = _edmxFile.CreateElement("EndProperty", _mapNSURI);
             ep.SetAttribute("Name", csdlRoleName);
@@ -554,7 +554,7 @@ namespace DradeTec
             int i = 0;
             foreach (XmlElement pk in keyProperties)
             {
-                string csdlName = NameTools.MemberName(pk.GetAttribute("Name"), NameContextEnum.TableColumnName);
+                string csdlName = NameTools.UniqueName(NameTools.MemberName(pk.GetAttribute("Name"), NameContextEnum.TableColumnName), new string[] { csdlTypeName });
                 XmlElement keyColProperty = (XmlElement)keyColProperties.Item(i);
                 string ssdlColName = keyColProperty.GetAttribute("Name");
 
