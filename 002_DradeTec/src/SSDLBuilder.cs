@@ -527,7 +527,7 @@ namespace DradeTec
 					// A many-to-many mapping is named after the association and stored in the
 					// junction table of the same name. Both ends are prefixed, matching junction
 					// columns such as OrderId.
-					GetOrCreateAssocSetMapping(entityContainerMapping, csdlNamespace, csdlAssociationName, csdlParentType, csdlReferencedType, csdlAssociationName, output, true, true);
+					GetOrCreateAssocSetMapping(entityContainerMapping, csdlNamespace, csdlAssociationName, csdlParentType, csdlReferencedType, csdlParentRole, csdlReferencedRole, csdlAssociationName, output, true, true);
 				}
 				else
 				{
@@ -545,7 +545,7 @@ namespace DradeTec
 					foreach (string parentKeyName in this.GetPKMembers(csdlParentType))
 						if (ssdlReferencedType.SelectSingleNode("ssdl:Property[@Name='" + parentKeyName + "']", _nsm) != null)
 							parentKeyColumnTaken = true;
-					GetOrCreateAssocSetMapping(entityContainerMapping, csdlNamespace, csdlAssociationSetName, csdlParentType, csdlReferencedType, referencedSetName, output, followAssociationSetEnd && parentKeyColumnTaken, false);
+					GetOrCreateAssocSetMapping(entityContainerMapping, csdlNamespace, csdlAssociationSetName, csdlParentType, csdlReferencedType, csdlParentRole, csdlReferencedRole, referencedSetName, output, followAssociationSetEnd && parentKeyColumnTaken, false);
 
 					//create an association if needed
 					XmlElement ssdlAssociation = (XmlElement)ssdlSchema.SelectSingleNode("ssdl:Association[@Name='" + csdlAssociationName + "']", _nsm);
@@ -629,7 +629,7 @@ namespace DradeTec
 
 		private XmlElement GetOrCreateAssocSetMapping(XmlElement entityContainerMapping,
 			string csdlNamespace, string associationSetName,
-			XmlElement parentCSDLType, XmlElement referencedCSDLType, string referencedSetName,
+			XmlElement parentCSDLType, XmlElement referencedCSDLType, string parentRole, string referencedRole, string referencedSetName,
 			StringBuilder output,
 			bool useParentPrefix, bool useRefPrefix)
 		{
@@ -647,7 +647,7 @@ namespace DradeTec
 				else
 					prefix = null;
 				XmlNodeList keyPropertyRefs = parentCSDLType.SelectNodes("edm:Key/edm:PropertyRef", _nsm);
-				this.CreateMapEndpoint(assocSetMapping, csdlParentType, keyPropertyRefs, prefix);
+				this.CreateMapEndpoint(assocSetMapping, parentRole, keyPropertyRefs, prefix);
 
 				string csdlReferencedType = referencedCSDLType.GetAttribute("Name");
 				if (useRefPrefix)
@@ -655,7 +655,7 @@ namespace DradeTec
 				else
 					prefix = null;
 				keyPropertyRefs = referencedCSDLType.SelectNodes("edm:Key/edm:PropertyRef", _nsm);
-				this.CreateMapEndpoint(assocSetMapping, csdlReferencedType, keyPropertyRefs, prefix);
+				this.CreateMapEndpoint(assocSetMapping, referencedRole, keyPropertyRefs, prefix);
 			}
 			return assocSetMapping;
 		    }
@@ -872,10 +872,10 @@ namespace DradeTec
 			return ssdlEndpoint;
 		}
 
-		private void CreateMapEndpoint(XmlElement associationSetMapping, string typeName, XmlNodeList keyMembers, string prefix)
+		private void CreateMapEndpoint(XmlElement associationSetMapping, string roleName, XmlNodeList keyMembers, string prefix)
 		{
 			XmlElement refEndProperty = _edmxFile.CreateElement("EndProperty", _mapNSURI);
-			refEndProperty.SetAttribute("Name", typeName);
+			refEndProperty.SetAttribute("Name", roleName);
 			associationSetMapping.AppendChild(refEndProperty);
 
 			foreach (XmlElement keyMember in keyMembers)
