@@ -475,20 +475,20 @@ namespace DradeTec
 				string csdlReferencedMultiplicity = csdlReferencedRoleEl.GetAttribute("Multiplicity");
 				bool followAssociationSetEnd = true;
 
-				// When this set sits on the many end of a one-to-many link, the roles, set ends
-				// and multiplicities are swapped together so that "parent" is always the "1" end.
-				// For example, visiting Orders in Order * : 1 Customer makes Customer the parent
-				// and Order the referenced side.
-				if ((csdlParentMultiplicity == "*") && ((csdlReferencedMultiplicity == "1") || (csdlReferencedMultiplicity == "0..1")))
+				// When this set sits on the many end of a one-to-many link, or on the 0..1 end of a
+				// 1:0..1 link, the roles, set ends and multiplicities are swapped together so that
+				// "parent" is always the "1" end. For example, visiting Orders in Order * : 1
+				// Customer makes Customer the parent and Order the referenced side.
+				if (((csdlParentMultiplicity == "*") && ((csdlReferencedMultiplicity == "1") || (csdlReferencedMultiplicity == "0..1"))) || ((csdlParentMultiplicity == "0..1") && (csdlReferencedMultiplicity == "1")))
 				{
-					//Assigned 1:* as *:1, so flip assignments:
+					//Assigned 1:* as *:1, or 1:0..1 as 0..1:1, so flip assignments:
 					Swap<XmlElement>(ref csdlParentRoleEl, ref csdlReferencedRoleEl);
 					Swap<XmlElement>(ref csdlAssocationSetLeftEndPoint, ref csdlAssocationSetRightEndPoint);
 					Swap<string>(ref csdlParentRole, ref csdlReferencedRole);
 					Swap<string>(ref csdlParentMultiplicity, ref csdlReferencedMultiplicity);
 					followAssociationSetEnd = true;
 				}
-				else if ((csdlParentMultiplicity == "1") && (csdlReferencedMultiplicity == "1"))
+				if ((csdlParentMultiplicity == "1") && ((csdlReferencedMultiplicity == "1") || (csdlReferencedMultiplicity == "0..1")))
 				{
 					//really 1:0..1
 					followAssociationSetEnd = false;
@@ -513,7 +513,7 @@ namespace DradeTec
 				string referencedQualifiedName = ssdlNamespace + "." + ssdlReferencedType.GetAttribute("Name");
 				// The storage set whose EntityType is the referenced table becomes the
 				// StoreEntitySet of the association set mapping. After the swap above this is the
-				// many side, the table that holds the foreign key.
+				// many or 0..1 side, the table that holds the foreign key.
 				string referencedSetName = ssdlEntityContainer.SelectSingleNode("ssdl:EntitySet[@EntityType='" + referencedQualifiedName + "']/@Name",_nsm).InnerText;
 
 				//handle *:* case separately:
