@@ -593,18 +593,14 @@ namespace DradeTec
 				List<string> csdlDependentColNames =
 					this.GetCSDLConstraintColumnListFromSSDL(ssdlDependentCols);
 
-				//role names must be converted to csdl first
-				string csdlParentRoleName = NameTools.MemberName(ssdlParentRoleName, BrinoTia.NameContextEnum.ForPropertyColumn);
-				string csdlReferencedRoleName = NameTools.MemberName(ssdlReferencedRoleName, BrinoTia.NameContextEnum.ForPropertyColumn);
-
 				XmlElement principal = _edmxFile.CreateElement("Principal", _edmNSURI);
-				principal.SetAttribute("Role", csdlParentRoleName);
+				principal.SetAttribute("Role", ssdlParentRoleName);
 				rcEl.AppendChild(principal);
 
 				EDMXUtils.AddConstraintColumns(_edmxFile, principal, csdlPrincipalColNames, _edmNSURI);
 
 				XmlElement dependent = _edmxFile.CreateElement("Dependent", _edmNSURI);
-				dependent.SetAttribute("Role", csdlReferencedRoleName);
+				dependent.SetAttribute("Role", ssdlReferencedRoleName);
 				rcEl.AppendChild(dependent);
 
 				EDMXUtils.AddConstraintColumns(_edmxFile, dependent, csdlDependentColNames, _edmNSURI);
@@ -615,8 +611,7 @@ namespace DradeTec
 		{
 			List<string> csdlConstraintColNames = new List<string>();
 			foreach (XmlElement prop in ssdlConstraintColumns)
-				csdlConstraintColNames.Add("" +
-					NameTools.MemberName(prop.GetAttribute("Name"), BrinoTia.NameContextEnum.ForAssociationProperty));
+				csdlConstraintColNames.Add(prop.GetAttribute("Name"));
 			return csdlConstraintColNames;
 		}
 
