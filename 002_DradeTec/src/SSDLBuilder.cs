@@ -406,13 +406,13 @@ namespace DradeTec
 					ssdlType = "tinyint";
 					break;
 				case "datetimeoffset":
-					ssdlType = "datetime";
+					ssdlType = "datetimeoffset";
 					break;
 				case "sbyte":
 					ssdlType = "smallint";
 					break;
 				case "time":
-					ssdlType = "datetime";
+					ssdlType = "time";
 					break;
 				// Any conceptual type not listed maps to binary.
 				default:
