@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -158,6 +159,86 @@ namespace Tests.Host
             var mapped = model.Descendants(map + "MappingFragment").Single(f => (string)f.Attribute("StoreEntitySet") == "orphan").Elements(map + "ScalarProperty").ToDictionary(p => (string)p.Attribute("ColumnName"), p => (string)p.Attribute("Name"));
             Assert.Equal(properties.Keys.OrderBy(n => n), mapped.Values.OrderBy(n => n));
             Assert.Equal("DateTime", properties[mapped["since"]]);
+        }
+
+        /// <summary>Adds the elements written in xml, in the namespace of parent, to parent.</summary>
+        private static void AddXml(XElement parent, string xml)
+        {
+            parent.Add(XElement.Parse("<x xmlns='" + parent.Name.NamespaceName + "'>" + xml + "</x>").Elements());
+        }
+
+        [Fact]
+        public void EDMXCleanup_BuildsAssociationsWhoseMappingsAndConstraintsNameExistingRolesPropertiesAndColumns()
+        {
+            string edmx = Path.Combine(_host.Folder, "Links.edmx");
+            XDocument model = XDocument.Load(_host.Edmx);
+            XElement[] schemas = model.Descendants().Where(e => e.Name.LocalName == "Schema").ToArray();
+            // Unmapped store sets: a key named like its table, part of the key of the other table.
+            AddXml(schemas[0].Elements().First(), "<EntitySet Name='Currency' EntityType='ShopModel.Store.Currency' /><EntitySet Name='Rate' EntityType='ShopModel.Store.Rate' />"
+                + "<AssociationSet Name='FK_Rate_Currency' Association='ShopModel.Store.FK_Rate_Currency'><End Role='Currency' EntitySet='Currency' /><End Role='Rate' EntitySet='Rate' /></AssociationSet>");
+            AddXml(schemas[0], "<EntityType Name='Currency'><Key><PropertyRef Name='Currency' /></Key><Property Name='Currency' Type='nchar' Nullable='false' /><Property Name='Name' Type='nvarchar' /></EntityType>"
+                + "<EntityType Name='Rate'><Key><PropertyRef Name='Currency' /><PropertyRef Name='Day' /></Key><Property Name='Currency' Type='nchar' Nullable='false' /><Property Name='Day' Type='date' Nullable='false' /></EntityType>"
+                + "<Association Name='FK_Rate_Currency'><End Role='Currency' Type='ShopModel.Store.Currency' Multiplicity='1' /><End Role='Rate' Type='ShopModel.Store.Rate' Multiplicity='*' />"
+                + "<ReferentialConstraint><Principal Role='Currency'><PropertyRef Name='Currency' /></Principal><Dependent Role='Rate'><PropertyRef Name='Currency' /></Dependent></ReferentialConstraint></Association>");
+            // Unmapped conceptual sets: Employee * : Manager 0..1, customer 1 : 0..1 detail seen from detail, detail 1 : 0..1 note seen from detail.
+            AddXml(schemas[1].Elements().First(), "<EntitySet Name='Employees' EntityType='ShopModel.Employee' /><EntitySet Name='details' EntityType='ShopModel.detail' /><EntitySet Name='notes' EntityType='ShopModel.note' />"
+                + "<AssociationSet Name='EmployeeManager' Association='ShopModel.EmployeeManager'><End Role='Employee' EntitySet='Employees' /><End Role='Manager' EntitySet='Employees' /></AssociationSet>"
+                + "<AssociationSet Name='customer_detail' Association='ShopModel.customer_detail'><End Role='customer' EntitySet='customer' /><End Role='detail' EntitySet='details' /></AssociationSet>"
+                + "<AssociationSet Name='detail_note' Association='ShopModel.detail_note'><End Role='detail' EntitySet='details' /><End Role='note' EntitySet='notes' /></AssociationSet>");
+            AddXml(schemas[1], "<EntityType Name='Employee'><Key><PropertyRef Name='Id' /></Key><Property Name='Id' Type='Int32' Nullable='false' /></EntityType>"
+                + "<EntityType Name='detail'><Key><PropertyRef Name='customer_id' /></Key><Property Name='customer_id' Type='Int32' Nullable='false' /><Property Name='since' Type='DateTimeOffset' /><Property Name='at' Type='Time' /></EntityType>"
+                + "<EntityType Name='note'><Key><PropertyRef Name='customer_id' /></Key><Property Name='customer_id' Type='Int32' Nullable='false' /></EntityType>"
+                + "<Association Name='EmployeeManager'><End Role='Employee' Type='ShopModel.Employee' Multiplicity='*' /><End Role='Manager' Type='ShopModel.Employee' Multiplicity='0..1' /></Association>"
+                + "<Association Name='customer_detail'><End Role='customer' Type='ShopModel.customer' Multiplicity='1' /><End Role='detail' Type='ShopModel.detail' Multiplicity='0..1' /></Association>"
+                + "<Association Name='detail_note'><End Role='detail' Type='ShopModel.detail' Multiplicity='1' /><End Role='note' Type='ShopModel.note' Multiplicity='0..1' /></Association>");
+            model.Save(edmx);
+
+            _host.Session.Activate(edmx);
+            AnswerDialog("EDMXInconsistencyEditor", dialog =>
+            {
+                foreach (string[] side in new[] { new[] { "tvwSSDL", "btnCreateCSDL" }, new[] { "tvwCSDL", "btnCreateSSDL" } })
+                {
+                    foreach (TreeNode node in ((TreeView)dialog.Controls.Find(side[0], true)[0]).Nodes[0].Nodes)
+                        node.Checked = true;
+                    ((Button)dialog.Controls.Find(side[1], true)[0]).PerformClick();
+                }
+            });
+            DTE2 dte = (DTE2)_host.Session.Dte.Proxy;
+            EDMXCleanup.CleanupEDMX(dte, dte.ActiveDocument);
+
+            // The written model loads, and its entity set mappings resolve.
+            Assert.Empty(new GarbelioEDMXTools.EDMXFile(edmx).ModelErrors);
+            model = XDocument.Load(edmx);
+            schemas = model.Descendants().Where(e => e.Name.LocalName == "Schema").ToArray();
+            Func<XElement, string, XElement> typeOf = (schema, name) => schema.Elements().Single(t => t.Name.LocalName == "EntityType" && (string)t.Attribute("Name") == name.Substring(name.LastIndexOf('.') + 1));
+            Func<XElement, string[]> members = type => type.Elements().Where(p => p.Name.LocalName == "Property").Select(p => (string)p.Attribute("Name")).ToArray();
+            Func<XElement, string, XElement> end = (association, role) => association.Elements().Single(e => e.Name.LocalName == "End" && (string)e.Attribute("Role") == role);
+            // Each constraint names roles of its association and properties of their types.
+            foreach (XElement schema in schemas)
+            {
+                foreach (XElement side in schema.Descendants().Where(e => e.Parent.Name.LocalName == "ReferentialConstraint"))
+                {
+                    XElement type = typeOf(schema, (string)end(side.Parent.Parent, (string)side.Attribute("Role")).Attribute("Type"));
+                    Assert.Subset(new HashSet<string>(members(type)), new HashSet<string>(side.Elements().Select(p => (string)p.Attribute("Name"))));
+                }
+            }
+            // The "1" end is the principal.
+            Assert.Equal("customer", (string)schemas[0].Elements().Single(a => (string)a.Attribute("Name") == "customer_detail").Descendants().Single(p => p.Name.LocalName == "Principal").Attribute("Role"));
+            // Each association set mapping names the ends of its association, their key properties and columns of its store set.
+            foreach (XElement mapping in model.Descendants().Where(e => e.Name.LocalName == "AssociationSetMapping"))
+            {
+                XElement association = schemas[1].Elements().Single(a => a.Name.LocalName == "Association" && "ShopModel." + (string)a.Attribute("Name") == (string)mapping.Attribute("TypeName"));
+                string storeType = (string)schemas[0].Descendants().Single(s => s.Name.LocalName == "EntitySet" && (string)s.Attribute("Name") == (string)mapping.Attribute("StoreEntitySet")).Attribute("EntityType");
+                XElement[] ends = mapping.Elements().Where(e => e.Name.LocalName == "EndProperty").ToArray();
+                Assert.Equal(association.Elements().Where(e => e.Name.LocalName == "End").Select(e => (string)e.Attribute("Role")).OrderBy(r => r), ends.Select(e => (string)e.Attribute("Name")).OrderBy(n => n));
+                foreach (XElement property in ends.Elements())
+                {
+                    Assert.Contains((string)property.Attribute("Name"), members(typeOf(schemas[1], (string)end(association, (string)property.Parent.Attribute("Name")).Attribute("Type"))));
+                    Assert.Contains((string)property.Attribute("ColumnName"), members(typeOf(schemas[0], storeType)));
+                }
+            }
+            // The store types of DateTimeOffset and Time.
+            Assert.Equal(new[] { "datetimeoffset", "time" }, typeOf(schemas[0], "detail").Elements().Skip(2).Select(p => (string)p.Attribute("Type")));
         }
 
         [Fact]
