@@ -179,16 +179,16 @@ namespace Garbelio.DBMLTools.Runtime
 
             if (PKIndex != null)
             {
-                // Database column names are escaped so they compare with the mapped names, which
-                // keep their brackets.
-                List<string> DBTablePKNames = PKIndex.Columns.Select(n => n.ColName.EscapeName()).ToList();
+                // A database column name matches a mapped name in its raw or its escaped form, since
+                // a mapped name keeps brackets only where the mapping wrote them.
+                List<string> DBTablePKNames = PKIndex.Columns.Select(n => n.ColName).ToList();
                 // Equal counts plus each database name found in the mapping means the same column
                 // set; order is not compared.
                 if (DBTablePKNames.Count == DBMLPKNames.Count)
                 {
                     foreach (string s in DBTablePKNames)
                     {
-                        if (!DBMLPKNames.Contains(s))
+                        if (!DBMLPKNames.Contains(s) && !DBMLPKNames.Contains(s.EscapeName()))
                             return false;
                     }
                     return true;
@@ -300,7 +300,7 @@ namespace Garbelio.DBMLTools.Runtime
             var ci = connection.GetConnectionInfo();
 
             var table = member.DeclaringType.Table;
-            return ci.GetTableColumns(table.TableName).Where(m => m.ColName == member.MappedName).Count() > 0;
+            return ci.GetTableColumns(table.TableName).Where(m => m.ColName == member.MappedName || m.ColName.EscapeName() == member.MappedName).Count() > 0;
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace Garbelio.DBMLTools.Runtime
             var ci = connection.GetConnectionInfo();
             var table = member.DeclaringType.Table;
             // FirstOrDefault returns null when the column is missing, so check ExistsInDB first.
-            DBColumn DBCol = ci.GetTableColumns(table.TableName).Where(m => m.ColName == member.MappedName).FirstOrDefault();
+            DBColumn DBCol = ci.GetTableColumns(table.TableName).Where(m => m.ColName == member.MappedName || m.ColName.EscapeName() == member.MappedName).FirstOrDefault();
             // Comparison ignores case and surrounding spaces only; any other difference in the
             // type text counts as a mismatch.
             return DBCol.DBType.Trim().ToLower() == member.DbType.Trim().ToLower();
@@ -331,7 +331,7 @@ namespace Garbelio.DBMLTools.Runtime
             var ci = connection.GetConnectionInfo();
 
             var table = member.DeclaringType.Table;
-            DBColumn DBCol = ci.GetTableColumns(table.TableName).Where(m => m.ColName == member.MappedName).FirstOrDefault();
+            DBColumn DBCol = ci.GetTableColumns(table.TableName).Where(m => m.ColName == member.MappedName || m.ColName.EscapeName() == member.MappedName).FirstOrDefault();
             return DBCol.IsNullable == member.CanBeNull;
         }
 
@@ -350,7 +350,7 @@ namespace Garbelio.DBMLTools.Runtime
             NameTools.UnQualifyTableName(table.TableName, out schema, out name);
 
             var addColumnStatement = new AlterTableColsStatement() { SchemaName = schema, TableName = name };
-            addColumnStatement.AddColumns.Add(new TableColumn() { Name = member.MappedName, DataType = member.DbType });
+            addColumnStatement.AddColumns.Add(new TableColumn() { Name = member.MappedName.StartsWith("[") && member.MappedName.EndsWith("]") ? member.MappedName.Substring(1, member.MappedName.Length - 2).Replace("]]", "]") : member.MappedName, DataType = member.DbType });
 
             return addColumnStatement.GetDDLCode();
         }
@@ -462,7 +462,7 @@ namespace Garbelio.DBMLTools.Runtime
 
             foreach (var indexinfo in ci.GetTableIndexes(FKTable.TableName))
             {
-                var IXColumns = indexinfo.Columns.Select(cn => cn.ColName).ToList();
+                var IXColumns = indexinfo.Columns.SelectMany(cn => new[] { cn.ColName, cn.ColName.EscapeName() }).ToList();
 
                 bool IsIndexed = true;
                 // An empty key column list leaves IsIndexed true, so any existing index counts.
