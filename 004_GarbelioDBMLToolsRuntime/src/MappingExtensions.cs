@@ -85,6 +85,7 @@ namespace Garbelio.DBMLTools.Runtime
                 if (table.RowType.DataMembers.Where(m => m.IsPersistent && m.IsPrimaryKey && !m.IsAssociation).Count() > 0)
                 {
                     connection.ExecuteCommand(table.CreatePKStatement());
+                    connection.GetConnectionInfo().RemoveCachedTableInfo(table.TableName);
                 }
             }
         }
