@@ -29,8 +29,8 @@ namespace Garbelio.DBMLTools.Runtime
         public static DBTableInfo GetTableInfo(string connectString, string qualifiedTableName, DBServerVersion dbServerVersion)
         {
             string schemaName = "", tableName = "";
-            // The schema part is not unbracketed here, so "[dbo].Orders" gives a schema of "[dbo]"
-            // and no match in the queries below.
+            // Both parts come back unbracketed, so "[dbo].Orders" gives the schema "dbo" that the
+            // queries below match.
             NameTools.UnQualifyTableName(qualifiedTableName, out schemaName, out tableName); 
 
             DBSchemaDataContext dbsc = new DBSchemaDataContext(connectString);

@@ -83,10 +83,14 @@ namespace Garbelio.DBMLTools.Runtime
                 schemaName = tableName.Substring(0, tableName.IndexOf("."));
                 tableName = tableName.Substring(tableName.IndexOf(".") + 1);
             }
-            // Only the table part is unbracketed, and doubled "]]" inside it is left as it is.
+            // Both parts are unbracketed, and doubled "]]" inside them is left as it is.
             if(tableName.StartsWith("[") && tableName.EndsWith("]"))
             {
                 tableName = tableName.Substring(1, tableName.Length - 2);
+            }
+            if(schemaName.StartsWith("[") && schemaName.EndsWith("]"))
+            {
+                schemaName = schemaName.Substring(1, schemaName.Length - 2);
             }
         }
 
