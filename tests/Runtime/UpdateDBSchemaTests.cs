@@ -42,6 +42,22 @@ namespace Tests.Runtime
         [Column(DbType = "Int NOT NULL")] public int B;
     }
 
+    /// <summary>A key named as a keyword, one column that exists and one that is missing, both mapped with brackets.</summary>
+    [Table(Name = "dbo.RtSetting")]
+    public class RtSetting
+    {
+        [Column(IsPrimaryKey = true, DbType = "NVarChar(20) NOT NULL", CanBeNull = false)] public string Key;
+        [Column(Name = "[Order Date]", DbType = "DateTime")] public DateTime? OrderDate;
+        [Column(Name = "[Ship Date]", DbType = "DateTime")] public DateTime? ShipDate;
+    }
+
+    [Table(Name = "[Sales-2010].Orders")]
+    public class RtSalesOrder
+    {
+        [Column(IsPrimaryKey = true, DbType = "Int NOT NULL")] public int ID;
+        [Column(DbType = "Int")] public int? Total;
+    }
+
     public class ShopV1 : DataContext
     {
         public Table<RtCustomer> Customers;
@@ -55,9 +71,16 @@ namespace Tests.Runtime
         public ShopV2(string connection) : base(connection) { }
     }
 
+    public class SalesDb : DataContext
+    {
+        public Table<RtSalesOrder> Orders;
+        public SalesDb(string connection) : base(connection) { }
+    }
+
     public class KeyedDb : DataContext
     {
         public Table<RtKeyed> Rows;
+        public Table<RtSetting> Settings;
         public KeyedDb(string connection) : base(connection) { }
     }
 
@@ -96,17 +119,33 @@ namespace Tests.Runtime
             var added = new List<string>(created);
             added.Insert(2, "RtCustomer.phone_no True");
             Assert.Equal(added, ReadSchema(cs, "RtCustomer", "RtPurchase"));
+
+            // A table in a bracketed schema gets its missing column too.
+            Execute(cs, "create schema [Sales-2010]; create table [Sales-2010].Orders (ID int not null, constraint PK_Orders primary key (ID));");
+            using (var db = new SalesDb(cs)) Assert.True(db.UpdateDBSchema());
+            Assert.Equal(new[] { "Orders.ID False", "Orders.Total True", "Orders PK_Orders True ID" }, ReadSchema(cs, "Orders"));
         }
 
         [Fact]
-        public void UpdateDBSchema_ReplacesPrimaryKeyOnOtherColumns()
+        public void UpdateDBSchema_ReplacesPrimaryKeyOnOtherColumns_KeepsKeyOnKeywordColumn()
         {
             var cs = NewDatabase("RtKeyed");
             Execute(cs, "create table dbo.RtKeyed (A int not null, B int not null, constraint PK_RtKeyed primary key (B));"
-                + " create table dbo.RtRef (K int not null, constraint FK_RtRef_RtKeyed foreign key (K) references dbo.RtKeyed (B));");
-            using (var db = new KeyedDb(cs)) Assert.True(db.UpdateDBSchema());
+                + " create table dbo.RtRef (K int not null, constraint FK_RtRef_RtKeyed foreign key (K) references dbo.RtKeyed (B));"
+                + " create table dbo.RtSetting ([Key] nvarchar(20) not null, [Order Date] datetime, constraint PK_RtSetting primary key ([Key]));"
+                + " create table dbo.RtSettingRef (S nvarchar(20), constraint FK_RtSettingRef_RtSetting foreign key (S) references dbo.RtSetting ([Key]));");
             // The key moves to A, and the foreign key that referenced the old key is dropped with it.
-            Assert.Equal(new[] { "RtKeyed.A False", "RtKeyed.B False", "RtRef.K False", "RtKeyed PK_RtKeyed True A" }, ReadSchema(cs, "RtKeyed", "RtRef"));
+            // The key on [Key] and the foreign key to it stay, and only [Ship Date] is added, on every run.
+            var expected = new[]
+            {
+                "RtKeyed.A False", "RtKeyed.B False", "RtRef.K False", "RtSetting.Key False", "RtSetting.Order Date True", "RtSetting.Ship Date True",
+                "RtSettingRef.S True", "RtKeyed PK_RtKeyed True A", "RtSetting PK_RtSetting True Key", "FK_RtSettingRef_RtSetting RtSettingRef RtSetting"
+            };
+            for (int run = 0; run < 2; run++)
+            {
+                using (var db = new KeyedDb(cs)) Assert.True(db.UpdateDBSchema());
+                Assert.Equal(expected, ReadSchema(cs, "RtKeyed", "RtRef", "RtSetting", "RtSettingRef"));
+            }
         }
 
         internal static void Execute(string connection, string sql)
