@@ -158,17 +158,7 @@ namespace Tests.Catalog
             RunSync(dbml, false, false, null, dialog =>
             {
                 options = dialog;
-                EventHandler yes = null;
-                yes = (sender, e) =>
-                {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != dialog);
-                    if (box != null)
-                    {
-                        Application.Idle -= yes;
-                        box.DialogResult = DialogResult.Yes;
-                    }
-                };
-                Application.Idle += yes;
+                Forms.FormsTests.Answer<Form>(box => box.DialogResult = DialogResult.Yes);
                 ((Button)dialog.Controls.Find("btnReset", true).Single()).PerformClick();
                 foreach (string name in new[] { "chkNewTables", "chkNewViews", "chkNewProcs" })
                     ((CheckBox)dialog.Controls.Find(name, true).Single()).Checked = false;
