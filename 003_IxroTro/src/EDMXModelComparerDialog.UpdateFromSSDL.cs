@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace IxroTro
 {
@@ -363,17 +364,29 @@ namespace IxroTro
                 {
                     modelAssoc = ReplaceModelAssociation(modelAssoc, storeAssoc);
                     // ReplaceModelAssociation returns AddModelAssociation's result, which can be
-                    // null; if it is, modelAssoc.Name throws here.
-                    WriteLog("Replaced association " + modelAssoc.Name + " in the conceptual model.");
+                    // null; then the old association is kept and nothing is logged.
+                    if (modelAssoc != null)
+                        WriteLog("Replaced association " + modelAssoc.Name + " in the conceptual model.");
                 }
             }
         }
         ModelAssociationSet ReplaceModelAssociation(ModelAssociationSet modelAssoc, StoreAssociationSet storeAssoc)
         {
             // The old association is removed first so that the re-added one does not collide with
-            // its name.
+            // its name. The nodes the removal takes out are noted with their places, and put back
+            // when the new one cannot be added, so that the old association is kept as it was.
+            List<Tuple<XmlNode, XmlNode, XmlNode>> removed = new List<Tuple<XmlNode, XmlNode, XmlNode>>();
+            XmlNodeChangedEventHandler noteRemoved = (sender, e) => removed.Insert(0, new Tuple<XmlNode, XmlNode, XmlNode>(e.Node, e.OldParent, e.Node.NextSibling));
+            EDMXFile.EDMXDocument.NodeRemoving += noteRemoved;
             modelAssoc.Remove();
-            return AddModelAssociation(storeAssoc);
+            EDMXFile.EDMXDocument.NodeRemoving -= noteRemoved;
+            ModelAssociationSet newAssoc = AddModelAssociation(storeAssoc);
+            if (newAssoc == null)
+            {
+                removed.ForEach(r => r.Item2.InsertBefore(r.Item1, r.Item3));
+                EDMXFile.Changed();
+            }
+            return newAssoc;
         }
     }
 }

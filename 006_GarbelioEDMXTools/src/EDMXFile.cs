@@ -164,9 +164,10 @@ namespace GarbelioEDMXTools
         }
 
         /// <summary>
-        /// Called by every edit: the lookups are rebuilt on their next use.
+        /// Called by every edit, and by a caller that changes EDMXDocument itself: the lookups are
+        /// rebuilt on their next use.
         /// </summary>
-        internal void Changed()
+        public void Changed()
         {
             lock (_syncRoot)
             {
