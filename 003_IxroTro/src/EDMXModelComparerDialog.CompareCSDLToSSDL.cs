@@ -22,11 +22,11 @@ namespace IxroTro
 		/// </summary>
 		private void CompareCSDLToSSDL(object state)
 		{
+			// Re-entry guard. If a comparison is already running, this call returns without
+			// doing anything.
+			if (_comparingSchemaToSchema) return;
 			try
 			{
-				// Re-entry guard. If a comparison is already running, this call returns without
-				// doing anything.
-				if (_comparingSchemaToSchema) return;
 				_comparingSchemaToSchema = true;
 				var report = new StringBuilder();
 				report.AppendLine("CSDL => SSDL differences:\r\n");
@@ -292,7 +292,8 @@ namespace IxroTro
 			}
 			finally
 			{
-				// The guard flag is cleared on every exit, including after an exception.
+				// The guard flag is cleared on every exit of the run that set it, including after
+				// an exception.
 				_comparingSchemaToSchema = false;
 			}
 		}

@@ -15,6 +15,9 @@ namespace IxroTro
 		/// </summary>
 		private void CompareDBSchemaToModel(object state)
 		{
+			// A call that finds a run in progress returns here, so that the finally below does not
+			// clear the running one's flag.
+			if (this._comparingSchemaToModel) return;
 			try
 			{
 				// This is a check-then-set on a plain field, not an atomic operation, so two

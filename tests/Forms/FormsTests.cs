@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -246,6 +247,22 @@ namespace Tests.Forms
             }));
             Assert.Equal(new[] { "FK_Order_Customer:Order.Customer" }, associations);
             Assert.DoesNotContain(log, line => line.StartsWith("An unexpected error"));
+        }
+
+        [Fact]
+        public void ModelComparer_ASecondComparisonStartedWhileOneRunsLeavesItsGuardSet()
+        {
+            using (EDMXModelComparerDialog dialog = new EDMXModelComparerDialog())
+            {
+                foreach (string[] comparison in new[] { new[] { "CompareCSDLToSSDL", "_comparingSchemaToSchema" }, new[] { "CompareDBSchemaToModel", "_comparingSchemaToModel" } })
+                {
+                    // The first comparison is running: its guard is set when the second one starts.
+                    FieldInfo running = typeof(EDMXModelComparerDialog).GetField(comparison[1], BindingFlags.NonPublic | BindingFlags.Instance);
+                    running.SetValue(dialog, true);
+                    typeof(EDMXModelComparerDialog).GetMethod(comparison[0], BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null });
+                    Assert.True((bool)running.GetValue(dialog), comparison[0]);
+                }
+            }
         }
 
         [Fact]
