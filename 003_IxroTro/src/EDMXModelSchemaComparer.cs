@@ -223,9 +223,9 @@ namespace IxroTro
 								 if (_compareOptions.DB.MemberPrecisionScale == true && i.tbm.PrecisionScaleApplies == true && (i.tbm.Precision != i.etm.Precision || i.tbm.Scale != i.etm.Scale))
 									 return true;
 
-								 // Primary-key agreement is skipped for views. Matching either the
-								 // primary-key flag or the alternate-key flag is enough.
-								 if (_compareOptions.DB.MemberIsPrimaryKey == true && !a.a.tp.IsView && !(i.tbm.IsPrimaryKey == i.etm.IsKey || i.tbm.IsAlternateKey == i.etm.IsKey))
+								 // Primary-key agreement is skipped for views. The model key must match the
+								 // primary-key flag, or sit on an alternate-key column.
+								 if (_compareOptions.DB.MemberIsPrimaryKey == true && !a.a.tp.IsView && !(i.tbm.IsPrimaryKey == i.etm.IsKey || (i.tbm.IsAlternateKey && i.etm.IsKey)))
 									 return true;
 
 								 // The model may mark a member as Identity even when the column is

@@ -172,6 +172,17 @@ namespace Tests.Forms
         private const string VipCustomer = "<EntityType Name=\"VipCustomer\" BaseType=\"SampleModel.Customer\"><Property Name=\"Level\" Type=\"Int32\" Nullable=\"false\" /></EntityType><EntityContainer Name=\"SampleEntities\"";
 
         [Fact]
+        public void ModelComparer_ReportsAPrimaryKeyColumnThatTheStorageModelDoesNotKey()
+        {
+            // The storage model keys Customer on Name; the database's primary key is CustomerID, and the table has no alternate key.
+            string edmx = CopySample("Catalog", "Catalog.edmx");
+            File.WriteAllText(edmx, File.ReadAllText(edmx).Replace("<PropertyRef Name=\"CustomerID\" />", "<PropertyRef Name=\"Name\" />"));
+            TreeNode[] changed = null;
+            Assert.True(CompareWithDatabase(edmx, dialog => changed = Find<TreeView>(dialog, "tvwDatabase").Nodes.Find("{tables}", true).Single().Nodes["{changed}"].Nodes.Find("CustomerID", true)));
+            Assert.NotEmpty(changed);
+        }
+
+        [Fact]
         public void ModelComparer_ScriptsEachChangedColumnInAStatementOfItsOwn()
         {
             // The storage model gives Name, and an Email column, other lengths than the database has.
