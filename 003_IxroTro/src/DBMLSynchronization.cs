@@ -795,7 +795,7 @@ namespace IxroTro {
                         if (!compareOnly) {
                             table.ParentNode.RemoveChild(table);
                             //Need to remove associations as well
-                            foreach (XmlElement assoc in dbmlFile.DocumentElement.SelectNodes("//dbml:Association[@Member='" + className + "']", nsm)) {
+                            foreach (XmlElement assoc in dbmlFile.DocumentElement.SelectNodes("//dbml:Association[@Type='" + className + "']", nsm)) {
                                 assoc.ParentNode.RemoveChild(assoc);
                             }
                         }

@@ -124,9 +124,10 @@ namespace Tests.Catalog
         }
 
         /// <summary>Runs the sync job as its command does once past the protection check, without its dialogs, or with answer given to its options dialog.</summary>
-        private static void RunSync(string dbml, bool compareOnly, bool generateDDL, string ignoredView = null, Action<SyncOptions> answer = null)
+        private static void RunSync(string dbml, bool compareOnly, bool generateDDL, string ignoredView = null, Action<SyncOptions> answer = null, bool droppedForeignKeys = true)
         {
             SyncPreferences preferences = SyncPreferences.GetDefaultPreferences(dbml + ".syncPrefs");
+            preferences.DroppedForeignKeys = droppedForeignKeys;
             preferences.ConnectString = ConnectString();
             preferences.SuppressDialog = answer == null;
             preferences.SavePreferences = false;
@@ -175,6 +176,21 @@ namespace Tests.Catalog
             // The run took the dialog's options and naming rules, whose defaults save themselves.
             Assert.True(SyncPreferences.GetPreferences(dbml).SavePreferences);
             Assert.True(NamePreferences.GetPreferences(dbml).SavePreferences);
+        }
+
+        [Fact]
+        public void Sync_RemovesTheAssociationsOfOtherClassesToTheClassOfADroppedTable()
+        {
+            string dbml = CopySample("Catalog.dbml");
+            XDocument model = XDocument.Load(dbml);
+            model.Root.Add(new XElement(Dbml + "Table", new XAttribute("Name", "dbo.Gone"), new XAttribute("Member", "Gones"), new XElement(Dbml + "Type", new XAttribute("Name", "Gone"),
+                new XElement(Dbml + "Column", new XAttribute("Name", "CustomerID"), new XAttribute("Type", "System.Int32"), new XAttribute("DbType", "Int NOT NULL"), new XAttribute("IsPrimaryKey", "true")))));
+            model.Root.Element(Dbml + "Table").Element(Dbml + "Type").Add(new XElement(Dbml + "Association", new XAttribute("Name", "Customer_Gone"), new XAttribute("Member", "Gones"), new XAttribute("ThisKey", "CustomerID"), new XAttribute("OtherKey", "CustomerID"), new XAttribute("Type", "Gone")));
+            model.Save(dbml);
+            // Dropped tables are taken out but dropped foreign keys are not: the class's removal takes its associations.
+            RunSync(dbml, false, false, droppedForeignKeys: false);
+
+            Assert.Empty(XDocument.Load(dbml).Descendants(Dbml + "Association").Where(a => (string)a.Attribute("Type") == "Gone"));
         }
 
         [Fact]
