@@ -27,7 +27,8 @@ namespace IxroTro
         public DBMLViews() { Views = new List<DBMLView>(); }
 
         /// <summary>
-        /// Any read or parse failure falls back to a fresh default view set rather than raising.
+        /// A missing views file gives a fresh default view set. A views file that cannot be read
+        /// or parsed gives null rather than raising, so that no view set is saved over it.
         /// </summary>
         internal static DBMLViews GetDBMLViews(string modelFile, ProjectItem projectItem)
         {
@@ -52,7 +53,7 @@ namespace IxroTro
             }
             catch
             {
-                return GetDefaultViews(modelFile, projectItem);
+                return null;
             }
         }
 

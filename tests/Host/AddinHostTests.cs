@@ -103,6 +103,20 @@ namespace Tests.Host
             Assert.Equal(File.ReadAllText(_host.Dbml + ".layout"), File.ReadAllText(_host.Dbml + ".views_def.layout"));
         }
 
+        [Fact]
+        public void ViewsFile_ThatCannotBeParsedIsNotSavedOverWhenItsWindowLosesFocus()
+        {
+            string dbml = Path.Combine(_host.Folder, "Broken.dbml");
+            File.Copy(_host.Dbml, dbml);
+            string views = "<?xml version=\"1.0\"?>\r\n<DBMLViews><Views><DBMLView><ViewName>Orders</ViewName>";
+            File.WriteAllText(dbml + ".views", views);
+
+            _host.Session.Activate(dbml);
+            _host.Session.Activate(_host.Edmx);
+
+            Assert.Equal(views, File.ReadAllText(dbml + ".views"));
+        }
+
         /// <summary>
         /// A copy of the sample model with a store entity set, orphan, that nothing maps. Its type is
         /// the customer type's copy, with the given columns ("name type") added.
