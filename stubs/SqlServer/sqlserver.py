@@ -1439,6 +1439,12 @@ class Session(object):
             for s in specs:
                 if is_w(s[0], 'COLUMN'):
                     s = s[1:]
+                # A constraint name is an object name: SQL Server refuses one that its schema already holds.
+                if is_w(s[0], 'CONSTRAINT'):
+                    self.refresh_sys()
+                    if self.conn.execute('SELECT 1 FROM temp."sys.objects" WHERE name = ? COLLATE NOCASE AND schema_id = (SELECT schema_id '
+                                         'FROM temp."sys.objects" WHERE object_id = ?)', (s[1].ident(), self.obj_names.get(tn.lower()))).fetchone():
+                        raise SqlError(2714, "There is already an object named '%s' in the database." % s[1].ident())
                 d = next((k for k, t in enumerate(s) if is_w(t, 'DEFAULT')), None)
                 f = next((k for k, t in enumerate(s) if is_w(t, 'FOR')), None)
                 if d is not None and f is not None and (d == 0 or is_w(s[0], 'CONSTRAINT')):
