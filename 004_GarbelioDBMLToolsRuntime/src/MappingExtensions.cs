@@ -428,7 +428,7 @@ namespace Garbelio.DBMLTools.Runtime
                 ReferencedTableName = PTable,
                 ParentColumns = FKCols.Select(col => col.MappedName).ToList(),
                 ReferencedColumns = ParentCols.Select(col => col.MappedName).ToList(),
-                ConstraintName = "FK_" + ChildTable + "_" + PTable
+                ConstraintName = "FK_" + ChildTable + "_" + PTable + "_" + string.Join("_", FKCols.Select(col => col.MappedName.Trim('[', ']')).ToArray())
             };
 
             return stmt.GetDDLCode();

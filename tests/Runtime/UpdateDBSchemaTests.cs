@@ -24,6 +24,10 @@ namespace Tests.Runtime
         private EntityRef<RtCustomer> _customer;
         [Association(Storage = "_customer", ThisKey = "CustomerID", OtherKey = "ID", IsForeignKey = true)]
         public RtCustomer Customer { get { return _customer.Entity; } set { _customer.Entity = value; } }
+        [Column(DbType = "Int")] public int? ShipToID;
+        private EntityRef<RtCustomer> _shipTo;
+        [Association(Storage = "_shipTo", ThisKey = "ShipToID", OtherKey = "ID", IsForeignKey = true)]
+        public RtCustomer ShipTo { get { return _shipTo.Entity; } set { _shipTo.Entity = value; } }
     }
 
     /// <summary>The customer table with one more column, whose member name is not its column name.</summary>
@@ -106,10 +110,11 @@ namespace Tests.Runtime
             Assert.Equal(new[]
             {
                 "RtCustomer.ID False", "RtCustomer.Name False",
-                "RtPurchase.ID False", "RtPurchase.CustomerID False", "RtPurchase.Shipped True",
+                "RtPurchase.ID False", "RtPurchase.CustomerID False", "RtPurchase.Shipped True", "RtPurchase.ShipToID True",
                 "RtCustomer PK_RtCustomer True ID",
-                "RtPurchase PK_RtPurchase True ID", "RtPurchase IX_RtPurchaseCustomerID False CustomerID",
-                "FK_RtPurchase_RtCustomer RtPurchase RtCustomer"
+                "RtPurchase PK_RtPurchase True ID", "RtPurchase IX_RtPurchaseCustomerID False CustomerID", "RtPurchase IX_RtPurchaseShipToID False ShipToID",
+                // Two keys to the same table, each named by its columns.
+                "FK_RtPurchase_RtCustomer_CustomerID RtPurchase RtCustomer", "FK_RtPurchase_RtCustomer_ShipToID RtPurchase RtCustomer"
             }, created);
 
             using (var db = new ShopV1(cs)) Assert.True(db.UpdateDBSchema());
