@@ -1605,7 +1605,7 @@ namespace IxroTro {
                                     //otherSchemaName might be null but in this case we can still infer the schemaname from the dbml
                                     dbmlToDDL.AddFK(schemaName
                                         , onlyTableName
-                                        , "FK_" + onlyTableName + "_" + otherTableName,
+                                        , "FK_" + onlyTableName + "_" + otherTableName + "_" + string.Join("_", GetColumnNamesByMember(table, nsm, thisKeyCols).Select(n => n.Trim('[', ']')).ToArray()),
                                         otherSchemaName,
                                         otherTableName, GetColumnNamesByMember(table, nsm, thisKeyCols), GetColumnNamesByMember(otherTable, nsm, otherKeyCols), reason);
                                 }

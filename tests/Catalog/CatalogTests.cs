@@ -226,11 +226,21 @@ namespace Tests.Catalog
         public void GenerateDDL_WritesTheAlterForTheColumnTheDatabaseLacks_AndLeavesTheModelAsItWas()
         {
             string dbml = CopySample("Catalog.dbml");
+            // Two keys from Order to Customer that the database lacks.
+            XDocument model = XDocument.Load(dbml);
+            XElement order = model.Root.Elements(Dbml + "Table").Single(t => (string)t.Attribute("Name") == "Sales.[Order]").Element(Dbml + "Type");
+            foreach (string key in new[] { "BillToID", "ShipToID" })
+            {
+                order.Add(new XElement(Dbml + "Column", new XAttribute("Name", key), new XAttribute("Type", "System.Int32"), new XAttribute("DbType", "Int"), new XAttribute("CanBeNull", "true")));
+                order.Add(new XElement(Dbml + "Association", new XAttribute("Name", "Customer_Order_" + key), new XAttribute("Member", key), new XAttribute("ThisKey", key), new XAttribute("OtherKey", "CustomerID"), new XAttribute("Type", "Customer"), new XAttribute("IsForeignKey", "true")));
+            }
+            model.Save(dbml);
             string before = File.ReadAllText(dbml);
             RunSync(dbml, true, true);
 
             string ddl = File.ReadAllText(Directory.GetFiles(Path.GetDirectoryName(dbml), "Catalog.dbml_*.ddl.sql").Single());
             Assert.Matches(new Regex(@"Alter Table dbo\.Customer\s+add\s+\[?Fax\]?\s+nvarchar\(20\)", RegexOptions.IgnoreCase), ddl);
+            Assert.Equal(new[] { "FK_Order_Customer_BillToID", "FK_Order_Customer_ShipToID" }, Regex.Matches(ddl, @"add constraint (\S+) foreign key").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.Equal(before, File.ReadAllText(dbml));
         }
 
