@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace IxroTro
 {
@@ -11,12 +12,24 @@ namespace IxroTro
         /// <summary>
         /// The old store association is removed before the new one is built. AddStoreAssociation
         /// also removes any store association named like the model association, so the returned set
-        /// is the only one left under that name.
+        /// is the only one left under that name. The nodes both removals take out are noted with
+        /// their places, and put back when the new one cannot be built (null), so that the old
+        /// associations are kept as they were.
         /// </summary>
         private StoreAssociationSet ReplaceStoreAssociation(StoreAssociationSet storeAssoc, ModelAssociationSet modelAssoc)
         {
+            List<Tuple<XmlNode, XmlNode, XmlNode>> removed = new List<Tuple<XmlNode, XmlNode, XmlNode>>();
+            XmlNodeChangedEventHandler noteRemoved = (sender, e) => removed.Insert(0, new Tuple<XmlNode, XmlNode, XmlNode>(e.Node, e.OldParent, e.Node.NextSibling));
+            EDMXFile.EDMXDocument.NodeRemoving += noteRemoved;
             storeAssoc.Remove();
-            return AddStoreAssociation(modelAssoc);
+            StoreAssociationSet newAssoc = AddStoreAssociation(modelAssoc);
+            EDMXFile.EDMXDocument.NodeRemoving -= noteRemoved;
+            if (newAssoc == null)
+            {
+                removed.ForEach(r => r.Item2.InsertBefore(r.Item1, r.Item3));
+                EDMXFile.Changed();
+            }
+            return newAssoc;
         }
 
         /// <summary>

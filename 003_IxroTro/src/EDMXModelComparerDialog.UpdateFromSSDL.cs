@@ -174,7 +174,10 @@ namespace IxroTro
                 else
                 {
                     storeAssoc = ReplaceStoreAssociation(storeAssoc, modelAssoc);
-                    WriteLog("Replaced association " + storeAssoc.Name + " in the storage model.");
+                    // ReplaceStoreAssociation returns null when the association cannot be
+                    // re-created; then the old one is kept and nothing is logged.
+                    if (storeAssoc != null)
+                        WriteLog("Replaced association " + storeAssoc.Name + " in the storage model.");
                 }
             }
         }

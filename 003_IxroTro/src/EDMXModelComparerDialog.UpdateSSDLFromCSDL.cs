@@ -485,9 +485,10 @@ namespace IxroTro
 					else
 					{
 						// An existing association with the same name is replaced, not updated in
-						// place.
+						// place. ReplaceStoreAssociation returns null when it cannot be re-created; then
+						// the old one is kept and nothing is logged.
 						storeAssoc = ReplaceStoreAssociation(storeAssoc, modelAssoc);
-						WriteLog("Replaced association " + storeAssoc.Name + " in the storage model.");
+						if(storeAssoc != null) WriteLog("Replaced association " + storeAssoc.Name + " in the storage model.");
 					}
 				}			
 			}
