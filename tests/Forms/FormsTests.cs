@@ -235,54 +235,34 @@ namespace Tests.Forms
         }
 
         [Fact]
-        public void ModelComparer_KeepsAConceptualAssociationThatTheStoreOneCannotReplace()
+        public void ModelComparer_KeepsAnAssociationThatTheOtherModelCannotReplace()
         {
-            // The conceptual FK_Order_Customer differs from the store one; CustomerId is mapped to no column, so it cannot be re-created.
-            string shop = CopySample("EDMX", "Shop4.edmx");
-            File.WriteAllText(shop, File.ReadAllText(shop).Replace("<ScalarProperty Name=\"CustomerId\" ColumnName=\"CustomerId\" />", "")
-                .Replace("<EntitySet Name=\"Orders\" EntityType=\"Self.Order\" />", "<EntitySet Name=\"Orders\" EntityType=\"Self.Order\" /><AssociationSet Name=\"FK_Order_Customer\" Association=\"ShopModel.FK_Order_Customer\"><End Role=\"Customer\" EntitySet=\"Customers\" /><End Role=\"Order\" EntitySet=\"Orders\" /></AssociationSet>")
-                .Replace("<Property Name=\"CustomerId\" Type=\"Int32\" Nullable=\"false\" />", "<Property Name=\"CustomerId\" Type=\"Int32\" Nullable=\"false\" /><NavigationProperty Name=\"Customer\" Relationship=\"ShopModel.FK_Order_Customer\" FromRole=\"Order\" ToRole=\"Customer\" />")
-                .Replace("</Schema>\n    </edmx:ConceptualModels>", "<Association Name=\"FK_Order_Customer\"><End Role=\"Customer\" Type=\"ShopModel.Customer\" Multiplicity=\"1\" /><End Role=\"Order\" Type=\"ShopModel.Order\" Multiplicity=\"*\" /><ReferentialConstraint><Principal Role=\"Customer\"><PropertyRef Name=\"CustomerId\" /></Principal><Dependent Role=\"Order\"><PropertyRef Name=\"CustomerId\" /></Dependent></ReferentialConstraint></Association></Schema></edmx:ConceptualModels>"));
-            List<string> log = new List<string>();
-            string[] associations = null;
-            Assert.True(CompareWithDatabase(shop, dialog =>
+            // FK_Order_Customer stands in both models and they differ; CustomerId is mapped to no column, so neither side can be re-created from the other.
+            foreach (string button in new[] { "btnSSDLUpdateCSDL", "btnSSDLUpdateSSDL" })
             {
-                dialog.LogUpdate += (sender, e) => log.Add(e.LogLine);
-                Find<TreeView>(dialog, "tvwSSDL").Nodes.Find("{associations}", true).Single().Nodes.Find("FK_Order_Customer", true).Single().Checked = true;
-                // An error's message box would keep the dialog open.
-                EventHandler closeBoxes = (sender, e) => Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList().ForEach(f => f.Close());
-                Application.Idle += closeBoxes;
-                Find<Button>(dialog, "btnSSDLUpdateCSDL").PerformClick();
-                Application.Idle -= closeBoxes;
-                associations = dialog.EDMXFile.ConceptualModel.AssociationSets.Select(a => a.Name + ":" + string.Join(",", dialog.EDMXFile.ConceptualModel.EntityTypes.SelectMany(t => t.NavigationProperties.Select(n => t.Name + "." + n.Name)))).ToArray();
-            }));
-            Assert.Equal(new[] { "FK_Order_Customer:Order.Customer" }, associations);
-            Assert.DoesNotContain(log, line => line.StartsWith("An unexpected error"));
-        }
-
-        [Fact]
-        public void ModelComparer_KeepsAStoreAssociationThatTheConceptualOneCannotReplace()
-        {
-            // The conceptual FK_Order_Customer keys on CustomerId, which is mapped to no column, so the store one cannot be re-created from it.
-            string shop = CopySample("EDMX", "Shop4.edmx");
-            File.WriteAllText(shop, File.ReadAllText(shop).Replace("<ScalarProperty Name=\"CustomerId\" ColumnName=\"CustomerId\" />", "")
-                .Replace("<EntitySet Name=\"Orders\" EntityType=\"Self.Order\" />", "<EntitySet Name=\"Orders\" EntityType=\"Self.Order\" /><AssociationSet Name=\"FK_Order_Customer\" Association=\"ShopModel.FK_Order_Customer\"><End Role=\"Customer\" EntitySet=\"Customers\" /><End Role=\"Order\" EntitySet=\"Orders\" /></AssociationSet>")
-                .Replace("</Schema>\n    </edmx:ConceptualModels>", "<Association Name=\"FK_Order_Customer\"><End Role=\"Customer\" Type=\"ShopModel.Customer\" Multiplicity=\"1\" /><End Role=\"Order\" Type=\"ShopModel.Order\" Multiplicity=\"*\" /><ReferentialConstraint><Principal Role=\"Customer\"><PropertyRef Name=\"CustomerId\" /></Principal><Dependent Role=\"Order\"><PropertyRef Name=\"CustomerId\" /></Dependent></ReferentialConstraint></Association></Schema></edmx:ConceptualModels>"));
-            List<string> log = new List<string>();
-            string[] associations = null;
-            Assert.True(CompareWithDatabase(shop, dialog =>
-            {
-                dialog.LogUpdate += (sender, e) => log.Add(e.LogLine);
-                Find<TreeView>(dialog, "tvwSSDL").Nodes.Find("{associations}", true).Single().Nodes.Find("FK_Order_Customer", true).Single().Checked = true;
-                // An error's message box would keep the dialog open.
-                EventHandler closeBoxes = (sender, e) => Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList().ForEach(f => f.Close());
-                Application.Idle += closeBoxes;
-                Find<Button>(dialog, "btnSSDLUpdateSSDL").PerformClick();
-                Application.Idle -= closeBoxes;
-                associations = dialog.EDMXFile.StorageModel.AssociationSets.Select(a => a.Name + ":" + string.Join(",", a.Keys.Select(k => k.Item1.Name + ">" + k.Item2.Name))).ToArray();
-            }));
-            Assert.Equal(new[] { "FK_Order_Customer:CustomerId>CustomerId" }, associations);
-            Assert.DoesNotContain(log, line => line.StartsWith("An unexpected error"));
+                File.Delete(Path.Combine(_folder, "Shop4.edmx"));
+                string shop = CopySample("EDMX", "Shop4.edmx");
+                File.WriteAllText(shop, File.ReadAllText(shop).Replace("<ScalarProperty Name=\"CustomerId\" ColumnName=\"CustomerId\" />", "")
+                    .Replace("<EntitySet Name=\"Orders\" EntityType=\"Self.Order\" />", "<EntitySet Name=\"Orders\" EntityType=\"Self.Order\" /><AssociationSet Name=\"FK_Order_Customer\" Association=\"ShopModel.FK_Order_Customer\"><End Role=\"Customer\" EntitySet=\"Customers\" /><End Role=\"Order\" EntitySet=\"Orders\" /></AssociationSet>")
+                    .Replace("<Property Name=\"CustomerId\" Type=\"Int32\" Nullable=\"false\" />", "<Property Name=\"CustomerId\" Type=\"Int32\" Nullable=\"false\" /><NavigationProperty Name=\"Customer\" Relationship=\"ShopModel.FK_Order_Customer\" FromRole=\"Order\" ToRole=\"Customer\" />")
+                    .Replace("</Schema>\n    </edmx:ConceptualModels>", "<Association Name=\"FK_Order_Customer\"><End Role=\"Customer\" Type=\"ShopModel.Customer\" Multiplicity=\"1\" /><End Role=\"Order\" Type=\"ShopModel.Order\" Multiplicity=\"*\" /><ReferentialConstraint><Principal Role=\"Customer\"><PropertyRef Name=\"CustomerId\" /></Principal><Dependent Role=\"Order\"><PropertyRef Name=\"CustomerId\" /></Dependent></ReferentialConstraint></Association></Schema></edmx:ConceptualModels>"));
+                List<string> log = new List<string>();
+                string[] associations = null;
+                Assert.True(CompareWithDatabase(shop, dialog =>
+                {
+                    dialog.LogUpdate += (sender, e) => log.Add(e.LogLine);
+                    Find<TreeView>(dialog, "tvwSSDL").Nodes.Find("{associations}", true).Single().Nodes.Find("FK_Order_Customer", true).Single().Checked = true;
+                    // An error's message box would keep the dialog open.
+                    EventHandler closeBoxes = (sender, e) => Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList().ForEach(f => f.Close());
+                    Application.Idle += closeBoxes;
+                    Find<Button>(dialog, button).PerformClick();
+                    Application.Idle -= closeBoxes;
+                    associations = dialog.EDMXFile.ConceptualModel.AssociationSets.Select(a => a.Name + ":" + string.Join(",", dialog.EDMXFile.ConceptualModel.EntityTypes.SelectMany(t => t.NavigationProperties.Select(n => t.Name + "." + n.Name))))
+                        .Concat(dialog.EDMXFile.StorageModel.AssociationSets.Select(a => a.Name + ":" + string.Join(",", a.Keys.Select(k => k.Item1.Name + ">" + k.Item2.Name)))).ToArray();
+                }));
+                Assert.Equal(new[] { "FK_Order_Customer:Order.Customer", "FK_Order_Customer:CustomerId>CustomerId" }, associations);
+                Assert.DoesNotContain(log, line => line.StartsWith("An unexpected error"));
+            }
         }
 
         [Fact]
